@@ -1,0 +1,12 @@
+/*
+ * Empty component: its Start method runs with no effect on the scene.
+ */
+using UnityEngine;
+using DeadMosquito.IosNotifications;
+
+public class FirebaseNotificationController : MonoBehaviour
+{
+	public void Start()
+	{
+	}
+}

@@ -1,0 +1,69 @@
+/*
+ * Shows the shop as a data list of ShopSetItemCtrl rows, one per fixed market-set id. It renders
+ * straight away when IAPController is already initialized and also subscribes to the
+ * initialization event, so the rows are rebuilt with product prices once the store finishes
+ * initializing.
+ */
+using Data;
+using Ixsania;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+
+public class ShopWindowCtrl : ClosableWindowCtrl {
+
+    public static ShopWindowCtrl instance;
+
+    public ShopSetItemCtrl ShopSetItem;
+    public DataListComponentCtrl DataList;
+
+    bool initialized = false;
+
+    Dictionary<int, ShopSetItemCtrl> _shopSetItems;
+
+    void Awake() {
+        instance = this;
+    }
+
+    public override void SetOptions(ClosableWindowOptions options) {
+        base.SetOptions(options);
+
+        // Rendering waits for IAP when it is not ready, so the cards are not built before product
+        // prices are available.
+        if (IAPController.instance.IsInitialized()) {
+            Refresh();
+        }
+            
+
+        // The handler is added on every SetOptions call, and each subscription triggers another
+        // Refresh when initialization fires.
+        IAPController.instance.OnInitializedEvent += OnInitializedEvent;
+    }
+
+    public void Refresh() {
+        RenderItems();
+    }
+
+    public void RenderItems() {
+
+        // Market-set ids in display order; each becomes one ShopSetItemCtrl row.
+        int[] listOfItemSets = new int[] { 287, 285, 286 };
+
+        List<UIBehaviourOptions> list = new List<UIBehaviourOptions>();
+        for(int i = 0; i < listOfItemSets.Length; i++) {
+            UIBehaviourOptions uibehaviourOptions = new UIBehaviourOptions();
+            uibehaviourOptions.id = listOfItemSets[i];
+
+            list.Add(uibehaviourOptions);
+        }
+
+        DataList.SetData(new DataListComponentOptions() {
+            prefab = ShopSetItem,
+            list = list
+        });
+    }
+
+    void OnInitializedEvent() {
+        Refresh();
+    }
+}

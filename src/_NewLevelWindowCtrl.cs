@@ -1,0 +1,97 @@
+/*
+ * Rank-up window. It shows the new rank and lists every unit that unlocks at exactly that rank.
+ * The candidates are the item keys of market item 159, each looked up as a scene item and kept
+ * when its unlockRank equals the level in NewLevelWindowOptions. Each kept unit is shown with an
+ * UnlockedUnitItem prefab and added to the player's deck at that moment. The static instance also
+ * makes the missions window refuse to start play.
+ */
+using UnityEngine;
+using TMPro;
+using System.Collections.Generic;
+using FullSerializer;
+using UnityEngine.Networking;
+using Proyecto26;
+using UnityEngine.UI;
+using Data;
+
+public class NewLevelWindowOptions : ClosableWindowOptions
+{
+  /// <summary>
+  /// The rank just reached; only units whose unlockRank equals it are listed.
+  /// </summary>
+  public int level;
+}
+
+public class NewRankWindowCtrl : ClosableWindowCtrl
+{
+  public static NewRankWindowCtrl instance;
+  public GameObject UnlockedUnitItem;
+  public TextMeshProUGUI RankText;
+  public GameObject UnlockedUnitsPanel;
+
+
+  public override void SetOptions(ClosableWindowOptions options)
+  {
+    instance = this;
+    base.SetOptions(options);
+    // The options are cast to NewLevelWindowOptions, which carries the rank level.
+    _SetOptions(options as NewLevelWindowOptions);
+  }
+
+  private void _SetOptions(NewLevelWindowOptions options)
+  {
+    RankText.text = "Rank " + options.level.ToString();
+    MarketItemData marketItem = Items.instance.GetMarketItem(159);
+    List<int> unlockedUnityIds = new List<int>();
+    foreach (KeyValuePair<int, int> entry in marketItem.items)
+    {
+      int unitID = entry.Key;
+      SceneItemData unit = Items.instance.GetSceneItemById(unitID);
+      if (unit.unlockRank == options.level)
+      {
+        unlockedUnityIds.Add(unitID);
+      }
+    }
+    // The panel is cleared and rebuilt only when at least one unit matches the new rank.
+    if (unlockedUnityIds.Count > 0)
+    {
+      Utils.ClearAllChildren(UnlockedUnitsPanel.transform);
+      foreach (int unitID in unlockedUnityIds)
+      {
+        GameObject uI_UnlockedUnitItem = Utils.CreateInstance(UnlockedUnitItem, UnlockedUnitsPanel);
+        uI_UnlockedUnitItem.GetComponent<UnlockedUnitItemCtrl>().SetData(new UnlockedUnitItemOptions()
+        {
+          itemId = unitID
+        });
+        // The unit goes into the deck as soon as this window shows it, before the player presses
+        // OK.
+        LocalStore.instance.AddToDeck(unitID);
+      }
+    }
+  }
+  /// <summary>
+  /// An active missions window is closed and replaced by the main menu, and an active troops window
+  /// is re-initialised so it shows the new units. The main menu is refreshed in every case before
+  /// this window closes.
+  /// </summary>
+  public void OnClickOKButton()
+  {
+    if (MissionsWindowCtrl.instance != null)
+    {
+      if (MissionsWindowCtrl.instance.gameObject.activeSelf)
+      {
+        MissionsWindowCtrl.instance.Close();
+        UIController.instance.ShowMainMenuWindow();
+      }
+    }
+    if (TroopsWindowCtrl.instance != null)
+    {
+      if (TroopsWindowCtrl.instance.gameObject.activeSelf)
+      {
+        TroopsWindowCtrl.instance.Init();
+      }
+    }
+    MainMenuWindowCtrl.instance.Refresh();
+    Close();
+  }
+}
