@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using BestHTTP;
 using System;
-using Data;
+using static Data;
 using UnityEngine.UI;
 
 public class APIController : MonoBehaviour {

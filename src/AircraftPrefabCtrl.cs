@@ -5,7 +5,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 
-using DG.Tweening;
 
 
 public class AircraftPrefabCtrl : SceneItemPrefabCtrl

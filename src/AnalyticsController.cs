@@ -4,7 +4,7 @@
  */
 using UnityEngine;
 using UnityEngine.Analytics;
-using Data;
+using static Data;
 
 public class AnalyticsController : MonoBehaviour {
 

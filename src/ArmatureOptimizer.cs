@@ -5,7 +5,6 @@
  * inactive ones included.
  */
 using UnityEngine;
-using UnityEngine.U2D;
 
 public class ArmatureOptimizer : MonoBehaviour
 {

@@ -51,7 +51,7 @@ public class BossItemCtrl : UIBehaviour
     Data.BossItemData bossItem = Items.instance.GetBossItem(bossId);
     NameText.text = bossItem.name;
     Thumb.sprite = UIController.instance.GetSpriteByName(bossItem.renderData.thumbName);
-    List<int> bossLevels = Items.instance.GetBossLevels();
+    List<Data.UnitLevelItemData> bossLevels = Items.instance.GetBossLevels();
     int levelMax = bossLevels.Count;
     int currentLevel = LocalStore.instance.GetBossLevel(bossId);
     LevelProgressBar.SetText($"LEVEL {currentLevel}");

@@ -37,7 +37,7 @@ public class CollectRewardsWindowCtrl : ClosableWindowCtrl {
 		SoundController.instance.PlaySoundEffect("coin_collection", false, 0.2f);
 
 		// Debug. Create fake collect items
-		if (__Config.env == Config.Environment.DEVELOPMENT) {
+		if (__Config.env == Data.ENVIRONMENT.DEVELOPMENT) {
 			foreach (var kvp in SceneController.instance.earnedRewards) {
 				var itemId = kvp.Key;
 				var count = kvp.Value;

@@ -4,7 +4,7 @@
  * bars as fractions of the full bar width measured in Awake. The row hides itself when the current
  * value is not above zero.
  */
-using Data;
+using static Data;
 using TMPro;
 using UnityEngine;
 

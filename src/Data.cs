@@ -1633,6 +1633,13 @@ public class Data
         TUTORIAL_SWIPE = 118,
     }
 
+    public enum CampaignId
+    {
+        CAMPAIGN1 = 1,
+        CAMPAIGN2 = 2,
+        CAMPAIGN3 = 3,
+    }
+
     public enum DailyRewardItemIDs
     {
         FOUR_HOUR_REWARD = 197,
@@ -1674,7 +1681,8 @@ public class Data
         WALK,
         ATTACK,
         SHAKE,
-        DESTROYED
+        DESTROYED,
+        SPECIAL
     }
 
     public enum SkinColor

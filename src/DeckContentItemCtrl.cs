@@ -5,8 +5,7 @@
  * shows or hides the drag panel, price and remove button for the tile kind. Clicks go to the
  * nearest DeckContentsCtrl above the tile.
  */
-using Data;
-using Ixsania;
+using static Data;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

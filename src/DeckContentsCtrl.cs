@@ -5,7 +5,7 @@
  * takes it out of the deck. Each change re-renders both lists, so a unit moves from one list to
  * the other.
  */
-using Data;
+using static Data;
 using System.Collections.Generic;
 using UnityEngine;
 

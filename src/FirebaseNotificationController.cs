@@ -2,7 +2,6 @@
  * Empty component: its Start method runs with no effect on the scene.
  */
 using UnityEngine;
-using DeadMosquito.IosNotifications;
 
 public class FirebaseNotificationController : MonoBehaviour
 {

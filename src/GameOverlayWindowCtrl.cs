@@ -9,7 +9,7 @@
  */
 using System.Collections;
 using System.Collections.Generic;
-using Data;
+using static Data;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -194,7 +194,7 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
     /// Only the button equal to filter ends up active; passing null deactivates every button. The
     /// next RefreshItemButtons recomputes each button from cost and limits.
     /// </summary>
-    public void DeactivateAllItemButtons(ItemButtonCtrl filter)
+    public void DeactivateAllItemButtons(ItemButtonCtrl filter = null)
     {
         foreach (var button in _itemButtons)
         {

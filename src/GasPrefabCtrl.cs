@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
-using DG.Tweening;
 
 
 public class GasPrefabCtrl : SceneItemPrefabCtrl

@@ -9,7 +9,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Data;
+using static Data;
 
 public class ItemButtonCtrl : MonoBehaviour
 {

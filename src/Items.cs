@@ -11,7 +11,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using Data;
+using static Data;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -25,6 +25,16 @@ public class Items
     /// reach the catalogue through it rather than through this.
     /// </summary>
     public static Items instance;
+
+    // Resource ids under the names the panels use: ITEM_CASH is the coin and ITEM_PREMIUM the cash.
+    public const int ITEM_CASH = (int)ResourceItemIDs.COIN;
+    public const int ITEM_PREMIUM = (int)ResourceItemIDs.CASH;
+    public const int ITEM_FUEL = (int)ResourceItemIDs.FUEL;
+    public const int ITEM_XP = (int)ResourceItemIDs.XP;
+    public const int ITEM_COURAGE_POINTS = (int)ResourceItemIDs.COURAGE_POINTS;
+    public const int ITEM_RAGE_POINTS = (int)ResourceItemIDs.RAGE_POINTS;
+    public const int ITEM_CRATE_MILITARY = (int)CrateIDs.MILITARY_CRATE;
+    public const int ITEM_CRATE_LEGENDARY = (int)CrateIDs.LEGENDARY_CRATE;
 
     /// <summary>
     /// InitGameConfigs does not assign this, so it keeps its initial 8 after loading.

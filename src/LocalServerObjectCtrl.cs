@@ -8,7 +8,6 @@
  */
 using System.Collections;
 using System.Collections.Generic;
-using aldeTra;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -9,11 +9,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using FullSerializer;
 using UnityEngine;
 using System;
-using Common;
-using Data;
+using static Data;
 using UnityEngine.Events;
 
 public class LocalStore

@@ -11,7 +11,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Data;
+using static Data;
 
 public class MC_NPCHelperCtrl
 {

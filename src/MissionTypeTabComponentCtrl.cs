@@ -1,7 +1,7 @@
 /*
  * Tab strip that turns a tab index into a MissionType and re-renders the missions window.
  */
-using Data;
+using static Data;
 
 
 public class MissionTypeTabComponentCtrl : TabComponentCtrl

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using System.Collections;
 using TMPro;
 using System.Collections.Generic;
-using Data;
+using static Data;
 
 public class MissionsWindowCtrl : ClosableWindowCtrl
 {

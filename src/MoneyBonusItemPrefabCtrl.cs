@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-using DG.Tweening;
 
 
 public class MoneyBonusItemPrefabCtrl : SceneItemPrefabCtrl

@@ -4,7 +4,7 @@
  * MiddleContainer. Tapping kills the item, adds the bonus to courage points capped at the resource
  * maximum, and plays a pickup sound. OnDestroy drops the pan subscription.
  */
-using Data;
+using static Data;
 using UnityEngine;
 using UnityEngine.UI;
 

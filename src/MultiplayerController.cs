@@ -10,7 +10,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Data;
+using static Data;
 using UnityEngine.Events;
 
 public class MultiplayerController : MonoBehaviour
@@ -124,7 +124,7 @@ public class MultiplayerController : MonoBehaviour
     /// Wraps evtData as {"actionName", "data"}, turning a null evtData into an empty object. Only
     /// LOCAL_WIFI sends anything, so in NPC mode events are dropped.
     /// </summary>
-    public void EmitEvent(String actionName, JSONObject evtData, Boolean isReliable, String receiverId)
+    public void EmitEvent(String actionName, JSONObject evtData, Boolean isReliable = true, String receiverId = null)
     {
         if (evtData == null)
         {

@@ -5,7 +5,7 @@
  */
 using System;
 using System.Collections.Generic;
-using Data;
+using static Data;
 
 public class MultiplayerEventHelperCtrl
 {

@@ -5,7 +5,7 @@
  * environment, and the home and back buttons both return to the main menu.
  */
 using UnityEngine;
-using Data;
+using static Data;
 
 public class MultiplayerWindowCtrl : ClosableWindowCtrl
 {

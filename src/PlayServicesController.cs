@@ -8,7 +8,7 @@
  * and a save is refused while isProcessing is set.
  */
 using UnityEngine;
-using Data;
+using static Data;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,8 +2,6 @@
  * Profile window that shows the player's rank and lets them change the nickname kept in
  * LocalStore.
  */
-using FullSerializer;
-using Proyecto26;
 using TMPro;
 using UnityEngine;
 

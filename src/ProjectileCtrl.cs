@@ -4,7 +4,7 @@
  * its arrival time and lets Update move it each frame. OnArrived tells the parent's AttackHelper,
  * resets the parent to IDLE and destroys the object 5 seconds later.
  */
-using Data;
+using static Data;
 using System.Collections;
 using UnityEngine;
 

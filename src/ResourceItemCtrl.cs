@@ -6,7 +6,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Data;
+using static Data;
 
 
 public class ResourceItemOptions {

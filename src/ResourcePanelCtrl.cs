@@ -8,7 +8,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using TMPro;
-using Data;
+using static Data;
 
 
 public class ResourcePanelCtrl : MonoBehaviour {

@@ -8,7 +8,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;
 
-using DG.Tweening;
 
 
 public class SackMGGuyPrefabCtrl : SceneItemPrefabCtrl

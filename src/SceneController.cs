@@ -13,7 +13,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Data;
+using static Data;
 using UnityEngine.Events;
 
 public class SceneController : MonoBehaviour {
@@ -214,7 +214,7 @@ public class SceneController : MonoBehaviour {
     public void CheckFuel()
     {
         fuelRefilling = false;
-        ResourceItemData data = Items.instance.GetResourceItem((int)ResourceId.FUEL);
+        ResourceItemData data = Items.instance.GetResourceItem((int)ResourceItemIDs.FUEL);
         // At or above the cap nothing is scheduled and fuelRefilling stays false, which lets
         // StartRefillFuel restart the chain once fuel is spent.
         if (LocalStore.instance.fuelCount >= data.max)
@@ -271,7 +271,7 @@ public class SceneController : MonoBehaviour {
 		if (fuelRefilling) {
 			return;
 		}
-		ResourceItemData data = Items.instance.GetResourceItem ((int)ResourceId.FUEL);
+		ResourceItemData data = Items.instance.GetResourceItem ((int)ResourceItemIDs.FUEL);
 		if (LocalStore.instance.fuelCount >= data.max) {
 			return;
 		}
@@ -353,7 +353,7 @@ public class SceneController : MonoBehaviour {
 		userUnitsPooler.Init ();
 		enemyUnitsPooler.Init ();
 		ResetSceneItemPrefabsPooler();
-        if (TutorialController.instance.IsTutorialPlayed((int)TutorialId.REWARD_BONUS) || LocalStore.instance.campaignWins > 0)
+        if (TutorialController.instance.IsTutorialPlayed((int)TutorialIDs.TUTORIAL_INTRO) || LocalStore.instance.campaignWins > 0)
         {
             if (__Config.inHouseServerEnabled)
             {
@@ -379,7 +379,7 @@ public class SceneController : MonoBehaviour {
 	/// every productionTime seconds until StopRefillMoney.
 	/// </summary>
 	public void StartRefillMoney(){
-		ResourceItemData data = Items.instance.GetResourceItem ((int)ResourceId.MONEY);
+		ResourceItemData data = Items.instance.GetResourceItem ((int)ResourceItemIDs.COURAGE_POINTS);
 		InvokeRepeating ("_RefillMoney", 0, data.productionTime);
 	}
 
@@ -393,7 +393,7 @@ public class SceneController : MonoBehaviour {
 	/// booster active (or 101 without), which the clamp brings back to 100.
 	/// </summary>
 	void _RefillMoney() {
-        ResourceItemData data = Items.instance.GetResourceItem ((int)ResourceId.MONEY);
+        ResourceItemData data = Items.instance.GetResourceItem ((int)ResourceItemIDs.COURAGE_POINTS);
         currentCouragePoints += data.productionRate * (isProduction2XBoosterPackActive ? 2 : 1);
         currentCouragePoints = Mathf.Clamp (currentCouragePoints, 0, data.max);
         GameOverlayWindowCtrl.instance.RefreshItemButtons();
@@ -437,7 +437,7 @@ public class SceneController : MonoBehaviour {
     public SceneItemBaseCtrl DropUnit(int itemId)
     {
         ReadyDragAndDropUnit(-1);
-        if (itemId == (int)SceneItemId.MASK)
+        if (itemId == (int)SceneItemIDs.MASK)
         {
             DropMask();
             return null;
@@ -483,7 +483,7 @@ public class SceneController : MonoBehaviour {
         SceneItemData specialItemData = Items.instance.GetSceneItemById(68);
 		if (UseCost (specialItemData.cost.costType, specialItemData.cost.cost)) {
 			UseMask (false);
-            IncrementUsedItems((int)SceneItemId.MASK);
+            IncrementUsedItems((int)SceneItemIDs.MASK);
         }
         return false;
 	}
@@ -574,7 +574,7 @@ public class SceneController : MonoBehaviour {
 			item = userUnitsPooler.GetPooledItem ();
 		}
         item.gameObject.SetActive(true);
-        if(itemId == (int)SceneItemId.GRANADE)
+        if(itemId == (int)SceneItemIDs.GRANADE)
         {
             position.y = stage.GroundLevel.position.y;
         }
@@ -1227,13 +1227,13 @@ public class SceneController : MonoBehaviour {
 		}
 		SceneItemData specialItemData = Items.instance.GetSceneItemById (itemId);
 		if (!_IsSatisfyingRequirement (specialItemData)) {
-			if (specialItemData.itemId == (int)SceneItemId.OFFICER) {
+			if (specialItemData.itemId == (int)SceneItemIDs.OFFICER) {
 				UIController.instance.ShowMessageLog ("No Officer!", Color.yellow, false);
 			}
 			return;
 		}
 
-		if (specialItemData.itemId == (int)SceneItemId.MASK) {
+		if (specialItemData.itemId == (int)SceneItemIDs.MASK) {
             if (!isMaskActivatedUser)
             {
                 if (UseCost(specialItemData.cost.costType, specialItemData.cost.cost))
@@ -1247,10 +1247,10 @@ public class SceneController : MonoBehaviour {
                 UIController.instance.ShowMessageLog("Already used!", Color.yellow, false);
             }
 		}
-		if (specialItemData.itemId == (int)SceneItemId.OFFICER && !isOnArtilleryMode) {
+		if (specialItemData.itemId == (int)SceneItemIDs.OFFICER && !isOnArtilleryMode) {
 			OnArtilleryMode ();
 		}
-		if (specialItemData.itemId == (int)SceneItemId.AIRCRAFT && !isOnAircraftMode) {
+		if (specialItemData.itemId == (int)SceneItemIDs.AIRCRAFT && !isOnAircraftMode) {
 			OnAircraftMode ();
 		}
 	}
@@ -1542,7 +1542,7 @@ public class SceneController : MonoBehaviour {
             AnalyticsController.instance.Track(boosterPackItemData.name);
             switch (itemId)
             {
-			case (int)SceneItemId.BOOSTER_PACK_1:
+			case (int)BoosterPackItemIDs.PRODUCTION_2X:
                     isProduction2XBoosterPackActive = true;
                     timeJobs.AddJob(new TimeJobs.JobData()
                     {
@@ -1554,7 +1554,7 @@ public class SceneController : MonoBehaviour {
                         }
                     });
                     break;
-			case (int)SceneItemId.BOOSTER_PACK_2:
+			case (int)BoosterPackItemIDs.ATTACK_2X:
                     isAttack2XBoosterPackActive = true;
                     timeJobs.AddJob(new TimeJobs.JobData()
                     {
@@ -1566,7 +1566,7 @@ public class SceneController : MonoBehaviour {
                         }
                     });
                     break;
-			case (int)SceneItemId.BOOSTER_PACK_3:
+			case (int)BoosterPackItemIDs.SHIELD:
                     isShieldBoosterPackActive = true;
                     timeJobs.AddJob(new TimeJobs.JobData()
                     {
@@ -1807,15 +1807,15 @@ public class SceneController : MonoBehaviour {
         {
             ResourceItemData resourceItemData = unit.itemData.gainResources[i];
             int count = unit.itemData.gainResourceCounts[i];
-            if(resourceItemData.itemId == (int)ResourceId.COIN)
+            if(resourceItemData.itemId == (int)ResourceItemIDs.COIN)
             {
                 _GainCoinsFromUnit(count);
             }
-            else if (resourceItemData.itemId == (int)ResourceId.MONEY)
+            else if (resourceItemData.itemId == (int)ResourceItemIDs.COURAGE_POINTS)
             {
                 _GainMoneyFromUnit(count);
             }
-            else if (resourceItemData.itemId == (int)ResourceId.RAGE_POINTS)
+            else if (resourceItemData.itemId == (int)ResourceItemIDs.RAGE_POINTS)
             {
                 _GainRagePointsFromUnit(count);
             }
@@ -1867,7 +1867,7 @@ public class SceneController : MonoBehaviour {
     /// </summary>
     void _GainRagePointsFromUnit(int count)
     {
-        ResourceItemData rpData = Items.instance.GetResourceItem((int)ResourceId.RAGE_POINTS);
+        ResourceItemData rpData = Items.instance.GetResourceItem((int)ResourceItemIDs.RAGE_POINTS);
         currentRagePoints += count;
         currentRagePoints = Mathf.Clamp(currentRagePoints, 0, rpData.max);
         GameOverlayWindowCtrl.instance.RefreshItemButtons();
@@ -1923,22 +1923,22 @@ public class SceneController : MonoBehaviour {
 	/// </summary>
 	public bool IsCostAvailable(int costType, int cost){
 		switch(costType){
-		case (int)ResourceId.MONEY:
+		case (int)ResourceItemIDs.COURAGE_POINTS:
 			if (cost > currentCouragePoints) {
 				return false;
 			}
 			break;
-		case (int)ResourceId.RAGE_POINTS:
+		case (int)ResourceItemIDs.RAGE_POINTS:
                 if (cost > currentRagePoints) {
 				return false;
 			}
 			break;
-		case (int)ResourceId.COIN:
+		case (int)ResourceItemIDs.COIN:
 			if (cost > LocalStore.instance.coinCount) {
 				return false;
 			}
 			break;
-		case (int)ResourceId.CASH:
+		case (int)ResourceItemIDs.CASH:
 			if(cost > LocalStore.instance.cashCount){
 				return false;
 			}
@@ -1956,20 +1956,20 @@ public class SceneController : MonoBehaviour {
 	/// </summary>
 	public bool UseCost(int costType, int cost){
 		switch(costType){
-		case (int)ResourceId.MONEY:
+		case (int)ResourceItemIDs.COURAGE_POINTS:
 			if (cost > currentCouragePoints) {
 				return false;
 			}
 			currentCouragePoints -= cost;
             totalExpense += cost;
 			break;
-		case (int)ResourceId.RAGE_POINTS:
+		case (int)ResourceItemIDs.RAGE_POINTS:
 			if (cost > currentRagePoints) {
 				return false;
 			}
 			currentRagePoints -= cost;
 			break;
-		case (int)ResourceId.CASH:
+		case (int)ResourceItemIDs.CASH:
 			if(LocalStore.instance.cashCount >= cost){
 				LocalStore.instance.cashCount -= cost;
 			} else {
@@ -1977,7 +1977,7 @@ public class SceneController : MonoBehaviour {
 				return false;
 			}
 			break;
-		case (int)ResourceId.COIN:
+		case (int)ResourceItemIDs.COIN:
 			if(LocalStore.instance.coinCount >= cost){
 				LocalStore.instance.coinCount -= cost;
             } else {
@@ -1985,7 +1985,7 @@ public class SceneController : MonoBehaviour {
 				return false;
 			}
 			break;
-		case (int)ResourceId.FUEL:
+		case (int)ResourceItemIDs.FUEL:
 			if(LocalStore.instance.fuelCount >= cost){
 				LocalStore.instance.fuelCount -= cost;
                 StartRefillFuel();
@@ -2116,7 +2116,7 @@ public class SceneController : MonoBehaviour {
                 {
                     continue;
                 }
-                if (userUnitsPooler.pooledItems[i].itemData.dragAndDrop || userUnitsPooler.pooledItems[i].itemData.itemId == (int)SceneItemId.MONEY_BONUS_FALLING_ITEM)
+                if (userUnitsPooler.pooledItems[i].itemData.dragAndDrop || userUnitsPooler.pooledItems[i].itemData.itemId == (int)SceneItemIDs.MONEY_BONUS_ITEM)
                 {
                     continue;
                 }

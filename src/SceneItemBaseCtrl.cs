@@ -648,7 +648,7 @@ public class SceneItemBaseCtrl : MonoBehaviour
      * ATTACK EFFECTS
      * ============================== */
 
-    public void PlayAttackEffects(float angle)
+    public void PlayAttackEffects(float angle = 0)
     {
         // Each call replaces the list, so _KillAttackEffects kills only the latest particles.
         _attackFxs = new List<ParticleItemCtrl>();

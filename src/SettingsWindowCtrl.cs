@@ -7,10 +7,7 @@
  * handlers pass work to other singletons: the local store, Main's restart, the UI controller's
  * feedback and login windows, and the leaderboard UI.
  */
-using __Ctrl;
-using Data;
-using Ixsania;
-using Server;
+using static Data;
 using System;
 using TMPro;
 using UnityEngine;
@@ -119,11 +116,11 @@ public class SettingsWindowCtrl : ClosableWindowCtrl {
     }
 
     void _RefreshGPGSignInButton() {
-        // Green only when CONNECTED. The label reads "Connecting" for NULL, "Connected" for
+        // Green only when CONNECTED. The label reads "Connecting" for CONNECTING, "Connected" for
         // CONNECTED and "Connect" for any other status.
         GPGSignInButtonBG.color = PlayServicesController.instance.connectionStatus == PlayServicesController.ConnectionStatus.CONNECTED ? Color.green : _buttonColor;
         string txt = "Connect";
-        if (PlayServicesController.instance.connectionStatus == PlayServicesController.ConnectionStatus.NULL) {
+        if (PlayServicesController.instance.connectionStatus == PlayServicesController.ConnectionStatus.CONNECTING) {
             txt = "Connecting";
         } else if (PlayServicesController.instance.connectionStatus == PlayServicesController.ConnectionStatus.CONNECTED) {
             txt = "Connected";
@@ -132,8 +129,8 @@ public class SettingsWindowCtrl : ClosableWindowCtrl {
     }
 
     public void OnClickGPGSignInButton() {
-        // A NULL status is shown as "Connecting", and clicks during it do nothing.
-        if (PlayServicesController.instance.connectionStatus == PlayServicesController.ConnectionStatus.NULL) {
+        // A CONNECTING status is shown as "Connecting", and clicks during it do nothing.
+        if (PlayServicesController.instance.connectionStatus == PlayServicesController.ConnectionStatus.CONNECTING) {
             return;
         }
 

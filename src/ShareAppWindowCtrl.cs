@@ -6,8 +6,7 @@
  * "shared_app" flag and notifies the local store, so the flag is also set when the window is
  * closed without sharing.
  */
-using Data;
-using Ixsania;
+using static Data;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;

@@ -4,8 +4,7 @@
  * the item's own cost and resource icon. The background colour follows the first reward type, and
  * a click passes the item id to IAPController.Buy.
  */
-using Data;
-using Ixsania;
+using static Data;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;

@@ -3,9 +3,7 @@
  * each of the market item's ids into an options entry for a ShopItemCtrl card in its data list. It
  * then shows the set's name and a loading label while IAPController is not yet initialized.
  */
-using __Ctrl;
-using Data;
-using Ixsania;
+using static Data;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

@@ -4,8 +4,7 @@
  * initialization event, so the rows are rebuilt with product prices once the store finishes
  * initializing.
  */
-using Data;
-using Ixsania;
+using static Data;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

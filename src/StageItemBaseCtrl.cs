@@ -11,8 +11,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using TimeJobs;
-using Data;
+using static TimeJobs;
+using static Data;
 
 public class StageItemBaseCtrl : MonoBehaviour
 {
@@ -704,7 +704,7 @@ public class StageItemBaseCtrl : MonoBehaviour
 
 	public void FillTrenchItems()
 	{
-		if (SceneController.instance.currentMissionType == MissionType.NORMAL) {
+		if (SceneController.instance.currentMissionType == MissionType.CAMPAIGN) {
 			for (int index = 0; index < WaypointsHelper.Trenches.Length; index++) {
 				Transform w = WaypointsHelper.Trenches [index];
 
@@ -870,7 +870,7 @@ public class StageItemBaseCtrl : MonoBehaviour
 		int level = 0;
 		float difficulty = 0;
 
-		if (SceneController.instance.currentMissionType == MissionType.NORMAL) {
+		if (SceneController.instance.currentMissionType == MissionType.CAMPAIGN) {
 			MissionItemData missionData = Items.instance.GetMissionItem (SceneController.instance.currentMission);
 			level = SceneController.instance.currentMission;
 			difficulty = (int)missionData.difficulty;
@@ -889,7 +889,7 @@ public class StageItemBaseCtrl : MonoBehaviour
 		int level = 0;
 		float difficulty = 0;
 
-		if (SceneController.instance.currentMissionType == MissionType.NORMAL) {
+		if (SceneController.instance.currentMissionType == MissionType.CAMPAIGN) {
 			MissionItemData missionData = Items.instance.GetMissionItem (SceneController.instance.currentMission);
 			level = SceneController.instance.currentMission;
 			difficulty = (int)missionData.difficulty;

@@ -4,7 +4,7 @@
  * the stats panel to troop units and selects the first tab. The tab callback keeps the selected
  * tab index as a Tab value.
  */
-using Data;
+using static Data;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

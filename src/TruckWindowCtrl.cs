@@ -8,7 +8,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Data;
+using static Data;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

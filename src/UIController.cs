@@ -13,8 +13,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Messages;
-using Data;
+using static Data;
 
 /// <summary>
 /// Class for managing UI including Windows and components

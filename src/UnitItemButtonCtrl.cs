@@ -4,8 +4,7 @@
  * and item data, and draws the button as unselected. When the options asked for selection, it
  * hands itself to the parent UnitsStatsComponentCtrl. Clicks are forwarded to the same parent.
  */
-using Data;
-using Ixsania;
+using static Data;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

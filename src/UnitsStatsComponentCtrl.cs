@@ -8,7 +8,7 @@
  * again only if that call reports success.
  */
 using System.Collections.Generic;
-using Data;
+using static Data;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

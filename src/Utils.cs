@@ -10,8 +10,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using aldeTra;
-using Data;
+using static Data;
 
 public class Utils
 {
@@ -24,7 +23,13 @@ public class Utils
 		return instance;
 	}
 
-	public static JSONObject GetObject(JSONObject data, List<string> path, JSONObject def)
+	// Without isActive, the copy keeps the original's active state.
+	public static GameObject CreateInstance(GameObject original, GameObject parent)
+	{
+		return CreateInstance(original, parent, original.activeSelf);
+	}
+
+	public static JSONObject GetObject(JSONObject data, List<string> path, JSONObject def = null)
 	{
 		if (data == null) return def;
 		// A Count of -1 marks an object with no child list, and lookups on it return the default.
@@ -47,7 +52,7 @@ public class Utils
 		return data;
 	}
 
-	public static bool GetBool(JSONObject data, List<string> path, bool def)
+	public static bool GetBool(JSONObject data, List<string> path, bool def = false)
 	{
 		if (data == null) return def;
 		if (data.Count == -1) return def;
@@ -69,7 +74,7 @@ public class Utils
 		return (int)data.n == 1 ? true : false;
 	}
 
-	public static int GetInt(JSONObject data, List<string> path, int def)
+	public static int GetInt(JSONObject data, List<string> path, int def = 0)
 	{
 		if (data == null) return def;
 		if (data.Count == -1) return def;
@@ -90,7 +95,7 @@ public class Utils
 		return (int)data.n;
 	}
 
-	public static float GetFloat(JSONObject data, List<string> path, float def)
+	public static float GetFloat(JSONObject data, List<string> path, float def = 0f)
 	{
 		if (data == null) return def;
 		if (data.Count == -1) return def;
@@ -110,7 +115,7 @@ public class Utils
 		return data.n;
 	}
 
-	public static string GetString(JSONObject data, List<string> path, string def)
+	public static string GetString(JSONObject data, List<string> path, string def = null)
 	{
 		if (data == null) return def;
 		if (data.Count == -1) return def;
@@ -157,7 +162,7 @@ public class Utils
 
 		// Any other type leaves both bounds at 0, giving 0; for SPEED both bounds are equal, so
 		// the value is the same at every level.
-		if(type == ConfigurationItemComponentCtrl.Type.ATAQUE)
+		if(type == ConfigurationItemComponentCtrl.Type.DAMAGE)
 		{
 			minValue = sceneItemData.hitPoints;
 			maxValue = sceneItemData.hitPointsMax;
@@ -228,12 +233,12 @@ public class Utils
 	{
 		// Scans the item list of market item 223 and returns the first boss whose linkedUnit
 		// matches, or -1 if none matches.
-		MarketItem bossesMarketItem = Items.instance.GetMarketItem(223);
-		List<int> bossesItems = bossesMarketItem.GetItems();
+		MarketItemData bossesMarketItem = Items.instance.GetMarketItem(223);
+		int[] bossesItems = bossesMarketItem.GetItems();
 
 		foreach(int bossItemId in bossesItems)
 		{
-			BossItem bossItem = Items.instance.GetBossItem(bossItemId);
+			BossItemData bossItem = Items.instance.GetBossItem(bossItemId);
 			if(bossItem.linkedUnit == unitId)
 			{
 				return bossItemId;

@@ -8,11 +8,9 @@
 using UnityEngine;
 using TMPro;
 using System.Collections.Generic;
-using FullSerializer;
 using UnityEngine.Networking;
-using Proyecto26;
 using UnityEngine.UI;
-using Data;
+using static Data;
 
 public class NewLevelWindowOptions : ClosableWindowOptions
 {

@@ -3,7 +3,7 @@
  */
 using TMPro;
 using UnityEngine;
-using Data;
+using static Data;
 
 public class OverlayMessageWindowOptions : ClosableWindowOptions
 {

@@ -5,7 +5,7 @@
  * retry does so only after the cost of resource 257 is paid. The mute button switches all sound on
  * or off.
  */
-using Data;
+using static Data;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,7 @@
  * RATE_APP_REWARD. Pressing rate credits that amount, opens the store page, and records the
  * rated_app flag in LocalStore before closing.
  */
-using Data;
+using static Data;
 using TMPro;
 using UnityEngine;
 

@@ -9,7 +9,7 @@
 using UnityEngine;
 using TMPro;
 using System.Collections.Generic;
-using Data;
+using static Data;
 
 public class ResultWindowOptions : ClosableWindowOptions
 {

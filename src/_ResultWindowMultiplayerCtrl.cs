@@ -6,7 +6,7 @@
  */
 using UnityEngine;
 using TMPro;
-using Data;
+using static Data;
 
 public class ResultWindowMultiplayerOptions : ClosableWindowOptions
 {
