@@ -38,7 +38,9 @@ namespace UnityEngine
             while (!done && stack.Count > 0)
             {
                 IEnumerator top = stack.Peek();
-                if (!top.MoveNext()) { stack.Pop(); continue; }
+                bool more;
+                try { more = top.MoveNext(); } catch (System.Exception e) { Debug.LogException(e); break; }
+                if (!more) { stack.Pop(); continue; }
                 object current = top.Current;
                 if (current is IEnumerator nested) { stack.Push(nested); continue; }
                 if (current is WaitForSeconds w) w.until = Time.time + w.seconds;

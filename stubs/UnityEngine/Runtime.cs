@@ -27,7 +27,8 @@ namespace UnityEngine
             {
                 MethodInfo m = t.GetMethod(method, All | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                 if (m == null) continue;
-                object r = m.Invoke(mb, null);
+                object r;
+                try { r = m.Invoke(mb, null); } catch (Exception ex) { Debug.LogException(ex); return; }
                 if (r is IEnumerator e) mb.StartCoroutine(e);
                 return;
             }
@@ -127,7 +128,7 @@ namespace UnityEngine
                     mb.invokes.Remove(i);
                     float rate;
                     if (mb.repeats.TryGetValue(i.Key, out rate)) mb.invokes.Add(new KeyValuePair<string, float>(i.Key, Time.time + rate));
-                    mb.GetType().GetMethod(i.Key, All).Invoke(mb, null);
+                    try { mb.GetType().GetMethod(i.Key, All).Invoke(mb, null); } catch (Exception ex) { Debug.LogException(ex); }
                 }
             }
             StepCoroutines(false);
