@@ -32,8 +32,8 @@ public static class Scenes
     {
         built = new Dictionary<Type, Component>();
         List<GameObject> made = new List<GameObject>();
-        foreach (Type type in roots) made.Add(built.ContainsKey(type) ? null : Make(type, null).gameObject);
-        foreach (GameObject go in made) if (go != null) go.SetActive(true);
+        foreach (Type type in roots) if (!built.ContainsKey(type)) made.Add(Make(type, null).gameObject);
+        foreach (GameObject go in made) go.SetActive(true);
     }
 
     static Component Make(Type type, Transform parent)

@@ -32,7 +32,7 @@ namespace UnityEngine
     {
         public static void Log(object message) { Console.WriteLine(message); }
         // As in the engine, an exception in a script callback is logged and the frame goes on.
-        public static void LogException(Exception e) { Console.WriteLine((e is System.Reflection.TargetInvocationException t ? t.InnerException : e).ToString()); }
+        public static void LogException(Exception e) { Console.WriteLine(e); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
     }

@@ -28,7 +28,7 @@ namespace UnityEngine
                 MethodInfo m = t.GetMethod(method, All | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                 if (m == null) continue;
                 object r;
-                try { r = m.Invoke(mb, null); } catch (Exception ex) { Debug.LogException(ex); return; }
+                try { r = m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, null, null); } catch (Exception ex) { Debug.LogException(ex); return; }
                 if (r is IEnumerator e) mb.StartCoroutine(e);
                 return;
             }
@@ -128,7 +128,7 @@ namespace UnityEngine
                     mb.invokes.Remove(i);
                     float rate;
                     if (mb.repeats.TryGetValue(i.Key, out rate)) mb.invokes.Add(new KeyValuePair<string, float>(i.Key, Time.time + rate));
-                    try { mb.GetType().GetMethod(i.Key, All).Invoke(mb, null); } catch (Exception ex) { Debug.LogException(ex); }
+                    try { mb.GetType().GetMethod(i.Key, All).Invoke(mb, BindingFlags.DoNotWrapExceptions, null, null, null); } catch (Exception ex) { Debug.LogException(ex); }
                 }
             }
             StepCoroutines(false);
