@@ -29,6 +29,7 @@ public class Main : MonoBehaviour
 
 			new Items();
             new LocalStore();
+            _InitializeFirebase();
 
             Application.targetFrameRate = 60;
 			Screen.sleepTimeout = SleepTimeout.NeverSleep;

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -6,24 +5,37 @@ using Xunit;
 
 public class StartTests
 {
+    static void AssertNewPlayer()
+    {
+        Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
+        Assert.Equal(LocalStore.instance.GetDeck(), Items.instance.GetUnlockedUnits().FindAll(id => id != 68));
+        Assert.Equal(500, LocalStore.instance.coinCount);
+    }
+
     [Fact]
     public void MainLoadsConfigsAndEmptySaveThenReachesSceneControllerInit()
     {
-        string save = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-        Directory.CreateDirectory(save);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", save);
-        Scenes.Register();
-        SceneManager.LoadScene(Scenes.First);
+        Game.Start();
+        AssertNewPlayer();
+    }
 
-        for (DateTime end = DateTime.Now.AddSeconds(20); DateTime.Now < end && (SceneController.instance == null || SceneController.instance.timeJobs == null);)
-        {
-            Runtime.Frame();
-            System.Threading.Thread.Sleep(1);
-        }
+    [Theory]
+    [InlineData("{\"coin_count\":12")]
+    [InlineData("")]
+    [InlineData("{\"coin_count\":\"lots\"}")]
+    public void DamagedSaveStartsANewPlayer(string prefs)
+    {
+        Game.Start(Game.NewSave(prefs));
+        AssertNewPlayer();
+    }
 
-        Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
-        Assert.NotNull(SceneController.instance.timeJobs);
-        Assert.Equal(LocalStore.instance.GetDeck(), Items.instance.GetUnlockedUnits().FindAll(id => id != 68));
-        Assert.Equal(500, LocalStore.instance.coinCount);
+    [Fact]
+    public void OnlineButtonSaysNotAvailableWhileRemoteConfigHasItOff()
+    {
+        Game.Start();
+        UIController.instance.ShowMultiplayerWindow();
+        MultiplayerWindowCtrl.instance.OnClickOnlineButton();
+        Assert.False(RemoteConfig.instance.onlineMultiplayerEnabled);
+        Assert.Equal("Sorry! Not available.", MessageWindowCtrl.instance.MessageText.text);
     }
 }

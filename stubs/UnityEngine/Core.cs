@@ -74,17 +74,18 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, object> values;
+        static string loadedFrom;
         static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.json"); } }
 
         static Dictionary<string, object> Values
         {
             get
             {
+                // Unreadable storage reads as empty, as the engine's does.
+                if (loadedFrom != FilePath) { values = null; loadedFrom = FilePath; }
                 if (values == null)
-                    values = File.Exists(FilePath)
-                        ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath))
-                        : new Dictionary<string, object>();
-                return values;
+                    try { values = JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath)); } catch (Exception) { }
+                return values ?? (values = new Dictionary<string, object>());
             }
         }
 
@@ -92,7 +93,8 @@ namespace UnityEngine
         static T Get<T>(string key, T defaultValue)
         {
             object v;
-            return Values.TryGetValue(key, out v) ? (T)Convert.ChangeType(v, typeof(T)) : defaultValue;
+            if (!Values.TryGetValue(key, out v)) return defaultValue;
+            try { return (T)Convert.ChangeType(v, typeof(T), System.Globalization.CultureInfo.InvariantCulture); } catch (Exception) { return defaultValue; }
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }

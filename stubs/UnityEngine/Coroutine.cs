@@ -42,7 +42,7 @@ namespace UnityEngine
                 try { more = top.MoveNext(); } catch (System.Exception e) { Debug.LogException(e); break; }
                 if (!more) { stack.Pop(); continue; }
                 object current = top.Current;
-                if (current is IEnumerator nested) { stack.Push(nested); continue; }
+                if (current is IEnumerator nested && !(current is CustomYieldInstruction)) { stack.Push(nested); continue; }
                 if (current is WaitForSeconds w) w.until = Time.time + w.seconds;
                 if (current is WaitForEndOfFrame) endOfFrame = true;
                 waitingOn = current;

@@ -111,6 +111,13 @@ namespace UnityEngine
             return objects.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToArray();
         }
 
+        // The player's exit: every object is destroyed and nothing more runs (tests start again after it).
+        public static void Quit()
+        {
+            foreach (GameObject g in objects.Where(o => o.transform.parent == null).ToArray()) DestroyNow(g);
+            destroyQueue.Clear();
+        }
+
         // One frame of the engine.
         public static void Frame()
         {
