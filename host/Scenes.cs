@@ -1,58 +1,114 @@
-// The scenes of the build, as the host builds them: each holds its root components, and every
-// field that the inspector would set (public and not hidden, or [SerializeField]) points at the
-// scene's one object of that type, made on first use as a child of the object that needs it.
+// The scenes of the build, as the host builds them. Each scene holds its root components; every
+// field that the inspector would set (public and not hidden, or [SerializeField]) gets its own
+// child object named after the field, as a prefab holds it. A field points at an existing object
+// only where that is one of the scene's root controllers, or the object being built that holds it.
+// Fields that hold prefabs get templates under an inactive "Prefabs" object, which the scripts
+// clone; fields that the scripts assign themselves stay empty. No art: sprites stay blank.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 public static class Scenes
 {
     public const string First = "Loading";
 
+    static readonly Type[] LoadingRoots = { typeof(Main), typeof(PlayServicesController), typeof(APIController), typeof(IAPController) };
+    static readonly Type[] MainRoots = { typeof(SceneController), typeof(UIController), typeof(WindowController), typeof(TutorialController),
+        typeof(CameraController), typeof(SoundController), typeof(AnalyticsController), typeof(AdController),
+        typeof(MultiplayerController), typeof(SocketController) };
+
+    // Fields that the scripts assign themselves, or that the prefab leaves empty.
+    static readonly HashSet<string> Empty = new HashSet<string> {
+        "MissionsWindowCtrl.selectedItem", "SceneItemRenderHelperCtrl.prefabInstance", "SceneItemRenderHelperCtrl.spriteInstance",
+        "SceneItemPrefabCtrl._parent", "SceneItemSpriteCtrl._parent", "VisiblityDetectorCtrl.parent",
+        "SceneItemSpriteCtrl.container", "SceneItemSpriteCtrl.renderPlane", "SceneItemSpriteCtrl.meshFilter", "SceneItemSpriteCtrl.material",
+        "SpriteSheetAnimationComponentCtrl.container", "SpriteSheetAnimationComponentCtrl.renderPlane",
+        "SpriteSheetAnimationComponentCtrl.meshFilter", "SpriteSheetAnimationComponentCtrl.material",
+        "StageItemBaseCtrl.truck", "SceneController.artilleryControllingOfficer", "GameOverlayWindowCtrl.buttonMask",
+        "DialogueComponentCtrl.target", "LocalGameWindowCtrl.ServerDiscovery", "UISpriteAnimationCtrl.image",
+        "WaypointsHelperCtrl.StartPoint", "WaypointsHelperCtrl.EndPoint", "WaypointsHelperCtrl.Points", "WaypointsHelperCtrl.Trenches",
+        "TutorialMessageWindowCtrl.WindowAnimator",
+    };
+
+    // Fields that hold prefabs. A GameObject prefab gets the component named after it, where there is one.
+    static readonly HashSet<string> PrefabFields = new HashSet<string> {
+        "CampaignItem", "CampaignSetItem", "BossItem", "DeckContentItem", "ShopItem", "ShopSetItem", "ColorPicker", "UnitItemButton",
+        "ResourceItem", "GiftItem", "BoosterPackItem", "RewardItem", "ToolTipComponent", "PopupComponent", "TutorialArrow",
+        "DailyRewardItem", "itemToPool", "SceneItemBase", "StageItemBase", "sceneObjects",
+        "ItemButton", "TrenchActionButton", "MoneyBonusItemTapPoint", "DialogueComponent", "MessageLogItem", "UnlockedUnitItem",
+        "CollectItem", "CrateCollectItem", "TrenchItemPrefab", "JeepItemPrefab",
+    };
+
+    // Arrays that the scripts index by a fixed count.
+    static readonly Dictionary<string, int> Counts = new Dictionary<string, int> {
+        { "BGSprites", 2 }, { "PositionBGColors", 3 }, { "ComponentColorVariations", 2 }, { "smokePoints", 1 },
+        { "sceneObjects", 1 }, { "bgThumbnails", 1 }, { "tabs", 3 },
+    };
+
     public static void Register()
     {
-        SceneManager.AddScene(First, () => Build(typeof(Main), typeof(PlayServicesController), typeof(APIController), typeof(IAPController)));
+        SceneManager.AddScene(First, () => Build(LoadingRoots));
         SceneManager.AddScene("MainScene", () =>
         {
             Debug.Log("MainScene loaded");
-            Build(typeof(SceneController), typeof(UIController), typeof(WindowController), typeof(TutorialController),
-                typeof(CameraController), typeof(SoundController), typeof(AnalyticsController), typeof(AdController),
-                typeof(MultiplayerController), typeof(SocketController));
-            // The campaign stages are prefabs with no art here: blank stages by the names asked for.
-            SceneController.instance.stagePrefabs = new[] { Prefab("Campaign1"), Prefab("Campaign3") };
+            Build(MainRoots, FillMainScene);
         });
     }
 
-    static Dictionary<Type, Component> built;
+    static readonly Dictionary<Type, Component> built = new Dictionary<Type, Component>();
+    static Type[] roots;
+    static List<Component> building;
+    static GameObject prefabs;
+    static Dictionary<string, Object> prefabCache;
 
-    static void Build(params Type[] roots)
+    static void Build(Type[] sceneRoots, Action fill = null)
     {
-        built = new Dictionary<Type, Component>();
-        List<GameObject> made = new List<GameObject>();
-        foreach (Type type in roots) if (!built.ContainsKey(type)) made.Add(Make(type, null).gameObject);
-        foreach (GameObject go in made) go.SetActive(true);
+        roots = sceneRoots;
+        building = new List<Component>();
+        prefabCache = new Dictionary<string, Object>();
+        prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        foreach (Type type in roots) Root(type);
+        fill?.Invoke();
+        foreach (Type type in roots) built[type].gameObject.SetActive(true);
     }
 
-    static Component Make(Type type, Transform parent)
+    static Component Root(Type type)
     {
+        if (built.TryGetValue(type, out Component c) && c) return c;
         GameObject go = new GameObject(type.Name);
         go.SetActive(false);
-        if (parent != null) go.transform.SetParent(parent, false);
+        if (type == typeof(UIController) || type == typeof(WindowController)) go.AddComponent<RectTransform>();
+        return Add(go, type);
+    }
+
+    static Component Add(GameObject go, Type type)
+    {
         Component c = go.AddComponent(type);
-        built[type] = c;
+        if (roots.Contains(type)) built[type] = c;
+        building.Add(c);
         Fill(c, go.transform);
-        if (parent != null) go.SetActive(true);
+        building.RemoveAt(building.Count - 1);
+        if (c is ScrollRect scroll && scroll.content == null) scroll.content = (RectTransform)Child("content", go.transform, typeof(HorizontalLayoutGroup)).transform;
+        if (c is MissionsWindowCtrl) Add(Child("MissionTypeTabs", go.transform), typeof(MissionTypeTabComponentCtrl));
         return c;
     }
 
-    static GameObject Prefab(string name)
+    static GameObject Child(string name, Transform parent, params Type[] types) { return Child(name, parent, parent is RectTransform, types); }
+    static GameObject Child(string name, Transform parent, bool rect, params Type[] types)
     {
         GameObject go = new GameObject(name);
-        go.SetActive(false);
-        Fill(go.AddComponent<StageItemBaseCtrl>(), go.transform);
+        if (rect) go.AddComponent<RectTransform>();
+        go.transform.SetParent(parent, false);
+        foreach (Type t in types) go.AddComponent(t);
         return go;
     }
 
@@ -62,20 +118,108 @@ public static class Scenes
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 bool serialized = f.IsPublic ? !f.IsDefined(typeof(HideInInspector)) : f.IsDefined(typeof(SerializeField));
-                if (serialized && f.GetValue(target) == null) f.SetValue(target, Value(f.FieldType, parent));
+                if (serialized && f.GetValue(target) == null && !Empty.Contains(target.GetType().Name + "." + f.Name) && !Empty.Contains(t.Name + "." + f.Name))
+                    f.SetValue(target, Value(f.FieldType, f.Name, target, parent));
             }
         return target;
     }
 
-    static object Value(Type type, Transform parent)
+    static object Value(Type type, string name, object owner, Transform parent)
     {
         if (type == typeof(string)) return "";
-        if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+        if (type.IsArray)
+        {
+            Array array = Array.CreateInstance(type.GetElementType(), Counts.TryGetValue(name, out int n) ? n : 0);
+            for (int i = 0; i < array.Length; i++) array.SetValue(Value(type.GetElementType(), name + i, owner, parent), i);
+            return array;
+        }
         if (typeof(IList).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
-        if (type == typeof(GameObject)) { GameObject go = new GameObject(); go.transform.SetParent(parent, false); return go; }
-        if (type.IsDefined(typeof(SerializableAttribute)) && type.Namespace == null && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Component).IsAssignableFrom(type)) return Fill(Activator.CreateInstance(type), parent);
+        if (type.IsDefined(typeof(SerializableAttribute)) && type.Namespace == null && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Object).IsAssignableFrom(type))
+            return Fill(Activator.CreateInstance(type), parent);
+        if (PrefabFields.Contains(name.TrimEnd("0123456789".ToCharArray())) && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+            return Prefab(type, name, parent is RectTransform);
+        if (type == typeof(GameObject)) return Child(name, parent);
+        if (type == typeof(Transform) || type == typeof(RectTransform)) return Child(name, parent).transform;
+        if (type == typeof(Animator)) return Animator((Component)owner);
         if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract) return null;
-        foreach (KeyValuePair<Type, Component> pair in built) if (type.IsAssignableFrom(pair.Key)) return pair.Value;
-        return Make(type, parent);
+        if (type.Namespace == null)
+        {
+            foreach (Type root in roots) if (type.IsAssignableFrom(root)) return Root(root);
+            foreach (Type root in LoadingRoots.Concat(MainRoots))
+                if (type.IsAssignableFrom(root)) return built.TryGetValue(root, out Component other) && other ? other : null;
+            for (int i = building.Count - 1; i >= 0; i--) if (type.IsInstanceOfType(building[i])) return building[i];
+        }
+        return Add(Child(name, parent), type);
+    }
+
+    // A prefab template: active itself, under the inactive "Prefabs" object, built apart from the
+    // scene so its references stay inside it.
+    static Object Prefab(Type type, string name, bool rect)
+    {
+        string key = type.Name + ":" + name;
+        if (prefabCache.TryGetValue(key, out Object cached)) return cached;
+        List<Component> outer = building;
+        building = new List<Component>();
+        GameObject go = Child(name, prefabs.transform, rect);
+        Type component = type == typeof(GameObject) ? typeof(SceneController).Assembly.GetType(name.TrimEnd("0123456789".ToCharArray()) + "Ctrl") : type;
+        prefabCache[key] = type == typeof(GameObject) ? go : null;
+        Component c = component == null ? null : Add(go, component);
+        if (type != typeof(GameObject)) prefabCache[key] = c;
+        building = outer;
+        return prefabCache[key];
+    }
+
+    // Animators sit on their owner's object, and a window's hide clip ends in its close event.
+    static Animator Animator(Component owner)
+    {
+        Animator animator = owner.GetComponent<Animator>() ?? owner.gameObject.AddComponent<Animator>();
+        if (owner is ClosableWindowCtrl) animator.clipEndEvents["hide"] = owner is TutorialMessageWindowCtrl ? "OnAnimationEndEvent" : "CloseEvent";
+        return animator;
+    }
+
+    // What MainScene holds by name: the campaign stages, the backgrounds and the pools that the
+    // game data names.
+    static void FillMainScene()
+    {
+        SceneController scene = (SceneController)built[typeof(SceneController)];
+        JToken data = JToken.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "appconfig.txt")));
+        string[] Names(string key) => data.SelectTokens("$.." + key).Select(t => (string)t).Where(s => !string.IsNullOrEmpty(s)).Distinct().ToArray();
+
+        scene.stagePrefabs = new[] { Stage("Campaign1", 2), Stage("Campaign3", 3) };
+        scene.stageItemBGPrefabs = Names("bgpn").Select(n => ((Component)Prefab(typeof(StageItemBgPrefabCtrl), n, false)).gameObject).ToArray();
+        scene.userUnitsPooler.amountToPool = scene.enemyUnitsPooler.amountToPool = 10;
+        scene.sceneItemPrefabsPoolers = Pools<SceneItemPrefabCtrl>(Names("apn"));
+        scene.sceneItemSpritesPoolers = Pools<SceneItemSpriteCtrl>(Names("psn"));
+        scene.sceneItemUIPooler = Pools<HealthBarPrefabCtrl>(new[] { "HealthBarPrefab" }).Concat(Pools<RaisingTextPrefabCtrl>(new[] { "RaisingTextPrefab" })).ToArray();
+        scene.particlesPooler = Pools<ParticleItemCtrl>(new[] { "DeadStateParticleSystem", "BloodSplatterFX", "BloodSplashFX", "Trail01" }
+            .Concat(Names("af").SelectMany(s => s.Split(','))).Distinct());
+        scene.projectilesPooler = Pools<ProjectileCtrl>(data.SelectTokens("$..PROJECTILES.items[*].data.C.pn").Select(t => (string)t));
+    }
+
+    static GameObjectPooler[] Pools<T>(IEnumerable<string> names) where T : Component
+    {
+        return names.Select(n =>
+        {
+            GameObject template = ((Component)Prefab(typeof(T), n, false)).gameObject;
+            if (typeof(T) == typeof(ParticleItemCtrl)) template.AddComponent<ParticleSystem>();
+            return new GameObjectPooler { itemToPool = template, amountToPool = 5 };
+        }).ToArray();
+    }
+
+    // A campaign stage prefab holds its waypoints: start, then per trench two steps and the trench.
+    static GameObject Stage(string name, int trenches)
+    {
+        StageItemBaseCtrl stage = (StageItemBaseCtrl)Prefab(typeof(StageItemBaseCtrl), name, false);
+        WaypointsHelperCtrl helper = stage.WaypointsHelper;
+        helper.Points = Enumerable.Range(0, 3 * trenches + 2).Select(i =>
+        {
+            Transform point = Child("Point" + i, helper.transform).transform;
+            point.localPosition = new Vector3(0.2f + 4 * i / 3f, (i + 1) % 3 == 0 ? -0.3f : 0, 0);
+            return point;
+        }).ToArray();
+        helper.Trenches = helper.Points.Where((p, i) => (i + 1) % 3 == 0).ToArray();
+        helper.StartPoint = helper.Points[0];
+        helper.EndPoint = helper.Points[helper.Points.Length - 1];
+        return stage.gameObject;
     }
 }

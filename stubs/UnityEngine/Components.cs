@@ -100,14 +100,23 @@ namespace UnityEngine
 
     public class RuntimeAnimatorController : Object { }
 
-    // Keeps the parameters and the last triggered state; no clips are played.
+    // Keeps the parameters; no clips are played. A trigger whose clip ends in an animation event
+    // (clipEndEvents: trigger -> method) sends that event to its object at the next frame.
     public class Animator : Behaviour
     {
+        public Dictionary<string, string> clipEndEvents = new Dictionary<string, string>();
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
         public AnimatorUpdateMode updateMode;
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        public void SetTrigger(string name) { parameters[name] = true; }
+        public void SetTrigger(string name)
+        {
+            parameters[name] = true;
+            if (!clipEndEvents.TryGetValue(name, out string evt)) return;
+            Action end = null;
+            end = () => { Runtime.Pump -= end; if (this && gameObject.activeInHierarchy) foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>()) Runtime.Call(mb, evt); };
+            Runtime.Pump += end;
+        }
         public void ResetTrigger(string name) { parameters.Remove(name); }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
