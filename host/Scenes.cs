@@ -38,7 +38,7 @@ public static class Scenes
         "TutorialMessageWindowCtrl.WindowAnimator",
     };
 
-    // Fields that hold prefabs. A GameObject prefab gets the component named after it, where there is one.
+    // Fields that hold prefabs, besides windows. A GameObject prefab gets the component named after it, where there is one.
     static readonly HashSet<string> PrefabFields = new HashSet<string> {
         "CampaignItem", "CampaignSetItem", "BossItem", "DeckContentItem", "ShopItem", "ShopSetItem", "ColorPicker", "UnitItemButton",
         "ResourceItem", "GiftItem", "BoosterPackItem", "RewardItem", "ToolTipComponent", "PopupComponent", "TutorialArrow",
@@ -136,8 +136,7 @@ public static class Scenes
         if (typeof(IList).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
         if (type.IsDefined(typeof(SerializableAttribute)) && type.Namespace == null && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Object).IsAssignableFrom(type))
             return Fill(Activator.CreateInstance(type), parent);
-        if (PrefabFields.Contains(name.TrimEnd("0123456789".ToCharArray())) && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
-            return Prefab(type, name, parent is RectTransform);
+        if (type == typeof(GameObject) && PrefabFields.Contains(name.TrimEnd("0123456789".ToCharArray()))) return Prefab(type, name, parent is RectTransform);
         if (type == typeof(GameObject)) return Child(name, parent);
         if (type == typeof(Transform) || type == typeof(RectTransform)) return Child(name, parent).transform;
         if (type == typeof(Animator)) return Animator((Component)owner);
@@ -148,6 +147,7 @@ public static class Scenes
             foreach (Type root in LoadingRoots.Concat(MainRoots))
                 if (type.IsAssignableFrom(root)) return built.TryGetValue(root, out Component other) && other ? other : null;
             for (int i = building.Count - 1; i >= 0; i--) if (type.IsInstanceOfType(building[i])) return building[i];
+            if (PrefabFields.Contains(name) || typeof(ClosableWindowCtrl).IsAssignableFrom(type)) return Prefab(type, name, parent is RectTransform);
         }
         return Add(Child(name, parent), type);
     }
