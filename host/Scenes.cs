@@ -196,12 +196,18 @@ public static class Scenes
         scene.projectilesPooler = Pools<ProjectileCtrl>(data.SelectTokens("$..PROJECTILES.items[*].data.C.pn").Select(t => (string)t));
     }
 
+    // Pool templates are saved inactive, so their copies wait in the pool until handed out.
     static GameObjectPooler[] Pools<T>(IEnumerable<string> names) where T : Component
     {
         return names.Select(n =>
         {
             GameObject template = ((Component)Prefab(typeof(T), n, false)).gameObject;
             if (typeof(T) == typeof(ParticleItemCtrl)) template.AddComponent<ParticleSystem>();
+            // The sprite sheets are art: a blank one-frame set for each animation that SetState plays.
+            if (template.GetComponent<SceneItemSpriteCtrl>() is SceneItemSpriteCtrl sprite)
+                sprite.spriteGroup = new SpriteGroup(n) { spriteSets = new[] { "Idle", "Run", "Attack", "Entry", "FallBack", "FallFront" }
+                    .Select(a => new SpriteSet(a, new[] { new Texture2D(1, 1) }, 1, 12, new float[7])).ToArray() };
+            template.SetActive(false);
             return new GameObjectPooler { itemToPool = template, amountToPool = 5 };
         }).ToArray();
     }
