@@ -47,6 +47,12 @@ public static class Scenes
         "CollectItem", "CrateCollectItem", "TrenchItemPrefab", "JeepItemPrefab",
     };
 
+    // Components that the scripts get from a field's object, beside the field's own type.
+    static readonly Dictionary<string, Type> With = new Dictionary<string, Type> {
+        { "TabItemButtonCtrl.BG", typeof(Image) }, { "CrateOpenWindowCtrl.CrateButton", typeof(Image) },
+        { "GameOverlayWindowCtrl.ItemButton", typeof(Button) }, { "GameOverlayWindowCtrl.TrenchActionButton", typeof(Button) },
+    };
+
     // Arrays that the scripts index by a fixed count.
     static readonly Dictionary<string, int> Counts = new Dictionary<string, int> {
         { "BGSprites", 2 }, { "PositionBGColors", 3 }, { "ComponentColorVariations", 2 }, { "smokePoints", 1 },
@@ -119,7 +125,12 @@ public static class Scenes
             {
                 bool serialized = f.IsPublic ? !f.IsDefined(typeof(HideInInspector)) : f.IsDefined(typeof(SerializeField));
                 if (serialized && f.GetValue(target) == null && !Empty.Contains(target.GetType().Name + "." + f.Name) && !Empty.Contains(t.Name + "." + f.Name))
-                    f.SetValue(target, Value(f.FieldType, f.Name, target, parent));
+                {
+                    object value = Value(f.FieldType, f.Name, target, parent);
+                    f.SetValue(target, value);
+                    GameObject go = value as GameObject ?? (value as Component)?.gameObject;
+                    if (go != null && With.TryGetValue(t.Name + "." + f.Name, out Type with) && go.GetComponent(with) == null) go.AddComponent(with);
+                }
             }
         return target;
     }

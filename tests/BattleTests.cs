@@ -1,0 +1,75 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests
+{
+    // A player who won mission 1 plays mission 2 from the missions window, until the overlay's
+    // unit buttons are up and the truck has come in.
+    static SceneController PlayMission()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":1}"));
+        UIController.instance.ShowMissionsWindow();
+        Game.Until(() => MissionsWindowCtrl.instance != null && MissionsWindowCtrl.instance.selectedItem != null);
+        MissionsWindowCtrl.instance.OnClickPlayButton();
+        SceneController scene = SceneController.instance;
+        Game.Until(() => scene.stage.truck != null && GameOverlayWindowCtrl.instance != null && GameOverlayWindowCtrl.instance.GetItemButton(56) != null);
+        return scene;
+    }
+
+    static int UserUnits()
+    {
+        return Object.FindObjectsOfType<SceneItemBaseCtrl>().Count(u => !u.isEnemy && u.itemData.itemId == 56);
+    }
+
+    [Theory]
+    [InlineData(15, true)]
+    [InlineData(4, false)]
+    public void ATappedUnitDropsForItsCourageAndIsRefusedWithoutIt(int courage, bool dropped)
+    {
+        SceneController scene = PlayMission();
+        Assert.Equal("CAMPAIGN_02", scene.stage.missionData.name);
+        scene.StopRefillMoney();
+        scene.currentCouragePoints = courage;
+
+        GameOverlayWindowCtrl.instance.GetItemButton(56).OnClickThis();
+
+        Assert.Equal(dropped ? 1 : 0, UserUnits());
+        Assert.Equal(dropped ? courage - 5 : courage, scene.currentCouragePoints);
+        if (dropped) Game.Until(() => scene.lastDroppedUnit.currentPositionX > scene.stage.WaypointsHelper.StartPoint.position.x + 0.5f, 100);
+    }
+
+    [Fact]
+    public void AWonMissionShowsItsResultAndSavesItsRewards()
+    {
+        SceneController scene = PlayMission();
+        int coins = LocalStore.instance.coinCount;
+        GameOverlayWindowCtrl.instance.OnClickFinishButton();
+        Game.Until(() => ResultWindowCtrl.instance != null && ResultWindowCtrl.instance.isActiveAndEnabled, 50);
+        Assert.Equal("MISSION 2", ResultWindowCtrl.instance.MissionText.text);
+        Assert.Equal(2, PlayerPrefs.GetInt("campaign_wins", 0));
+
+        ResultWindowCtrl.instance.OnClickOKButton();
+        Game.Until(() => LocalStore.instance.coinCount > coins, 200);
+        Assert.Equal(LocalStore.instance.coinCount, PlayerPrefs.GetInt("coin_count", 0));
+        Assert.Null(scene.stage);
+    }
+
+    [Fact]
+    public void TheBossTabListsTheBossAndItsFightLoadsTheBossStage()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":1}"));
+        UIController.instance.ShowMissionsWindow();
+        Game.Until(() => MissionsWindowCtrl.instance != null && MissionsWindowCtrl.instance.selectedItem != null);
+        MissionsWindowCtrl.instance.GetComponentInChildren<MissionTypeTabComponentCtrl>().tabs[1].OnClickThis();
+        BossItemCtrl boss = MissionsWindowCtrl.instance.DataList.GetComponentsInChildren<BossItemCtrl>().Single();
+
+        boss.OnClickFightButton();
+        Game.Frames(150);
+
+        SceneController scene = SceneController.instance;
+        Assert.Equal(Data.MissionType.BOSSES, scene.currentMissionType);
+        Assert.Equal("CAMPAIGN_101", scene.stage.missionData.name);
+        Assert.Contains(Object.FindObjectsOfType<SceneItemBaseCtrl>(), u => u.isEnemy && u.isBoss && u.itemData.itemId == 61);
+    }
+}
