@@ -72,4 +72,28 @@ public class BattleTests
         Assert.Equal("CAMPAIGN_101", scene.stage.missionData.name);
         Assert.Contains(Object.FindObjectsOfType<SceneItemBaseCtrl>(), u => u.isEnemy && u.isBoss && u.itemData.itemId == 61);
     }
+
+    // A press runs the button's own handler, then what the tutorial added to its onClick.
+    static void Press(Component button)
+    {
+        button.SendMessage("OnClickThis");
+        button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+    }
+
+    [Fact]
+    public void ANewPlayersFirstMissionPlaysTheIntroTutorialToItsLastStep()
+    {
+        Game.Start();
+        Assert.Equal("CAMPAIGN_01", SceneController.instance.stage.missionData.name);
+        Game.Until(() => TutorialWindowCtrl.instance != null && TutorialWindowCtrl.instance.isActiveAndEnabled);
+        TutorialWindowCtrl.instance.Close();
+
+        Press(GameOverlayWindowCtrl.instance.GetItemButton(56));
+        Game.Until(() => GameOverlayWindowCtrl.instance.GetTrenchActionButton(0) != null && Object.FindObjectsOfType<TutorialArrowCtrl>().Any());
+        Press(GameOverlayWindowCtrl.instance.GetTrenchActionButton(0));
+
+        Game.Until(() => TutorialWindowCtrl.instance.isActiveAndEnabled && TutorialWindowCtrl.instance.OnClose != null, 6000);
+        TutorialWindowCtrl.instance.Close();
+        Assert.True(LocalStore.instance.IsTutorialPlayed(112));
+    }
 }
