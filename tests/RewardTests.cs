@@ -1,0 +1,23 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class RewardTests
+{
+    [Fact]
+    public void TheDailyRewardIsCollectedOnceIntoTheSaveAndThenWaitsItsTime()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":1}"));
+        int coins = LocalStore.instance.coinCount;
+        UIController.instance.ShowDailyRewardsWindow();
+        DailyRewardItemCtrl row() => DailyRewardsWindowCtrl.instance.MiddleContainer.GetComponentInChildren<DailyRewardItemCtrl>();
+        Game.Until(() => row() != null && row().ClaimButton.activeSelf, 1000);
+
+        row().OnClickClaimButton();
+        Game.Until(() => LocalStore.instance.coinCount == coins + 100, 200);
+        Assert.Equal(coins + 100, PlayerPrefs.GetInt("coin_count", 0));
+
+        Game.Frames(1000);
+        Assert.False(row().ClaimButton.activeSelf);
+    }
+}
