@@ -51,6 +51,12 @@ public static class Scenes
     static readonly Dictionary<string, Type> With = new Dictionary<string, Type> {
         { "TabItemButtonCtrl.BG", typeof(Image) }, { "CrateOpenWindowCtrl.CrateButton", typeof(Image) },
         { "GameOverlayWindowCtrl.ItemButton", typeof(Button) }, { "GameOverlayWindowCtrl.TrenchActionButton", typeof(Button) },
+        { "WindowController.CoinResourcePanel", typeof(ResourcePanelCtrl) }, { "WindowController.FuelResourcePanel", typeof(ResourcePanelCtrl) },
+    };
+
+    // The resource that a resource panel shows, as the scene sets it by the panel's name.
+    static readonly Dictionary<string, int> PanelResources = new Dictionary<string, int> {
+        { "Coin", 148 }, { "Fuel", 257 }, { "Cash", 272 }, { "Courage", 151 }, { "RagePoints", 152 },
     };
 
     // Arrays that the scripts index by a fixed count.
@@ -104,6 +110,7 @@ public static class Scenes
         Fill(c, go.transform);
         building.RemoveAt(building.Count - 1);
         if (c is ScrollRect scroll && scroll.content == null) scroll.content = (RectTransform)Child("content", go.transform, typeof(HorizontalLayoutGroup)).transform;
+        if (c is ResourcePanelCtrl panel) panel.resourceItemId = PanelResources.First(r => go.name.StartsWith(r.Key)).Value;
         if (c is MissionsWindowCtrl) Add(Child("MissionTypeTabs", go.transform), typeof(MissionTypeTabComponentCtrl));
         return c;
     }
@@ -129,7 +136,7 @@ public static class Scenes
                     object value = Value(f.FieldType, f.Name, target, parent);
                     f.SetValue(target, value);
                     GameObject go = value as GameObject ?? (value as Component)?.gameObject;
-                    if (go != null && With.TryGetValue(t.Name + "." + f.Name, out Type with) && go.GetComponent(with) == null) go.AddComponent(with);
+                    if (go != null && With.TryGetValue(t.Name + "." + f.Name, out Type with) && go.GetComponent(with) == null) Add(go, with);
                 }
             }
         return target;
