@@ -1,7 +1,8 @@
 // Host program: does the engine's part and no more. It builds the objects that the game's two
 // scenes would hold, loads the first scene and drives frames. `--frames N` stops after N frames;
 // `--open ShowSettingsWindow` (any UIController.Show... method without parameters) does what the
-// menu button does once the game has started, and prints the windows that are then open.
+// menu button does once the game has started, and prints the windows that are then open;
+// `--lan host` or `--lan join` plays a LAN match (LanPlayer) and stops when it has ended.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -13,6 +14,7 @@ public static class Program
     {
         int frames = Array.IndexOf(args, "--frames") is int i && i >= 0 ? int.Parse(args[i + 1]) : -1;
         string open = Array.IndexOf(args, "--open") is int o && o >= 0 ? args[o + 1] : null;
+        string lan = Array.IndexOf(args, "--lan") is int l && l >= 0 ? args[l + 1] : null;
         Scenes.Register();
         SceneManager.LoadScene(Scenes.First);
         bool initRan = false;
@@ -30,6 +32,7 @@ public static class Program
                 open = "";
                 Debug.Log("Open windows: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<ClosableWindowCtrl>().Select(w => w.name)));
             }
+            if (initRan && lan != null && frame % 50 == 0 && LanPlayer.Step(lan)) break;
             System.Threading.Thread.Sleep(1);
         }
     }

@@ -130,7 +130,11 @@ public static class Scenes
         for (Type t = target.GetType(); t != null && t.Namespace == null; t = t.BaseType)
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                bool serialized = f.IsPublic ? !f.IsDefined(typeof(HideInInspector)) : f.IsDefined(typeof(SerializeField));
+                // A hidden public field is still serialized: its list or string is there, empty.
+                bool hidden = f.IsPublic && f.IsDefined(typeof(HideInInspector));
+                if (hidden && (f.FieldType == typeof(string) || typeof(IList).IsAssignableFrom(f.FieldType)) && f.GetValue(target) == null)
+                    f.SetValue(target, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Value(f.FieldType, f.Name, target, parent));
+                bool serialized = f.IsPublic ? !hidden : f.IsDefined(typeof(SerializeField));
                 if (serialized && f.GetValue(target) == null && !Empty.Contains(target.GetType().Name + "." + f.Name) && !Empty.Contains(t.Name + "." + f.Name))
                 {
                     object value = Value(f.FieldType, f.Name, target, parent);

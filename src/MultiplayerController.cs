@@ -168,7 +168,7 @@ public class MultiplayerController : MonoBehaviour
             this.player = new UserData(this.isHost ? this.localHelper.serverId : this.localHelper.clientId, LocalStore.instance.nickname);
             if (this.opponentConnected)
             {
-                this.opponent = new UserData(this.isHost ? this.localHelper.serverId : this.localHelper.clientId, this.localMultiplayerOpponentName);
+                this.opponent = new UserData(this.isHost ? this.localHelper.clientId : this.localHelper.serverId, this.localMultiplayerOpponentName);
             }
         }
         else if (this.mode == MultiplayerMode.ONLINE)
@@ -210,6 +210,7 @@ public class MultiplayerController : MonoBehaviour
         this.boosterAttack2XCountMultiplayer = 1;
         this.boosterShieldCountMultiplayer = 1;
         this.boosterProduction2XCountMultiplayer = 1;
+        SceneController.instance.isOnMultiplayerMode = true;
         SceneController.instance.LoadCampaign(101);
         SceneController.instance.stage.InitMultiplayer("", player, opponent);
         if (MultiplayerWindowCtrl.instance != null)

@@ -45,6 +45,15 @@ public class StageMultiplayerHelperCtrl
 
     public void OnRoomActionEvent (JSONObject evtData) 
     {
+        JSONObject data = Utils.GetObject (evtData, new List<string> { "data" }, null);
+        switch (Utils.GetString (evtData, new List<string> { "actionName" }, "")) {
+            case "dropUnit":
+                SceneController.instance.DropUnitMultiplayer (data);
+                break;
+            case "win":
+                SceneController.instance.Defeated ();
+                break;
+        }
     }
 
     public void EmitRoomActionForDropUnit (SceneItemBaseCtrl unit) 

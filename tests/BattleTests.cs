@@ -69,7 +69,7 @@ public class BattleTests
 
         SceneController scene = SceneController.instance;
         Assert.Equal(Data.MissionType.BOSSES, scene.currentMissionType);
-        Assert.Equal("CAMPAIGN_101", scene.stage.missionData.name);
+        Assert.Equal("BOSS_01", scene.stage.missionData.name);
         Assert.Contains(Object.FindObjectsOfType<SceneItemBaseCtrl>(), u => u.isEnemy && u.isBoss && u.itemData.itemId == 61);
     }
 

@@ -1,0 +1,56 @@
+// The player of a LAN match in the host run (`--lan host` or `--lan join`): every 50 frames it
+// presses what a player would press and prints what the match shows. The host waits for the other
+// player and starts the match; the joiner joins the first host found. In the match both drop a
+// soldier when they have its courage and open a trench when its button shows.
+using System.Linq;
+using UnityEngine;
+
+public static class LanPlayer
+{
+    static bool opened, joined, started;
+
+    // Returns true once the match has ended.
+    public static bool Step(string role)
+    {
+        SceneController scene = SceneController.instance;
+        LocalGameWindowCtrl window = LocalGameWindowCtrl.instance;
+        if (!opened)
+        {
+            opened = true;
+            UIController.instance.ShowLocalGameWindow();
+            if (role == "host") LocalGameWindowCtrl.instance.OnClickHostButton();
+            return false;
+        }
+        if (!scene.isOnMultiplayerMode || !scene.warStarted)
+        {
+            if (role == "host" && MultiplayerController.instance.opponent != null && window != null) window.OnClickJoinLobbyActionButton();
+            if (role == "join" && !joined && window != null && window.ServerDiscovery.connectionList?.Length > 0)
+            {
+                joined = true;
+                window.OnClickJoinButton();
+                Debug.Log("LAN: joined " + MultiplayerController.instance.localMultiplayerOpponentName);
+            }
+            return false;
+        }
+        if (!started)
+        {
+            started = true;
+            Debug.Log("LAN: match started");
+        }
+        if (GameOverlayWindowCtrl.instance == null) return false;
+        if (scene.warEnded)
+        {
+            Debug.Log("LAN: match ended, " + (scene.warPassed ? "won" : "lost") + "; result window shown: " + (ResultWindowMultiplayerCtrl.instance != null && ResultWindowMultiplayerCtrl.instance.isActiveAndEnabled));
+            return true;
+        }
+        ItemButtonCtrl soldier = GameOverlayWindowCtrl.instance.GetItemButton(56);
+        if (soldier != null && scene.currentCouragePoints >= 5)
+        {
+            soldier.OnClickThis();
+            Debug.Log("LAN: dropped a soldier");
+        }
+        for (int i = 0; i < 5; i++) GameOverlayWindowCtrl.instance.GetTrenchActionButton(i)?.OnClickThis();
+        Debug.Log("LAN: enemy units " + Object.FindObjectsOfType<SceneItemBaseCtrl>().Count(u => u.isEnemy));
+        return false;
+    }
+}
