@@ -21,4 +21,23 @@ public class ShopTests
         Assert.Equal(bought ? cash - 10 : cash, LocalStore.instance.cashCount);
         Assert.Equal(bought ? coins + 1000 : coins, PlayerPrefs.GetInt("coin_count", 0));
     }
+
+    // The military crate pack (shop item 290) costs 200 coins and opens crate 291: 100 coins
+    // and 20 xp, each collected by a tap on it.
+    [Fact]
+    public void ABoughtCrateOpensAndItsRewardsAreCollectedIntoTheSave()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":1,\"coin_count\":500}"));
+        IAPController.instance.Buy(290);
+        Game.Until(() => Object.FindObjectOfType<PurchaseItemWindowCtrl>() != null, 10);
+        Object.FindObjectOfType<PurchaseItemWindowCtrl>().OnClickBuyButton();
+        Game.Until(() => CrateOpenWindowCtrl.instance != null && CrateOpenWindowCtrl.instance.isActiveAndEnabled, 10);
+        CrateOpenWindowCtrl.instance.OnClickCrate();
+        Game.Until(() => Object.FindObjectsOfType<CrateCollectItemCtrl>().Length == 2, 200);
+        foreach (CrateCollectItemCtrl reward in Object.FindObjectsOfType<CrateCollectItemCtrl>()) reward.Collect();
+        Game.Frames(100);
+
+        Assert.Equal(400, PlayerPrefs.GetInt("coin_count", 0));
+        Assert.Equal(20, LocalStore.instance.xp);
+    }
 }
