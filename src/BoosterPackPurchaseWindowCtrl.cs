@@ -1,8 +1,11 @@
 /*
- * The options carry an item id and a success callback, and the controller only exposes a static
- * instance field.
+ * Confirmation window for buying a booster pack in a mission. It shows the pack's name,
+ * description, sprite and cost; the buy button pays the cost and, once paid, adds one pack to the
+ * player's booster packs, runs the caller's OnSuccess (which uses it) and closes. A cost that
+ * cannot be paid leaves the window open.
  */
 using UnityEngine;
+using UnityEngine.UI;
 using TMPro;
 using System;
 
@@ -13,4 +16,47 @@ public class BoosterPackPurchaseWindowOptions: ClosableWindowOptions {
 
 public class BoosterPackPurchaseWindowCtrl : ClosableWindowCtrl {
 	public static BoosterPackPurchaseWindowCtrl instance;
+	public Image Image;
+	public TextMeshProUGUI NameText;
+	public TextMeshProUGUI DescriptionText;
+	public ResourceItemCtrl CostResourceItem;
+
+	BoosterPackPurchaseWindowOptions _options;
+
+	void Awake () {
+		instance = this;
+	}
+
+	public override void SetOptions (ClosableWindowOptions options) {
+		base.SetOptions (options);
+		_SetOptions(options as BoosterPackPurchaseWindowOptions);
+	}
+
+	void _SetOptions (BoosterPackPurchaseWindowOptions options) {
+		_options = options;
+		Data.BoosterPackItemData boosterPack = Items.instance.GetBoosterPackItem(options.itemId);
+		NameText.text = boosterPack.name;
+		DescriptionText.text = boosterPack.description;
+		Image.sprite = UIController.instance.GetSpriteByName(boosterPack.spriteName);
+		CostResourceItem.SetData(new ResourceItemOptions() {
+			itemId = boosterPack.cost.costType,
+			count = boosterPack.cost.cost
+		});
+	}
+
+	public void OnClickBuyButton () {
+		Data.BoosterPackItemData boosterPack = Items.instance.GetBoosterPackItem(_options.itemId);
+		if (!SceneController.instance.UseCost(boosterPack.cost.costType, boosterPack.cost.cost)) {
+			return;
+		}
+		LocalStore.instance.AddBoosterGift(_options.itemId, 1);
+		if (_options.OnSuccess != null) {
+			_options.OnSuccess();
+		}
+		Close();
+	}
+
+	public void OnClickCloseButton () {
+		Close();
+	}
 }

@@ -39,6 +39,22 @@ public class BattleTests
         if (dropped) Game.Until(() => scene.lastDroppedUnit.currentPositionX > scene.stage.WaypointsHelper.StartPoint.position.x + 0.5f, 100);
     }
 
+    // The production pack (106) costs 5 cash; its button's success path uses the pack at once.
+    [Theory]
+    [InlineData(20, true)]
+    [InlineData(3, false)]
+    public void ABoosterPackIsBoughtWithCashAndUsedOrRefused(int cash, bool bought)
+    {
+        SceneController scene = PlayMission();
+        LocalStore.instance.cashCount = cash;
+        UIController.instance.ShowBoosterPackPurchaseWindow(106, () => scene.DropBoosterPacks(106, () => { }));
+        BoosterPackPurchaseWindowCtrl.instance.OnClickBuyButton();
+
+        Assert.Equal(bought ? cash - 5 : cash, LocalStore.instance.cashCount);
+        Assert.Equal(bought, scene.isProduction2XBoosterPackActive);
+        Assert.Equal(0, LocalStore.instance.GetBoosterGiftCount(106));
+    }
+
     [Fact]
     public void AWonMissionShowsItsResultAndSavesItsRewards()
     {
