@@ -17,4 +17,15 @@ public class MenuTests
         LocalStore.instance.coinCount = 700;
         Assert.Equal("700", menu.CoinResourcePanel.CountText.text);
     }
+
+    // Fuel refills one unit per 600 s of the clock, also while the game is not running: a save
+    // that started refilling 1500 s ago with 2 fuel starts with 4 and 300 s to the next.
+    [Fact]
+    public void FuelRefillsOverTimeAlsoWhileTheGameIsAway()
+    {
+        string started = System.DateTime.Now.AddSeconds(-1500).ToString();
+        Game.Start(Game.NewSave("{\"campaign_wins\":1,\"fuel_count\":2,\"fuel_production_start_time\":\"" + started + "\"}"));
+        Assert.Equal(4, LocalStore.instance.fuelCount);
+        Assert.InRange(LocalStore.instance.GetFuelProductionTime(), 300, 302);
+    }
 }

@@ -20,4 +20,16 @@ public class RewardTests
         Game.Frames(1000);
         Assert.False(row().ClaimButton.activeSelf);
     }
+
+    // No ad network answers here, so watching the fuel ad gives no fuel and the offer stays.
+    [Fact]
+    public void TheFuelAdGivesNoFuelWhileNoAdIsReady()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":1,\"fuel_count\":1}"));
+        UIController.instance.ShowFuelRewardAdWindow();
+        FuelRewardAdWindowCtrl.instance.OnClickWatchButton();
+        Game.Frames(50);
+        Assert.Equal(1, LocalStore.instance.fuelCount);
+        Assert.True(FuelRewardAdWindowCtrl.instance.isActiveAndEnabled);
+    }
 }
