@@ -28,4 +28,20 @@ public class MenuTests
         Assert.Equal(4, LocalStore.instance.fuelCount);
         Assert.InRange(LocalStore.instance.GetFuelProductionTime(), 300, 302);
     }
+
+    [Theory]
+    [InlineData("Rex", "Rex")]
+    [InlineData("", "Anna")]
+    public void TheProfileShowsTheRankAndSavesANewNameButNotAnEmptyOne(string typed, string saved)
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":1,\"xp\":300,\"nickname\":\"Anna\"}"));
+        UIController.instance.ShowProfileWindow();
+        ProfileWindowCtrl profile = ProfileWindowCtrl.instance;
+        Assert.Equal("RANK 3", profile.RankText.text);
+        Assert.Equal("Anna", profile.NicknameInputField.text);
+
+        profile.NicknameInputField.text = typed;
+        profile.OnClickOKButton();
+        Assert.Equal(saved, PlayerPrefs.GetString("nickname", ""));
+    }
 }
