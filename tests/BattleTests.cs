@@ -8,7 +8,7 @@ public class BattleTests
     // unit buttons are up and the truck has come in.
     static SceneController PlayMission()
     {
-        Game.Start(Game.NewSave("{\"campaign_wins\":1}"));
+        Game.Start(Game.NewSave("{\"campaign_wins\":1,\"xp\":90}"));
         UIController.instance.ShowMissionsWindow();
         Game.Until(() => MissionsWindowCtrl.instance != null && MissionsWindowCtrl.instance.selectedItem != null);
         MissionsWindowCtrl.instance.OnClickPlayButton();
@@ -69,6 +69,10 @@ public class BattleTests
         Game.Until(() => LocalStore.instance.coinCount > coins, 200);
         Assert.Equal(LocalStore.instance.coinCount, PlayerPrefs.GetInt("coin_count", 0));
         Assert.Null(scene.stage);
+
+        // Mission 2's 30 xp lift the player from 90 xp to rank 2 (100 xp).
+        Game.Until(() => NewRankWindowCtrl.instance != null && NewRankWindowCtrl.instance.isActiveAndEnabled, 200);
+        Assert.Equal("Rank 2", NewRankWindowCtrl.instance.RankText.text);
     }
 
     [Fact]
