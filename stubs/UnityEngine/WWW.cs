@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine's WWW request: a plain path or file:// URL is read from disk,
 // any other URL goes through System.Net.Http (a POST when a body is given). It is a yield
-// instruction that keeps the coroutine waiting until the request is done.
+// instruction that keeps the coroutine waiting until the request is done. The setting
+// UNITY_WWW_BASE (for example http://localhost:8080) sends every web request to that server
+// instead, keeping the path, as runs and tests on this machine need.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,6 +38,8 @@ namespace UnityEngine
                     bytes = await File.ReadAllBytesAsync(url);
                     return;
                 }
+                string server = Environment.GetEnvironmentVariable("UNITY_WWW_BASE");
+                if (!string.IsNullOrEmpty(server)) url = server.TrimEnd('/') + new Uri(url).PathAndQuery;
                 HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
                 if (postData != null) request.Content = new ByteArrayContent(postData);
                 if (headers != null)
