@@ -32,4 +32,16 @@ public class RewardTests
         Assert.Equal(1, LocalStore.instance.fuelCount);
         Assert.True(FuelRewardAdWindowCtrl.instance.isActiveAndEnabled);
     }
+
+    // Rating pays RATE_APP_REWARD (10 coins) once and saves that the game was rated.
+    [Fact]
+    public void RatingTheGamePaysItsRewardAndIsSaved()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":10,\"coin_count\":500}"));
+        UIController.instance.ShowRateAppWindow();
+        Assert.Equal("10", RateAppWindowCtrl.instance.RewardCountText.text);
+        RateAppWindowCtrl.instance.OnClickRateButton();
+        Game.Until(() => LocalStore.instance.coinCount == 510, 200);
+        Assert.True(LocalStore.instance.GetDataBool("rated_app", false));
+    }
 }
