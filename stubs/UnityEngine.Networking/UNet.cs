@@ -141,7 +141,9 @@ namespace UnityEngine.Networking
             while (inbox.TryDequeue(out message))
             {
                 NetworkMessageDelegate handler;
-                if (handlers.TryGetValue(message.msgType, out handler)) handler(message);
+                // As in the engine, a handler's exception is logged and the next message goes on.
+                try { if (handlers.TryGetValue(message.msgType, out handler)) handler(message); }
+                catch (Exception e) { Debug.LogException(e); }
             }
         }
     }
@@ -309,6 +311,9 @@ namespace UnityEngine.Networking
             socket = null;
             isServer = isClient = false;
         }
+
+        // A destroyed discovery closes its socket, so its port is free for the next one.
+        void OnDestroy() { StopBroadcast(); }
 
         void Update()
         {
