@@ -34,6 +34,21 @@ public class WindowTests
         Game.Until(() => Shown<MessageWindowCtrl>() == null, 20);
     }
 
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AnAlertRunsTheCallbackOfTheButtonPressedAndCloses(bool first)
+    {
+        StartAtMenu();
+        string pressed = null;
+        UIController.instance.ShowAlertWindow("Quit?", "Leave the mission?", "Yes", "No", () => pressed = "Yes", () => pressed = "No", true);
+        AlertWindowCtrl alert = Shown<AlertWindowCtrl>();
+        Assert.Equal("Leave the mission?", alert.MessageText.text);
+        if (first) alert.OnClickButton1(); else alert.OnClickButton2();
+        Assert.Equal(first ? "Yes" : "No", pressed);
+        Game.Until(() => Shown<AlertWindowCtrl>() == null, 5);
+    }
+
     [Fact]
     public void TheSkinButtonShowsAColourPopupAndAButtonsTooltipShowsUntilClicked()
     {
