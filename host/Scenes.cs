@@ -158,7 +158,7 @@ public static class Scenes
         if (typeof(IList).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
         if (type.IsDefined(typeof(SerializableAttribute)) && type.Namespace == null && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Object).IsAssignableFrom(type))
             return Fill(Activator.CreateInstance(type), parent);
-        if (type == typeof(GameObject) && PrefabFields.Contains(name.TrimEnd("0123456789".ToCharArray()))) return Prefab(type, name, parent is RectTransform);
+        if (type == typeof(GameObject) && PrefabFields.Contains(Stem(name))) return Prefab(type, name, parent is RectTransform);
         if (type == typeof(GameObject)) return Child(name, parent);
         if (type == typeof(Transform) || type == typeof(RectTransform)) return Child(name, parent).transform;
         if (type == typeof(Animator)) return Animator((Component)owner);
@@ -174,6 +174,9 @@ public static class Scenes
         return Add(Child(name, parent), type);
     }
 
+    // A field's name without the index that an array entry's name ends in.
+    static string Stem(string name) { return name.TrimEnd("0123456789".ToCharArray()); }
+
     // A prefab template: active itself, under the inactive "Prefabs" object, built apart from the
     // scene so its references stay inside it.
     static Object Prefab(Type type, string name, bool rect)
@@ -183,7 +186,7 @@ public static class Scenes
         List<Component> outer = building;
         building = new List<Component>();
         GameObject go = Child(name, prefabs.transform, rect);
-        Type component = type == typeof(GameObject) ? typeof(SceneController).Assembly.GetType(name.TrimEnd("0123456789".ToCharArray()) + "Ctrl") : type;
+        Type component = type == typeof(GameObject) ? typeof(SceneController).Assembly.GetType(Stem(name) + "Ctrl") : type;
         prefabCache[key] = type == typeof(GameObject) ? go : null;
         Component c = component == null ? null : Add(go, component);
         if (type != typeof(GameObject)) prefabCache[key] = c;

@@ -9,9 +9,7 @@ public class BattleTests
     static SceneController PlayMission()
     {
         Game.Start(Game.NewSave("{\"campaign_wins\":1,\"xp\":90}"));
-        UIController.instance.ShowMissionsWindow();
-        Game.Until(() => MissionsWindowCtrl.instance != null && MissionsWindowCtrl.instance.selectedItem != null);
-        MissionsWindowCtrl.instance.OnClickPlayButton();
+        Game.OpenMissions().OnClickPlayButton();
         SceneController scene = SceneController.instance;
         Game.Until(() => scene.stage.truck != null && GameOverlayWindowCtrl.instance != null && GameOverlayWindowCtrl.instance.GetItemButton(56) != null);
         return scene;
@@ -79,9 +77,7 @@ public class BattleTests
     public void TheBossTabListsTheBossAndItsFightLoadsTheBossStage()
     {
         Game.Start(Game.NewSave("{\"campaign_wins\":1}"));
-        UIController.instance.ShowMissionsWindow();
-        Game.Until(() => MissionsWindowCtrl.instance != null && MissionsWindowCtrl.instance.selectedItem != null);
-        MissionsWindowCtrl.instance.GetComponentInChildren<MissionTypeTabComponentCtrl>().tabs[1].OnClickThis();
+        Game.OpenMissions().GetComponentInChildren<MissionTypeTabComponentCtrl>().tabs[1].OnClickThis();
         BossItemCtrl boss = MissionsWindowCtrl.instance.DataList.GetComponentsInChildren<BossItemCtrl>().Single();
 
         boss.OnClickFightButton();

@@ -34,6 +34,14 @@ public static class Game
         Until(() => SceneController.instance != null && SceneController.instance.timeJobs != null);
     }
 
+    // Opens the missions window as the menu's button does, until it has picked its mission.
+    public static MissionsWindowCtrl OpenMissions()
+    {
+        UIController.instance.ShowMissionsWindow();
+        Until(() => MissionsWindowCtrl.instance != null && MissionsWindowCtrl.instance.selectedItem != null);
+        return MissionsWindowCtrl.instance;
+    }
+
     public static void Frames(int count)
     {
         for (int i = 0; i < count; i++) Runtime.Frame();

@@ -80,9 +80,7 @@ public class WindowTests
     public void TheMissionsWindowListsASetIgnoresALockedMissionAndPlayStartsMissionOneForOneFuel()
     {
         StartAtMenu();
-        UIController.instance.ShowMissionsWindow();
-        Game.Until(() => MissionsWindowCtrl.instance != null && MissionsWindowCtrl.instance.selectedItem != null);
-        MissionsWindowCtrl window = MissionsWindowCtrl.instance;
+        MissionsWindowCtrl window = Game.OpenMissions();
         CampaignItemCtrl[] missions = window.DataList.GetComponentsInChildren<CampaignItemCtrl>();
         Assert.Equal(Enumerable.Range(1, 10), missions.Select(m => m.mission));
         Assert.Equal(2, window.selectedItem.mission);
