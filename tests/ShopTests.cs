@@ -4,8 +4,15 @@ using Xunit;
 
 public class ShopTests
 {
-    // The gold pack (shop item 289) costs 10 cash for 1000 coins. The shop's cards wait for the
-    // store, which no store answers here, so the purchase window is opened as a card would open it.
+    // The shop's cards, as a player taps them: the gold pack (shop item 289) costs 10 cash for
+    // 1000 coins; the cash pack (288) costs real money, which the store here never takes.
+    static void TapCard(int shopItemId)
+    {
+        UIController.instance.ShowShopWindow();
+        Game.Until(() => Object.FindObjectsOfType<ShopItemCtrl>().Length == 3, 10);
+        Object.FindObjectsOfType<ShopItemCtrl>().Single(c => c.RewardText.text == Items.instance.GetShopItem(shopItemId).name).OnClickThis();
+    }
+
     [Theory]
     [InlineData(20, true)]
     [InlineData(5, false)]
@@ -13,13 +20,28 @@ public class ShopTests
     {
         Game.Start(Game.NewSave("{\"campaign_wins\":1,\"cash_count\":" + cash + "}"));
         int coins = LocalStore.instance.coinCount;
-        IAPController.instance.Buy(289);
+        TapCard(289);
         Game.Until(() => Object.FindObjectOfType<PurchaseItemWindowCtrl>() != null, 10);
         Object.FindObjectOfType<PurchaseItemWindowCtrl>().OnClickBuyButton();
         Game.Frames(200);
 
         Assert.Equal(bought ? cash - 10 : cash, LocalStore.instance.cashCount);
         Assert.Equal(bought ? coins + 1000 : coins, PlayerPrefs.GetInt("coin_count", 0));
+    }
+
+    [Fact]
+    public void ARealMoneyItemIsNotFoundInTheStoreAndGivesNothing()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":1,\"cash_count\":5}"));
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.IO.TextWriter console = System.Console.Out;
+        System.Console.SetOut(log);
+        try { TapCard(288); Game.Frames(100); }
+        finally { System.Console.SetOut(console); }
+
+        Assert.Contains("BuyProductID: FAIL", log.ToString());
+        Assert.Null(Object.FindObjectOfType<PurchaseItemWindowCtrl>());
+        Assert.Equal(5, PlayerPrefs.GetInt("cash_count", 0));
     }
 
     // The military crate pack (shop item 290) costs 200 coins and opens crate 291: 100 coins

@@ -1,6 +1,6 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing). No app store is reachable here, so
-// UnityPurchasing.Initialize keeps waiting the way the engine does when the store cannot be
-// reached: the listener is never told it is initialized, and nothing can be bought.
+// Stand-in for Unity IAP (UnityEngine.Purchasing). No app store is here: the store initializes
+// with no product for sale, so a real-money item is not found and nothing is paid; a purchase
+// started anyway is answered as failed.
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
@@ -72,7 +72,16 @@ namespace UnityEngine.Purchasing
     {
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            Debug.Log("UnityPurchasing: no app store reachable, " + builder.products.Count + " products wait");
+            Debug.Log("UnityPurchasing: no app store, none of " + builder.products.Count + " products is for sale");
+            Store store = new Store { listener = listener };
+            listener.OnInitialized(store, store);
         }
+    }
+
+    class Store : IStoreController, IExtensionProvider
+    {
+        public IStoreListener listener;
+        public ProductCollection products { get; } = new ProductCollection();
+        public void InitiatePurchase(Product product) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable); }
     }
 }
