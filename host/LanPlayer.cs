@@ -1,7 +1,8 @@
 // The player of a LAN match in the host run (`--lan host` or `--lan join`): every 50 frames it
 // presses what a player would press and prints what the match shows. The host waits for the other
 // player and starts the match; the joiner joins the first host found. In the match both drop a
-// soldier when they have its courage and open a trench when its button shows.
+// soldier when they have its courage and open a trench when its button shows, until the result
+// window shows.
 using System.Linq;
 using UnityEngine;
 
@@ -37,19 +38,20 @@ public static class LanPlayer
             started = true;
             Debug.Log("LAN: match started");
         }
-        if (GameOverlayWindowCtrl.instance == null) return false;
-        if (scene.warEnded)
+        ResultWindowMultiplayerCtrl result = ResultWindowMultiplayerCtrl.instance;
+        if (scene.warEnded && result != null && result.isActiveAndEnabled)
         {
-            Debug.Log("LAN: match ended, " + (scene.warPassed ? "won" : "lost") + "; result window shown: " + (ResultWindowMultiplayerCtrl.instance != null && ResultWindowMultiplayerCtrl.instance.isActiveAndEnabled));
+            Debug.Log("LAN: match ended, " + (scene.warPassed ? "won" : "lost") + "; the result window shows " + result.UserComponent.NameText.text + " against " + result.OpponentComponent.NameText.text);
             return true;
         }
+        if (GameOverlayWindowCtrl.instance == null || scene.warEnded) return false;
         ItemButtonCtrl soldier = GameOverlayWindowCtrl.instance.GetItemButton(56);
         if (soldier != null && scene.currentCouragePoints >= 5)
         {
             soldier.OnClickThis();
             Debug.Log("LAN: dropped a soldier");
         }
-        for (int i = 0; i < 5; i++) GameOverlayWindowCtrl.instance.GetTrenchActionButton(i)?.OnClickThis();
+        for (int i = 0; i < scene.stage.WaypointsHelper.Trenches.Length; i++) GameOverlayWindowCtrl.instance.GetTrenchActionButton(i)?.OnClickThis();
         Debug.Log("LAN: enemy units " + Object.FindObjectsOfType<SceneItemBaseCtrl>().Count(u => u.isEnemy));
         return false;
     }

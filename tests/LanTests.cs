@@ -10,7 +10,7 @@ public class LanTests
     static Process Player(string role, string name)
     {
         string save = Game.NewSave("{\"campaign_wins\":1,\"nickname\":\"" + name + "\"}");
-        ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll") + " --frames 2500 --lan " + role)
+        ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll") + " --frames 15000 --lan " + role)
         {
             RedirectStandardOutput = true,
             RedirectStandardError = true,
@@ -20,7 +20,7 @@ public class LanTests
     }
 
     [Fact]
-    public void AJoinerFindsTheHostAndUnitDropsCrossBothWays()
+    public void AJoinerFindsTheHostDropsCrossBothWaysAndTheMatchEndsWithItsResultOnBothSides()
     {
         Process host = Player("host", "Anna");
         System.Threading.Thread.Sleep(1500);
@@ -38,5 +38,7 @@ public class LanTests
             Assert.Contains(log.Split('\n'), line => line.StartsWith("LAN: enemy units ") && line.Trim() != "LAN: enemy units 0");
             Assert.DoesNotContain("Exception", log);
         }
+        Assert.Contains("; the result window shows Ben against Anna", joinerLog);
+        Assert.Contains("; the result window shows Anna against Ben", hostLog);
     }
 }
