@@ -44,4 +44,18 @@ public class RewardTests
         Game.Until(() => LocalStore.instance.coinCount == 510, 200);
         Assert.True(LocalStore.instance.GetDataBool("rated_app", false));
     }
+
+    // Sharing pays SHARE_APP_REWARD (10 coins) when the player comes back from the share chooser,
+    // then the window closes and the save marks the game as shared.
+    [Fact]
+    public void SharingTheGamePaysItsRewardOnReturnAndIsSaved()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":10,\"coin_count\":500}"));
+        MainMenuWindowCtrl.instance.OnClickShareButton();
+        Game.Until(() => ShareAppWindowCtrl.instance != null && ShareAppWindowCtrl.instance.isActiveAndEnabled, 10);
+        ShareAppWindowCtrl.instance.OnClickShareButton();
+        Game.Until(() => LocalStore.instance.coinCount == 510, 200);
+        Game.Until(() => !ShareAppWindowCtrl.instance.isActiveAndEnabled, 200);
+        Assert.True(LocalStore.instance.GetDataBool("shared_app", false));
+    }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the engine's bridge to Android Java objects. There is no Java VM here: each call is
-// printed, objects come back as new proxies named after the member and other values as defaults.
+// printed, objects come back as new proxies named after the member and other values as defaults;
+// a started activity is left at once.
 using System;
 
 namespace UnityEngine
@@ -10,7 +11,17 @@ namespace UnityEngine
 
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
 
-        public void Call(string methodName, params object[] args) { Reach(methodName); }
+        public void Call(string methodName, params object[] args)
+        {
+            Reach(methodName);
+            if (methodName != "startActivity") return;
+            // The started app (a share chooser) takes the screen and the player leaves it at once:
+            // the game loses focus now and gets it back on the next frame.
+            Runtime.Focus(false);
+            Action back = null;
+            back = () => { Runtime.Pump -= back; Runtime.Focus(true); };
+            Runtime.Pump += back;
+        }
         public T Call<T>(string methodName, params object[] args) { return Reach<T>(methodName); }
         public T CallStatic<T>(string methodName, params object[] args) { return Reach<T>(methodName); }
         public T GetStatic<T>(string fieldName) { return Reach<T>(fieldName); }

@@ -21,14 +21,14 @@ namespace UnityEngine
         internal static void Register(GameObject go) { objects.Add(go); }
         internal static IEnumerable<GameObject> AllObjects() { return objects.Where(g => !g.destroyed).ToArray(); }
 
-        internal static void Call(MonoBehaviour mb, string method)
+        internal static void Call(MonoBehaviour mb, string method, params object[] args)
         {
             for (Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
-                MethodInfo m = t.GetMethod(method, All | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                MethodInfo m = t.GetMethod(method, All | BindingFlags.DeclaredOnly, null, args.Select(a => a.GetType()).ToArray(), null);
                 if (m == null) continue;
                 object r;
-                try { r = m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, null, null); } catch (Exception ex) { Debug.LogException(ex); return; }
+                try { r = m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, args, null); } catch (Exception ex) { Debug.LogException(ex); return; }
                 if (r is IEnumerator e) mb.StartCoroutine(e);
                 return;
             }
@@ -109,6 +109,17 @@ namespace UnityEngine
         static IEnumerable<MonoBehaviour> LiveBehaviours()
         {
             return objects.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToArray();
+        }
+
+        // The app loses the screen to another app, or gets it back: each live behaviour hears
+        // OnApplicationPause and OnApplicationFocus.
+        public static void Focus(bool focus)
+        {
+            foreach (MonoBehaviour mb in LiveBehaviours())
+            {
+                Call(mb, "OnApplicationPause", !focus);
+                Call(mb, "OnApplicationFocus", focus);
+            }
         }
 
         // The player's exit: every object is destroyed and nothing more runs (tests start again after it).
