@@ -24,7 +24,7 @@ public class TroopsTests
     }
 
     [Fact]
-    public void DeckAndReserveAreSeparateListsAndRemovingMovesAUnitToTheReserveOnly()
+    public void DeckAndReserveAreSeparateListsAndRemovingOrAddingMovesAUnitBetweenThem()
     {
         DeckContentsCtrl deck = OpenTroops(500).DeckContents;
         int[] inDeck = Ids(deck.TroopsDataList, DeckContentItemCtrl.Type.DECK_ITEM);
@@ -36,6 +36,11 @@ public class TroopsTests
         Assert.DoesNotContain(57, Ids(deck.TroopsDataList, DeckContentItemCtrl.Type.DECK_ITEM));
         Assert.Equal(new[] { 57 }, Ids(deck.UnitsItemsDataList, DeckContentItemCtrl.Type.UNIT_ITEM));
         Assert.DoesNotContain(57, LocalStore.instance.GetDeck());
+
+        Items(deck.UnitsItemsDataList).Single(i => i.itemId == 57).OnClickThis();
+        Assert.Contains(57, Ids(deck.TroopsDataList, DeckContentItemCtrl.Type.DECK_ITEM));
+        Assert.Empty(Ids(deck.UnitsItemsDataList, DeckContentItemCtrl.Type.UNIT_ITEM));
+        Assert.Contains("57", UnityEngine.PlayerPrefs.GetString("troops", ""));
     }
 
     [Theory]

@@ -237,7 +237,7 @@ namespace UnityEngine.Networking
         public bool Send(short msgType, MessageBase msg) { return connection != null && connection.Send(msgType, msg); }
     }
 
-    // Local-network discovery: the server broadcasts broadcastData once a second on
+    // Local-network discovery: the server broadcasts broadcastData once a second of game time on
     // broadcastPort; a client listens there and reports each broadcast it hears.
     public class NetworkDiscovery : MonoBehaviour
     {
@@ -249,6 +249,7 @@ namespace UnityEngine.Networking
         public bool running { get { return socket != null; } }
 
         UdpClient socket;
+        float nextBroadcast;
         readonly ConcurrentQueue<KeyValuePair<string, string>> heard = new ConcurrentQueue<KeyValuePair<string, string>>();
 
         public bool Initialize()
@@ -261,20 +262,7 @@ namespace UnityEngine.Networking
         {
             socket = new UdpClient { EnableBroadcast = true };
             isServer = true;
-            UdpClient own = socket;
-            new Thread(() =>
-            {
-                try
-                {
-                    while (socket == own)
-                    {
-                        byte[] data = Encoding.UTF8.GetBytes(broadcastData);
-                        own.Send(data, data.Length, new IPEndPoint(IPAddress.Broadcast, broadcastPort));
-                        Thread.Sleep(1000);
-                    }
-                }
-                catch (Exception) { }
-            }) { IsBackground = true }.Start();
+            nextBroadcast = 0;
             return true;
         }
 
@@ -317,6 +305,13 @@ namespace UnityEngine.Networking
 
         void Update()
         {
+            // Broadcasts follow game time, the clock by which listeners let an entry expire.
+            if (isServer && Time.time >= nextBroadcast)
+            {
+                nextBroadcast = Time.time + 1;
+                byte[] data = Encoding.UTF8.GetBytes(broadcastData);
+                try { socket.Send(data, data.Length, new IPEndPoint(IPAddress.Broadcast, broadcastPort)); } catch (SocketException) { }
+            }
             KeyValuePair<string, string> entry;
             while (heard.TryDequeue(out entry)) OnReceivedBroadcast(entry.Key, entry.Value);
         }
