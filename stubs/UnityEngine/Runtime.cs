@@ -23,9 +23,10 @@ namespace UnityEngine
 
         internal static void Call(MonoBehaviour mb, string method, params object[] args)
         {
+            Type[] types = args.Length == 0 ? Type.EmptyTypes : Array.ConvertAll(args, a => a.GetType());
             for (Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
-                MethodInfo m = t.GetMethod(method, All | BindingFlags.DeclaredOnly, null, args.Select(a => a.GetType()).ToArray(), null);
+                MethodInfo m = t.GetMethod(method, All | BindingFlags.DeclaredOnly, null, types, null);
                 if (m == null) continue;
                 object r;
                 try { r = m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, args, null); } catch (Exception ex) { Debug.LogException(ex); return; }
