@@ -18,9 +18,7 @@ namespace UnityEngine
             // The started app (a share chooser) takes the screen and the player leaves it at once:
             // the game loses focus now and gets it back on the next frame.
             Runtime.Focus(false);
-            Action back = null;
-            back = () => { Runtime.Pump -= back; Runtime.Focus(true); };
-            Runtime.Pump += back;
+            Runtime.NextFrame(() => Runtime.Focus(true));
         }
         public T Call<T>(string methodName, params object[] args) { return Reach<T>(methodName); }
         public T CallStatic<T>(string methodName, params object[] args) { return Reach<T>(methodName); }

@@ -113,9 +113,7 @@ namespace UnityEngine
         {
             parameters[name] = true;
             if (!clipEndEvents.TryGetValue(name, out string evt)) return;
-            Action end = null;
-            end = () => { Runtime.Pump -= end; if (this && gameObject.activeInHierarchy) foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>()) Runtime.Call(mb, evt); };
-            Runtime.Pump += end;
+            Runtime.NextFrame(() => { if (this && gameObject.activeInHierarchy) foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>()) Runtime.Call(mb, evt); });
         }
         public void ResetTrigger(string name) { parameters.Remove(name); }
         public void SetBool(string name, bool value) { parameters[name] = value; }

@@ -18,6 +18,14 @@ namespace UnityEngine
         // Library stand-ins hand over what their threads received here, on the main thread.
         internal static event Action Pump;
 
+        // Runs an action once, at the start of the next frame.
+        internal static void NextFrame(Action action)
+        {
+            Action once = null;
+            once = () => { Pump -= once; action(); };
+            Pump += once;
+        }
+
         internal static void Register(GameObject go) { objects.Add(go); }
         internal static IEnumerable<GameObject> AllObjects() { return objects.Where(g => !g.destroyed).ToArray(); }
 
