@@ -76,16 +76,21 @@ namespace UnityEngine.Networking
         }
     }
 
-    // One TCP connection; its thread reads frames into the owner's queue.
+    // One TCP connection; once its owner holds it, Start queues Connect and its thread reads
+    // frames into the owner's queue, so nothing that a handler sends back is lost.
     public class NetworkConnection
     {
         readonly TcpClient tcp;
         readonly NetworkStream stream;
 
-        internal NetworkConnection(TcpClient tcp, ConcurrentQueue<NetworkMessage> inbox)
+        internal NetworkConnection(TcpClient tcp)
         {
             this.tcp = tcp;
             stream = tcp.GetStream();
+        }
+
+        internal NetworkConnection Start(ConcurrentQueue<NetworkMessage> inbox)
+        {
             inbox.Enqueue(new NetworkMessage { msgType = MsgType.Connect, conn = this, reader = new NetworkReader(new byte[0]) });
             new Thread(() =>
             {
@@ -102,6 +107,7 @@ namespace UnityEngine.Networking
                 catch (Exception) { }
                 inbox.Enqueue(new NetworkMessage { msgType = MsgType.Disconnect, conn = this, reader = new NetworkReader(new byte[0]) });
             }) { IsBackground = true }.Start();
+            return this;
         }
 
         public bool Send(short msgType, MessageBase msg)
@@ -181,7 +187,7 @@ namespace UnityEngine.Networking
                         lock (connections)
                         {
                             if (connections.Count >= maxConnections) { tcp.Close(); continue; }
-                            connections.Add(new NetworkConnection(tcp, side.inbox));
+                            connections.Add(new NetworkConnection(tcp).Start(side.inbox));
                         }
                     }
                 }
@@ -230,7 +236,7 @@ namespace UnityEngine.Networking
             tcp.ConnectAsync(serverIp, serverPort).ContinueWith(t =>
             {
                 if (t.IsFaulted) side.inbox.Enqueue(new NetworkMessage { msgType = MsgType.Disconnect, reader = new NetworkReader(new byte[0]) });
-                else connection = new NetworkConnection(tcp, side.inbox);
+                else (connection = new NetworkConnection(tcp)).Start(side.inbox);
             });
         }
 
