@@ -211,6 +211,9 @@ public static class Scenes
         string[] Names(string key) => data.SelectTokens("$.." + key).Select(t => (string)t).Where(s => !string.IsNullOrEmpty(s)).Distinct().ToArray();
 
         scene.stagePrefabs = new[] { Stage("Campaign1", 2), Stage("Campaign3", 3) };
+        // The sides of a LAN match mirror each other's x: the generic stage's left clamp centres
+        // mission 101's row of waypoints (56.7 long, 0.2 from the clamp) on x 0.
+        scene.StageItemBase.CameraClampLeft.localPosition = new Vector3(-28.55f, 0, 0);
         scene.stageItemBGPrefabs = Names("bgpn").Select(n => ((Component)Prefab(typeof(StageItemBgPrefabCtrl), n, false)).gameObject).ToArray();
         scene.userUnitsPooler.amountToPool = scene.enemyUnitsPooler.amountToPool = 10;
         scene.sceneItemPrefabsPoolers = Pools<SceneItemPrefabCtrl>(Names("apn"));

@@ -325,6 +325,10 @@ public class MultiplayerController : MonoBehaviour
 
     public void SyncGame(JSONObject data)
     {
+        foreach (JSONObject unit in data["units"].list)
+        {
+            _SyncUnit(unit);
+        }
     }
 
     /// <summary>

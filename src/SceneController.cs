@@ -1323,7 +1323,7 @@ public class SceneController : MonoBehaviour {
 	/// After the wait, clears the side's mask flag and unmasks its live units; units spawned during
 	/// the wait took the flag and are unmasked too.
 	/// </summary>
-	IEnumerator _DeactivateMask(float time, bool isEnemy){
+	public IEnumerator _DeactivateMask(float time, bool isEnemy){
 		yield return new WaitForSeconds (time);
         if (!isEnemy)
         {

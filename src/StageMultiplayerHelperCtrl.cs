@@ -53,6 +53,26 @@ public class StageMultiplayerHelperCtrl
             case "win":
                 SceneController.instance.Defeated ();
                 break;
+            // A unit events' instance id is the owner's: killed here, it is the own unit there;
+            // passing a trench there, it is the enemy here.
+            case "unitKilled":
+                SceneController.instance.GetSceneItemUserByInstanceId (Utils.GetString (data, new List<string> { "instanceId" }, null))?.Kill ();
+                break;
+            case "openTrenchUnit":
+                SceneController.instance.GetSceneItemEnemyByInstanceId (Utils.GetString (data, new List<string> { "instanceId" }, null))?.OpenTrench ();
+                break;
+            case "activateMask":
+                SceneController.instance.UseMask (true);
+                break;
+            case "deactivateMask":
+                SceneController.instance.StartCoroutine (SceneController.instance._DeactivateMask (0, true));
+                break;
+            // The shot is shown where it fell, mirrored as a drop is.
+            case "dropArtillery":
+                foreach (string fx in Items.instance.GetSceneItemById (76).attackFXs) {
+                    SceneController.instance.ShowParticle (fx, new UnityEngine.Vector3 (-Utils.GetFloat (data, new List<string> { "posX" }), Utils.GetFloat (data, new List<string> { "posY" }), 0), 0, -1);
+                }
+                break;
         }
     }
 

@@ -40,5 +40,56 @@ public class LanTests
         }
         Assert.Contains("; the result window shows Ben against Anna", joinerLog);
         Assert.Contains("; the result window shows Anna against Ben", hostLog);
+
+        // Each side's moves are applied on the other: a unit killed there is lost here and counted
+        // in the deaths, and a unit that passes a trench here passes one, mirrored, there.
+        foreach ((string own, string other) in new[] { (hostLog, joinerLog), (joinerLog, hostLog) })
+        {
+            string[] lost = Seen(own, "lost unit").Select(g => g.Key).ToArray();
+            Assert.Subset(Seen(other, "killed enemy").Select(g => g.Key).ToHashSet(), lost.ToHashSet());
+            Assert.EndsWith(", deaths " + lost.Length, own.Split('\n').Single(line => line.StartsWith("LAN: match ended")).Trim());
+            ILookup<string, string> enemies = Seen(other, "enemy");
+            Assert.Contains(Seen(own, "unit"), unit => unit.Count() > 1 && enemies[unit.Key].Count() > 1);
+        }
+        Assert.NotEmpty(Seen(hostLog + joinerLog, "lost unit"));
+    }
+
+    // The other side's moves as they arrive here, each on the copy of the unit it names: a
+    // snapshot puts the copy at the mirrored spot, a trench passed there takes the copy out of its
+    // trench here, and the other side's masks come on and go off.
+    [Fact]
+    public void TheOtherSidesSnapshotTrenchPassAndMasksApplyToItsUnitsCopies()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":1}"));
+        MultiplayerController.instance.player = new Data.UserData("1", "Anna");
+        MultiplayerController.instance.opponent = new Data.UserData("2", "Ben");
+        MultiplayerController.instance.StartGame();
+        SceneController scene = SceneController.instance;
+        Game.Until(() => scene.warStarted);
+        scene.DropUnitMultiplayer(new JSONObject("{\"itemId\":56,\"instanceId\":\"7\"}"));
+        SceneItemBaseCtrl copy = scene.GetSceneItemEnemyByInstanceId("7");
+        void Receive(string evt) => MultiplayerController.instance.OnEventReceived(new JSONObject(evt));
+
+        Receive("{\"actionName\":\"syncData\",\"data\":{\"units\":[{\"instanceId\":\"7\",\"posX\":-20,\"posY\":0,\"isInTrench\":true,\"isWalking\":false}]}}");
+        Assert.Equal(20, copy.GetPosition().x, 3);
+        Assert.True(copy.isInTrench);
+
+        copy.WalkHelper.StopWalk();
+        Receive("{\"actionName\":\"roomAction\",\"data\":{\"actionName\":\"openTrenchUnit\",\"data\":{\"userId\":\"2\",\"instanceId\":\"7\",\"data\":{\"trenchIndex\":1}}}}");
+        Assert.False(copy.isInTrench);
+        Assert.True(copy.WalkHelper.walkStarted);
+
+        Receive("{\"actionName\":\"roomAction\",\"data\":{\"actionName\":\"activateMask\",\"data\":{\"userId\":\"2\"}}}");
+        Assert.True(copy.isMaskActivated);
+        Receive("{\"actionName\":\"roomAction\",\"data\":{\"actionName\":\"deactivateMask\",\"data\":{\"userId\":\"2\"}}}");
+        Game.Frames(2);
+        Assert.False(copy.isMaskActivated);
+    }
+
+    // The units of the lines "LAN: <news> <id> ...", each with the last words of its lines.
+    static ILookup<string, string> Seen(string log, string news)
+    {
+        return log.Split('\n').Where(line => line.StartsWith("LAN: " + news + " ")).Select(line => line.Trim().Substring(news.Length + 6).Split(' '))
+            .ToLookup(words => words[0], words => words[words.Length - 1]);
     }
 }
