@@ -51,6 +51,7 @@ public static class Scenes
     static readonly Dictionary<string, Type> With = new Dictionary<string, Type> {
         { "TabItemButtonCtrl.BG", typeof(Image) }, { "CrateOpenWindowCtrl.CrateButton", typeof(Image) },
         { "GameOverlayWindowCtrl.ItemButton", typeof(Button) }, { "GameOverlayWindowCtrl.TrenchActionButton", typeof(Button) },
+        { "WindowController.CashResourcePanel", typeof(ResourcePanelCtrl) },
         { "WindowController.CoinResourcePanel", typeof(ResourcePanelCtrl) }, { "WindowController.FuelResourcePanel", typeof(ResourcePanelCtrl) },
     };
 

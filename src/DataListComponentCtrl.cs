@@ -38,8 +38,9 @@ public class DataListComponentCtrl : UIBehaviour {
 				item = items[itemId];
 			}
 
-			item.SetData(data.list[i]);
+			// Shown before its SetData, so an item that looks among its children finds them all.
 			item.gameObject.SetActive(true);
+			item.SetData(data.list[i]);
 		}
 	}
 

@@ -22,12 +22,13 @@ public class FuelRewardAdWindowCtrl : ClosableWindowCtrl {
 		_SetOptions(options as FuelRewardAdWindowOptions);
 	}
 	void _SetOptions (FuelRewardAdWindowOptions options) {
-
+		_rewardCount = 2;
+		RewardCountText.text = _rewardCount.ToString();
 	}
 	
 	public void OnClickWatchButton () {
 		AdController.instance.ShowRewardAd(() => {
-			LocalStore.instance.fuelCount += 2;
+			LocalStore.instance.fuelCount += _rewardCount;
 			Close();
 		});
 	}

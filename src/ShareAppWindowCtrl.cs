@@ -122,8 +122,9 @@ public class ShareAppWindowCtrl : ClosableWindowCtrl {
         SceneController.instance.AddToEarnedRewards(earnedRewards);
         SceneController.instance.CheckAndUpdateEarnedRewards();
 
-        MainMenuWindowCtrl.instance.Refresh();
-
+        // Close stores "shared_app" first, so the refreshed menu hides its share button.
         Close();
+
+        MainMenuWindowCtrl.instance.Refresh();
     }
 }

@@ -23,6 +23,7 @@ public class WindowController : MonoBehaviour
     public GameObject BackButton;
     public GameObject HomeButton;
 
+    public GameObject CashResourcePanel;
     public GameObject CoinResourcePanel;
     public GameObject FuelResourcePanel;
 
@@ -65,6 +66,7 @@ public class WindowController : MonoBehaviour
         BG.SetActive(false);
         BackButton.SetActive(false);
         HomeButton.SetActive(false);
+        CashResourcePanel.SetActive(false);
         CoinResourcePanel.SetActive(false);
         FuelResourcePanel.SetActive(false);
         TitleText.gameObject.SetActive(false);
@@ -99,6 +101,7 @@ public class WindowController : MonoBehaviour
             BG.SetActive(BG.activeSelf);
             BackButton.SetActive(BackButton.activeSelf);
             HomeButton.SetActive(HomeButton.activeSelf);
+            CashResourcePanel.SetActive(CashResourcePanel.activeSelf);
             CoinResourcePanel.SetActive(CoinResourcePanel.activeSelf);
             FuelResourcePanel.SetActive(FuelResourcePanel.activeSelf);
 
@@ -109,6 +112,7 @@ public class WindowController : MonoBehaviour
             BG.SetActive(options.showBG);
             BackButton.SetActive(options.showBackButton);
             HomeButton.SetActive(options.showHomeButton);
+            CashResourcePanel.SetActive(options.showCashResourcePanel);
             CoinResourcePanel.SetActive(options.showCoinResourcePanel);
             FuelResourcePanel.SetActive(options.showFuelResourcePanel);
 

@@ -71,6 +71,11 @@ public class BattleTests
         // Mission 2's 30 xp lift the player from 90 xp to rank 2 (100 xp).
         Game.Until(() => NewRankWindowCtrl.instance != null && NewRankWindowCtrl.instance.isActiveAndEnabled, 200);
         Assert.Equal("Rank 2", NewRankWindowCtrl.instance.RankText.text);
+
+        // The missions window, opened again, has mission 3 unlocked and selected.
+        MissionsWindowCtrl missions = Game.OpenMissions();
+        Assert.Equal(3, missions.selectedItem.mission);
+        Assert.Equal(Color.white, missions.DataList.GetComponentsInChildren<CampaignItemCtrl>()[2].MissionText.color);
     }
 
     [Fact]

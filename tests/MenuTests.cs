@@ -4,14 +4,16 @@ using Xunit;
 public class MenuTests
 {
     [Fact]
-    public void TheMainMenuShowsRankCoinsAndFuelAndFollowsTheSave()
+    public void TheMainMenuShowsRankCoinsCashAndFuelAndFollowsTheSave()
     {
-        Game.Start(Game.NewSave("{\"campaign_wins\":1,\"xp\":120,\"coin_count\":640,\"fuel_count\":3}"));
+        Game.Start(Game.NewSave("{\"campaign_wins\":1,\"xp\":120,\"coin_count\":640,\"cash_count\":25,\"fuel_count\":3}"));
         Game.Until(() => MainMenuWindowCtrl.instance != null && MainMenuWindowCtrl.instance.CoinResourcePanel.CountText.text != "", 50);
         MainMenuWindowCtrl menu = MainMenuWindowCtrl.instance;
         Assert.Equal("RANK 2", menu.RankText.text);
         Assert.Equal("640", menu.CoinResourcePanel.CountText.text);
         Assert.Equal("3/5", WindowController.instance.FuelResourcePanel.GetComponent<ResourcePanelCtrl>().CountText.text);
+        Assert.True(WindowController.instance.CashResourcePanel.activeSelf);
+        Assert.Equal("25", WindowController.instance.CashResourcePanel.GetComponent<ResourcePanelCtrl>().CountText.text);
         Assert.False(menu.TroopsButton.gameObject.activeSelf);
 
         LocalStore.instance.coinCount = 700;

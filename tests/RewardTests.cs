@@ -21,12 +21,14 @@ public class RewardTests
         Assert.False(row().ClaimButton.activeSelf);
     }
 
-    // No ad network answers here, so watching the fuel ad gives no fuel and the offer stays.
+    // The fuel ad offers 2 fuel; no ad network answers here, so watching gives no fuel and the
+    // offer stays.
     [Fact]
-    public void TheFuelAdGivesNoFuelWhileNoAdIsReady()
+    public void TheFuelAdShowsItsRewardAndGivesNoFuelWhileNoAdIsReady()
     {
         Game.Start(Game.NewSave("{\"campaign_wins\":1,\"fuel_count\":1}"));
         UIController.instance.ShowFuelRewardAdWindow();
+        Assert.Equal("2", FuelRewardAdWindowCtrl.instance.RewardCountText.text);
         FuelRewardAdWindowCtrl.instance.OnClickWatchButton();
         Game.Frames(50);
         Assert.Equal(1, LocalStore.instance.fuelCount);
@@ -46,16 +48,19 @@ public class RewardTests
     }
 
     // Sharing pays SHARE_APP_REWARD (10 coins) when the player comes back from the share chooser,
-    // then the window closes and the save marks the game as shared.
+    // then the window closes, the save marks the game as shared and the menu hides the share
+    // button, so it pays once.
     [Fact]
     public void SharingTheGamePaysItsRewardOnReturnAndIsSaved()
     {
-        Game.Start(Game.NewSave("{\"campaign_wins\":10,\"coin_count\":500}"));
+        Game.Start(Game.NewSave("{\"campaign_wins\":15,\"coin_count\":500}"));
+        Assert.True(MainMenuWindowCtrl.instance.ShareButton.activeSelf);
         MainMenuWindowCtrl.instance.OnClickShareButton();
         Game.Until(() => ShareAppWindowCtrl.instance != null && ShareAppWindowCtrl.instance.isActiveAndEnabled, 10);
         ShareAppWindowCtrl.instance.OnClickShareButton();
         Game.Until(() => LocalStore.instance.coinCount == 510, 200);
         Game.Until(() => !ShareAppWindowCtrl.instance.isActiveAndEnabled, 200);
         Assert.True(LocalStore.instance.GetDataBool("shared_app", false));
+        Assert.False(MainMenuWindowCtrl.instance.ShareButton.activeSelf);
     }
 }

@@ -21,9 +21,12 @@ public class ShopTests
         Game.Start(Game.NewSave("{\"campaign_wins\":1,\"cash_count\":" + cash + "}"));
         int coins = LocalStore.instance.coinCount;
         TapCard(289);
+        TMPro.TextMeshProUGUI cashText = WindowController.instance.CashResourcePanel.GetComponent<ResourcePanelCtrl>().CountText;
+        Game.Until(() => cashText.text == cash.ToString(), 10);
         Game.Until(() => Object.FindObjectOfType<PurchaseItemWindowCtrl>() != null, 10);
         Object.FindObjectOfType<PurchaseItemWindowCtrl>().OnClickBuyButton();
         Game.Frames(200);
+        Assert.Equal(LocalStore.instance.cashCount.ToString(), cashText.text);
 
         Assert.Equal(bought ? cash - 10 : cash, LocalStore.instance.cashCount);
         Assert.Equal(bought ? coins + 1000 : coins, PlayerPrefs.GetInt("coin_count", 0));
