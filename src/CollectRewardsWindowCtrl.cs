@@ -90,11 +90,13 @@ public class CollectRewardsWindowCtrl : ClosableWindowCtrl {
 				var count = kvp.Value;
 
 				// Only gift ids 292 and 291 with a positive count open a crate window, one window
-				// per id.
+				// per id; booster packs are stored as a crate's booster rewards are.
 				if (itemId == 292 || itemId == 291) {
 					if (count > 0) {
 						UIController.instance.ShowCrateOpenWindow(itemId);
 					}
+				} else if (itemId == 108 || itemId == 106 || itemId == 107) {
+					LocalStore.instance.AddBoosterGift(itemId, count);
 				}
 			}
 		}

@@ -29,11 +29,14 @@ public class BattleTests
         Assert.Equal("CAMPAIGN_02", scene.stage.missionData.name);
         scene.StopRefillMoney();
         scene.currentCouragePoints = courage;
+        LocalStore.instance.SetItemLevel(56, 5);
 
         GameOverlayWindowCtrl.instance.GetItemButton(56).OnClickThis();
 
         Assert.Equal(dropped ? 1 : 0, UserUnits());
         Assert.Equal(dropped ? courage - 5 : courage, scene.currentCouragePoints);
+        // A soldier at the top level fights with its data's maxima.
+        if (dropped) Assert.Equal((20, 4f, 150), (scene.lastDroppedUnit.hitPoints, scene.lastDroppedUnit.attackRange, scene.lastDroppedUnit.healthPoints));
         if (dropped) Game.Until(() => scene.lastDroppedUnit.currentPositionX > scene.stage.WaypointsHelper.StartPoint.position.x + 0.5f, 100);
     }
 
@@ -68,14 +71,40 @@ public class BattleTests
         Assert.Equal(LocalStore.instance.coinCount, PlayerPrefs.GetInt("coin_count", 0));
         Assert.Null(scene.stage);
 
-        // Mission 2's 30 xp lift the player from 90 xp to rank 2 (100 xp).
+        // Mission 2's 30 xp lift the player from 90 xp to rank 2 (100 xp), which unlocks the
+        // sniper and puts it in the deck.
         Game.Until(() => NewRankWindowCtrl.instance != null && NewRankWindowCtrl.instance.isActiveAndEnabled, 200);
         Assert.Equal("Rank 2", NewRankWindowCtrl.instance.RankText.text);
+        Assert.Equal("SNIPER", NewRankWindowCtrl.instance.UnlockedUnitsPanel.GetComponentInChildren<UnlockedUnitItemCtrl>().NameText.text);
+        Assert.Contains(58, LocalStore.instance.GetDeck());
 
         // The missions window, opened again, has mission 3 unlocked and selected.
         MissionsWindowCtrl missions = Game.OpenMissions();
         Assert.Equal(3, missions.selectedItem.mission);
         Assert.Equal(Color.white, missions.DataList.GetComponentsInChildren<CampaignItemCtrl>()[2].MissionText.color);
+    }
+
+    // Mission 2 won for the first time pays its rewards (70 coins, raised to 126) and its gifts:
+    // a production pack and the legendary crate, which opens; won again it pays its sub rewards
+    // (23 coins, raised to 42) and no gifts.
+    [Theory]
+    [InlineData(1, 126, true)]
+    [InlineData(2, 42, false)]
+    public void AFirstWinPaysItsGiftsAndAReplayItsSubRewards(int wins, int coins, bool gifts)
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":" + wins + ",\"xp\":500}"));
+        MissionsWindowCtrl missions = Game.OpenMissions();
+        missions.DataList.GetComponentsInChildren<CampaignItemCtrl>()[1].OnClickThis();
+        missions.OnClickPlayButton();
+        Game.Until(() => GameOverlayWindowCtrl.instance != null && GameOverlayWindowCtrl.instance.isActiveAndEnabled);
+        GameOverlayWindowCtrl.instance.OnClickFinishButton();
+        Game.Until(() => ResultWindowCtrl.instance != null && ResultWindowCtrl.instance.isActiveAndEnabled, 50);
+        ResultWindowCtrl.instance.OnClickOKButton();
+
+        Game.Until(() => LocalStore.instance.coinCount == 500 + coins, 200);
+        Game.Frames(200);
+        Assert.Equal(gifts ? 1 : 0, LocalStore.instance.GetBoosterGiftCount(106));
+        Assert.Equal(gifts, CrateOpenWindowCtrl.instance != null && CrateOpenWindowCtrl.instance.isActiveAndEnabled);
     }
 
     [Fact]

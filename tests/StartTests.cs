@@ -8,7 +8,7 @@ public class StartTests
     static void AssertNewPlayer()
     {
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
-        Assert.Equal(LocalStore.instance.GetDeck(), Items.instance.GetUnlockedUnits().FindAll(id => id != 68));
+        Assert.Equal(LocalStore.instance.GetDeck(), Items.instance.GetUnlockedUnits().FindAll(id => id != 68 && LocalStore.instance.IsTroopHired(id)));
         Assert.Equal(500, LocalStore.instance.coinCount);
     }
 

@@ -5,9 +5,9 @@ public class TroopsTests
 {
     // A player past the first mission starts at the main menu; the troops window builds its lists
     // a tenth of a second after it opens.
-    static TroopsWindowCtrl OpenTroops(int coins)
+    static TroopsWindowCtrl OpenTroops(int coins, string prefs = "")
     {
-        Game.Start(Game.NewSave("{\"campaign_wins\":1,\"coin_count\":" + coins + "}"));
+        Game.Start(Game.NewSave("{\"campaign_wins\":1,\"coin_count\":" + coins + prefs + "}"));
         UIController.instance.ShowTroopsWindow();
         Game.Until(() => TroopsWindowCtrl.instance != null && TroopsWindowCtrl.instance.UnitsStatsComponent.DataList.GetComponentsInChildren<UnitItemButtonCtrl>().Any());
         return TroopsWindowCtrl.instance;
@@ -34,26 +34,69 @@ public class TroopsTests
         Items(deck.TroopsDataList).First(i => i.itemId == 57).OnClickRemoveButton();
 
         Assert.DoesNotContain(57, Ids(deck.TroopsDataList, DeckContentItemCtrl.Type.DECK_ITEM));
-        Assert.Equal(new[] { 57 }, Ids(deck.UnitsItemsDataList, DeckContentItemCtrl.Type.UNIT_ITEM));
+        Assert.Contains(57, Ids(deck.UnitsItemsDataList, DeckContentItemCtrl.Type.UNIT_ITEM));
         Assert.DoesNotContain(57, LocalStore.instance.GetDeck());
 
         Items(deck.UnitsItemsDataList).Single(i => i.itemId == 57).OnClickThis();
         Assert.Contains(57, Ids(deck.TroopsDataList, DeckContentItemCtrl.Type.DECK_ITEM));
-        Assert.Empty(Ids(deck.UnitsItemsDataList, DeckContentItemCtrl.Type.UNIT_ITEM));
+        Assert.DoesNotContain(57, Ids(deck.UnitsItemsDataList, DeckContentItemCtrl.Type.UNIT_ITEM));
         Assert.Contains("57", UnityEngine.PlayerPrefs.GetString("troops", ""));
     }
 
+    static UnitsStatsComponentCtrl Select(TroopsWindowCtrl window, int itemId)
+    {
+        UnitsStatsComponentCtrl stats = window.UnitsStatsComponent;
+        stats.DataList.GetComponentsInChildren<UnitItemButtonCtrl>().First(b => b.itemId == itemId).OnClickThis();
+        return stats;
+    }
+
+    // The soldier's damage goes from 10 at level 0 toward 20 at level 5.
     [Theory]
     [InlineData(500, true)]
     [InlineData(50, false)]
-    public void AnUpgradeCostsCoinsOrSaysNoCoins(int coins, bool paid)
+    public void AnUpgradeCostsCoinsAndRaisesTheStatsOrSaysNoCoins(int coins, bool paid)
     {
-        UnitsStatsComponentCtrl stats = OpenTroops(coins).UnitsStatsComponent;
-        stats.DataList.GetComponentsInChildren<UnitItemButtonCtrl>().First(b => b.itemId == 56).OnClickThis();
+        UnitsStatsComponentCtrl stats = Select(OpenTroops(coins), 56);
+        Assert.Equal("10", stats.DamageItem.ValueText.text);
         stats.OnClickActionButton();
 
         Assert.Equal(paid ? 1 : 0, LocalStore.instance.GetItemLevel(56));
         Assert.Equal(paid ? coins - 100 : coins, LocalStore.instance.coinCount);
+        Assert.Equal(paid ? "12" : "10", stats.DamageItem.ValueText.text);
         if (!paid) Assert.Equal("No Coins!", MessageWindowCtrl.instance.MessageText.text);
+    }
+
+    // Level 4 needs rank 6 (1200 xp): at rank 5 the button gives way to the rank it needs.
+    [Theory]
+    [InlineData(1200, true)]
+    [InlineData(800, false)]
+    public void AHighLevelIsBoughtAtTheRankItNeedsAndNotBelow(int xp, bool shown)
+    {
+        UnitsStatsComponentCtrl stats = Select(OpenTroops(1000, ",\"xp\":" + xp + ",\"item_level_56\":3"), 56);
+        Assert.Equal(shown, stats.ActionButton.gameObject.activeSelf);
+        Assert.Equal(shown ? "" : "Need Player Rank 6", stats.NeedPlayerRankInfoText.text);
+        if (!shown) return;
+        stats.OnClickActionButton();
+        Assert.Equal(4, LocalStore.instance.GetItemLevel(56));
+        Assert.Equal(200, LocalStore.instance.coinCount);
+    }
+
+    // The machine gunner (59) is hired for 300 coins; until then the deck refuses it.
+    [Theory]
+    [InlineData(500, true)]
+    [InlineData(100, false)]
+    public void AUnitIsHiredForCoinsAndOnlyAHiredUnitJoinsTheDeck(int coins, bool hired)
+    {
+        TroopsWindowCtrl window = OpenTroops(coins);
+        UnitsStatsComponentCtrl stats = Select(window, 59);
+        Assert.Equal("HIRE", stats.ActionLabel.text);
+        stats.OnClickActionButton();
+        Assert.Equal(hired, LocalStore.instance.IsTroopHired(59));
+        Assert.Equal(hired ? coins - 300 : coins, LocalStore.instance.coinCount);
+
+        DeckContentsCtrl deck = window.DeckContents;
+        Items(deck.UnitsItemsDataList).Single(i => i.itemId == 59).OnClickThis();
+        Assert.Equal(hired, LocalStore.instance.GetDeck().Contains(59));
+        if (!hired) Assert.Equal("Troop is not hired!", MessageWindowCtrl.instance.MessageText.text);
     }
 }
