@@ -51,6 +51,7 @@ public static class Scenes
     static readonly Dictionary<string, Type> With = new Dictionary<string, Type> {
         { "TabItemButtonCtrl.BG", typeof(Image) }, { "CrateOpenWindowCtrl.CrateButton", typeof(Image) },
         { "GameOverlayWindowCtrl.ItemButton", typeof(Button) }, { "GameOverlayWindowCtrl.TrenchActionButton", typeof(Button) },
+        { "GasPrefabCtrl.ParticleLeft", typeof(ParticleSystem) }, { "GasPrefabCtrl.ParticleRight", typeof(ParticleSystem) },
         { "WindowController.CashResourcePanel", typeof(ResourcePanelCtrl) },
         { "WindowController.CoinResourcePanel", typeof(ResourcePanelCtrl) }, { "WindowController.FuelResourcePanel", typeof(ResourcePanelCtrl) },
     };
@@ -63,7 +64,13 @@ public static class Scenes
     // Arrays that the scripts index by a fixed count.
     static readonly Dictionary<string, int> Counts = new Dictionary<string, int> {
         { "BGSprites", 2 }, { "PositionBGColors", 3 }, { "ComponentColorVariations", 2 }, { "smokePoints", 1 },
-        { "sceneObjects", 1 }, { "bgThumbnails", 1 }, { "tabs", 3 },
+        { "sceneObjects", 1 }, { "bgThumbnails", 1 }, { "tabs", 3 }, { "BoosterPackItemButtons", 3 },
+    };
+
+    // The prefab class of a scene item's armature prefab, by the prefab's name in the game data.
+    static readonly Dictionary<string, Type> ItemPrefabs = new Dictionary<string, Type> {
+        { "MONEY_BONUS", typeof(MoneyBonusItemPrefabCtrl) }, { "STATIONARY_2", typeof(SackMGGuyPrefabCtrl) },
+        { "GAS", typeof(GasPrefabCtrl) }, { "AIRCRAFT", typeof(AircraftPrefabCtrl) }, { "STATIONARY_1", typeof(ArtilleryPrefabCtrl) },
     };
 
     public static void Register()
@@ -112,6 +119,8 @@ public static class Scenes
         building.RemoveAt(building.Count - 1);
         if (c is ScrollRect scroll && scroll.content == null) scroll.content = (RectTransform)Child("content", go.transform, typeof(HorizontalLayoutGroup)).transform;
         if (c is ResourcePanelCtrl panel) panel.resourceItemId = PanelResources.First(r => go.name.StartsWith(r.Key)).Value;
+        // The booster buttons hold the packs 106, 107 and 108 in their order.
+        if (c is BoosterPackItemButtonCtrl booster) booster.id = 106 + int.Parse(go.name.Substring(go.name.Length - 1));
         if (c is MissionsWindowCtrl) Add(Child("MissionTypeTabs", go.transform), typeof(MissionTypeTabComponentCtrl));
         return c;
     }
@@ -230,7 +239,7 @@ public static class Scenes
     {
         return names.Select(n =>
         {
-            GameObject template = ((Component)Prefab(typeof(T), n, false)).gameObject;
+            GameObject template = ((Component)Prefab(ItemPrefabs.TryGetValue(n, out Type own) ? own : typeof(T), n, false)).gameObject;
             if (typeof(T) == typeof(ParticleItemCtrl)) template.AddComponent<ParticleSystem>();
             // The sprite sheets are art: a blank one-frame set for each animation that SetState plays.
             if (template.GetComponent<SceneItemSpriteCtrl>() is SceneItemSpriteCtrl sprite)
@@ -255,6 +264,8 @@ public static class Scenes
         helper.Trenches = helper.Points.Where((p, i) => (i + 1) % 3 == 0).ToArray();
         helper.StartPoint = helper.Points[0];
         helper.EndPoint = helper.Points[helper.Points.Length - 1];
+        // A boss waits on the enemy side, at the end point.
+        stage.BossPosition.position = helper.EndPoint.position;
         return stage.gameObject;
     }
 }

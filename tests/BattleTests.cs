@@ -4,15 +4,108 @@ using Xunit;
 
 public class BattleTests
 {
-    // A player who won mission 1 plays mission 2 from the missions window, until the overlay's
-    // unit buttons are up and the truck has come in.
-    static SceneController PlayMission()
+    // A player who won mission 1 (or the save's missions) plays the next mission from the
+    // missions window, until the overlay's unit buttons are up and the truck has come in.
+    static SceneController PlayMission(string save = "{\"campaign_wins\":1,\"xp\":90}")
     {
-        Game.Start(Game.NewSave("{\"campaign_wins\":1,\"xp\":90}"));
+        Game.Start(Game.NewSave(save));
         Game.OpenMissions().OnClickPlayButton();
         SceneController scene = SceneController.instance;
         Game.Until(() => scene.stage.truck != null && GameOverlayWindowCtrl.instance != null && GameOverlayWindowCtrl.instance.GetItemButton(56) != null);
         return scene;
+    }
+
+    // Sends a soldier whenever courage allows and opens each trench whose button shows, until the
+    // war has ended.
+    static void Fight(SceneController scene, int maxFrames)
+    {
+        Game.Until(() =>
+        {
+            if (scene.currentCouragePoints >= 5) GameOverlayWindowCtrl.instance.GetItemButton(56).OnClickThis();
+            for (int i = 0; i < scene.stage.WaypointsHelper.Trenches.Length; i++) GameOverlayWindowCtrl.instance.GetTrenchActionButton(i)?.OnClickThis();
+            return scene.warEnded;
+        }, maxFrames);
+    }
+
+    static SceneItemBaseCtrl[] Enemies(int itemId)
+    {
+        return Object.FindObjectsOfType<SceneItemBaseCtrl>().Where(u => u.isEnemy && u.itemData.itemId == itemId).ToArray();
+    }
+
+    // Mission 3 at rank 2: the bunker that rank 2 unlocks stands with its gunner, the waves come,
+    // and soldiers sent as courage allows win it.
+    [Fact]
+    public void MissionThreeWithItsBunkerIsPlayedThroughItsWavesAndWon()
+    {
+        SceneController scene = PlayMission("{\"campaign_wins\":2,\"xp\":100}");
+        Assert.Equal("CAMPAIGN_03", scene.stage.missionData.name);
+        Game.Until(() => Enemies(74).Any(), 200);
+        Assert.Single(Enemies(75));
+
+        Fight(scene, 40000);
+        Assert.True(scene.warPassed);
+        Assert.Equal(3, PlayerPrefs.GetInt("campaign_wins", 0));
+    }
+
+    // Mission 2 with its waves stopped and its enemies gone, so the field holds only what the test
+    // puts there.
+    static SceneController PlayEmptyField(string save = "{\"campaign_wins\":1,\"xp\":90}")
+    {
+        SceneController scene = PlayMission(save);
+        scene.stage.StopAllCoroutines();
+        foreach (SceneItemBaseCtrl enemy in Object.FindObjectsOfType<SceneItemBaseCtrl>().Where(u => u.isEnemy)) enemy.Unload();
+        return scene;
+    }
+
+    // Enemy gas, dropped 2.5 ahead of a soldier as the waves drop it, shows the mask button; the
+    // mask keeps the soldier unhurt, while an unmasked soldier loses health in the cloud.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AnEnemyGasAttackShowsTheMaskButtonAndTheMaskProtectsTheUnits(bool masked)
+    {
+        SceneController scene = PlayEmptyField();
+        scene.currentCouragePoints = 15;
+        GameOverlayWindowCtrl.instance.GetItemButton(56).OnClickThis();
+        SceneItemBaseCtrl soldier = scene.lastDroppedUnit;
+        scene.DropEnemy(66, soldier.GetPosition() + new Vector3(2.5f, 0, 0));
+
+        Game.Until(() => GameOverlayWindowCtrl.instance.buttonMask.gameObject.activeSelf, 100);
+        if (masked) GameOverlayWindowCtrl.instance.buttonMask.OnClickThis();
+        Game.Frames(300);
+        Assert.Equal(masked, soldier.isMaskActivated);
+        Assert.Equal(masked, soldier.healthPoints == 100);
+    }
+
+    // Drag-and-drop items placed by the camera's drag handlers: a mine goes off under an enemy
+    // that walks onto it, and a generator's money bonus, tapped, pays its courage.
+    [Fact]
+    public void ADraggedMineGoesOffUnderAnEnemyAndADraggedGeneratorsBonusIsCollectedByATap()
+    {
+        SceneController scene = PlayEmptyField("{\"campaign_wins\":1,\"xp\":100,\"troops\":\"56,211,251\"}");
+        scene.currentCouragePoints = 60;
+        Game.Frames(60);
+        SceneItemBaseCtrl Drag(int itemId, float x)
+        {
+            GameOverlayWindowCtrl.instance.GetItemButton(itemId).OnClickThis();
+            CameraController.CameraEvent drag = new CameraController.CameraEvent { point = new Vector3(x, scene.stage.GroundLevel.position.y - 0.5f, 0) };
+            CameraController.instance.OnDragAndDrop(drag);
+            CameraController.instance.OnStopDragAndDrop(drag);
+            return scene.lastDroppedUnit;
+        }
+        SceneItemBaseCtrl mine = Drag(251, 5), generator = Drag(211, 1);
+        Assert.Equal((251, 5f, 211, 1f), (mine.itemData.itemId, mine.GetPosition().x, generator.itemData.itemId, generator.GetPosition().x));
+
+        SceneItemBaseCtrl enemy = scene.DropEnemy(56);
+        Game.Until(() => !mine.gameObject.activeSelf, 1000);
+        Assert.InRange(enemy.healthPoints, int.MinValue, 99);
+
+        MoneyBonusItemTapPointCtrl tap = null;
+        Game.Until(() => (tap = Object.FindObjectOfType<MoneyBonusItemTapPointCtrl>()) != null, 1000);
+        scene.StopRefillMoney();
+        int courage = scene.currentCouragePoints;
+        tap.OnClickThis();
+        Assert.Equal(courage + 30, scene.currentCouragePoints);
     }
 
     static int UserUnits()
@@ -40,7 +133,7 @@ public class BattleTests
         if (dropped) Game.Until(() => scene.lastDroppedUnit.currentPositionX > scene.stage.WaypointsHelper.StartPoint.position.x + 0.5f, 100);
     }
 
-    // The production pack (106) costs 5 cash; its button's success path uses the pack at once.
+    // The production pack (106) costs 5 cash; bought through its overlay button, it starts at once.
     [Theory]
     [InlineData(20, true)]
     [InlineData(3, false)]
@@ -48,11 +141,13 @@ public class BattleTests
     {
         SceneController scene = PlayMission();
         LocalStore.instance.cashCount = cash;
-        UIController.instance.ShowBoosterPackPurchaseWindow(106, () => scene.DropBoosterPacks(106, () => { }));
+        BoosterPackItemButtonCtrl button = GameOverlayWindowCtrl.instance.BoosterPackItemButtons.Single(b => b.id == 106);
+        button.OnClickThis();
         BoosterPackPurchaseWindowCtrl.instance.OnClickBuyButton();
 
         Assert.Equal(bought ? cash - 5 : cash, LocalStore.instance.cashCount);
         Assert.Equal(bought, scene.isProduction2XBoosterPackActive);
+        Assert.Equal(bought, button.Glow.activeSelf);
         Assert.Equal(0, LocalStore.instance.GetBoosterGiftCount(106));
     }
 
@@ -107,8 +202,12 @@ public class BattleTests
         Assert.Equal(gifts, CrateOpenWindowCtrl.instance != null && CrateOpenWindowCtrl.instance.isActiveAndEnabled);
     }
 
-    [Fact]
-    public void TheBossTabListsTheBossAndItsFightLoadsTheBossStage()
+    // The boss waits on the enemy side: fought with soldiers it dies and its next level is saved;
+    // left alone it walks to the player's end and the fight is lost.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void TheBossTabsFightLoadsTheBossStageAndIsWonByKillingTheBossOrLost(bool fight)
     {
         Game.Start(Game.NewSave("{\"campaign_wins\":1}"));
         Game.OpenMissions().GetComponentInChildren<MissionTypeTabComponentCtrl>().tabs[1].OnClickThis();
@@ -120,7 +219,13 @@ public class BattleTests
         SceneController scene = SceneController.instance;
         Assert.Equal(Data.MissionType.BOSSES, scene.currentMissionType);
         Assert.Equal("BOSS_01", scene.stage.missionData.name);
-        Assert.Contains(Object.FindObjectsOfType<SceneItemBaseCtrl>(), u => u.isEnemy && u.isBoss && u.itemData.itemId == 61);
+        SceneItemBaseCtrl general = Object.FindObjectsOfType<SceneItemBaseCtrl>().Single(u => u.isEnemy && u.isBoss && u.itemData.itemId == 61);
+        Assert.False(scene.warEnded);
+
+        if (fight) Fight(scene, 20000); else Game.Until(() => scene.warEnded, 5000);
+        Assert.Equal(fight, scene.warPassed);
+        Assert.Equal(fight, general.isDestroyed);
+        Assert.Equal(fight ? 2 : 1, LocalStore.instance.GetBossLevel(224));
     }
 
     // A press runs the button's own handler, then what the tutorial added to its onClick.

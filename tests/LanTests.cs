@@ -56,7 +56,7 @@ public class LanTests
 
     // The other side's moves as they arrive here, each on the copy of the unit it names: a
     // snapshot puts the copy at the mirrored spot, a trench passed there takes the copy out of its
-    // trench here, and the other side's masks come on and go off.
+    // trench here, the other side's masks come on and go off, and its artillery shot shows here.
     [Fact]
     public void TheOtherSidesSnapshotTrenchPassAndMasksApplyToItsUnitsCopies()
     {
@@ -84,6 +84,9 @@ public class LanTests
         Receive("{\"actionName\":\"roomAction\",\"data\":{\"actionName\":\"deactivateMask\",\"data\":{\"userId\":\"2\"}}}");
         Game.Frames(2);
         Assert.False(copy.isMaskActivated);
+
+        Receive("{\"actionName\":\"roomAction\",\"data\":{\"actionName\":\"dropArtillery\",\"data\":{\"userId\":\"2\",\"posX\":-3,\"posY\":0}}}");
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<ParticleItemCtrl>(), shot => shot.transform.position == new UnityEngine.Vector3(3, 0, 0));
     }
 
     // The units of the lines "LAN: <news> <id> ...", each with the last words of its lines.
