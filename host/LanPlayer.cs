@@ -40,7 +40,8 @@ public static class LanPlayer
             started = true;
             Debug.Log("LAN: match started");
         }
-        foreach (SceneItemBaseCtrl u in Object.FindObjectsOfType<SceneItemBaseCtrl>().Where(u => u.currentTrenchIndex >= 0 && u.currentTrenchIndex < 999))
+        SceneItemBaseCtrl[] units = Object.FindObjectsOfType<SceneItemBaseCtrl>();
+        foreach (SceneItemBaseCtrl u in units.Where(u => u.currentTrenchIndex >= 0 && u.currentTrenchIndex < 999))
             Say((u.isEnemy ? "enemy " : "unit ") + u.instanceId + " reached trench " + u.currentTrenchIndex);
         foreach (string id in scene.killedUnits) Say("killed enemy " + id);
         foreach (string id in scene.diedUnits) Say("lost unit " + id);
@@ -58,7 +59,7 @@ public static class LanPlayer
             Debug.Log("LAN: dropped a soldier");
         }
         for (int i = 0; i < scene.stage.WaypointsHelper.Trenches.Length; i++) GameOverlayWindowCtrl.instance.GetTrenchActionButton(i)?.OnClickThis();
-        Debug.Log("LAN: enemy units " + Object.FindObjectsOfType<SceneItemBaseCtrl>().Count(u => u.isEnemy));
+        Debug.Log("LAN: enemy units " + units.Count(u => u.isEnemy));
         return false;
     }
 

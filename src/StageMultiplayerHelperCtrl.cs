@@ -46,6 +46,9 @@ public class StageMultiplayerHelperCtrl
     public void OnRoomActionEvent (JSONObject evtData) 
     {
         JSONObject data = Utils.GetObject (evtData, new List<string> { "data" }, null);
+        // A unit event's instance id is the owner's: killed there, it is the own unit here;
+        // passing a trench there, it is the enemy here.
+        string instanceId = Utils.GetString (data, new List<string> { "instanceId" }, null);
         switch (Utils.GetString (evtData, new List<string> { "actionName" }, "")) {
             case "dropUnit":
                 SceneController.instance.DropUnitMultiplayer (data);
@@ -53,13 +56,11 @@ public class StageMultiplayerHelperCtrl
             case "win":
                 SceneController.instance.Defeated ();
                 break;
-            // A unit events' instance id is the owner's: killed here, it is the own unit there;
-            // passing a trench there, it is the enemy here.
             case "unitKilled":
-                SceneController.instance.GetSceneItemUserByInstanceId (Utils.GetString (data, new List<string> { "instanceId" }, null))?.Kill ();
+                SceneController.instance.GetSceneItemUserByInstanceId (instanceId)?.Kill ();
                 break;
             case "openTrenchUnit":
-                SceneController.instance.GetSceneItemEnemyByInstanceId (Utils.GetString (data, new List<string> { "instanceId" }, null))?.OpenTrench ();
+                SceneController.instance.GetSceneItemEnemyByInstanceId (instanceId)?.OpenTrench ();
                 break;
             case "activateMask":
                 SceneController.instance.UseMask (true);
@@ -69,8 +70,9 @@ public class StageMultiplayerHelperCtrl
                 break;
             // The shot is shown where it fell, mirrored as a drop is.
             case "dropArtillery":
+                UnityEngine.Vector3 shot = new UnityEngine.Vector3 (-Utils.GetFloat (data, new List<string> { "posX" }), Utils.GetFloat (data, new List<string> { "posY" }), 0);
                 foreach (string fx in Items.instance.GetSceneItemById (76).attackFXs) {
-                    SceneController.instance.ShowParticle (fx, new UnityEngine.Vector3 (-Utils.GetFloat (data, new List<string> { "posX" }), Utils.GetFloat (data, new List<string> { "posY" }), 0), 0, -1);
+                    SceneController.instance.ShowParticle (fx, shot, 0, -1);
                 }
                 break;
         }
