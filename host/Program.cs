@@ -2,7 +2,7 @@
 // scenes would hold, loads the first scene and drives frames. `--frames N` stops after N frames;
 // `--open ShowSettingsWindow` (any UIController.Show... method without parameters) does what the
 // menu button does once the game has started, and prints the windows that are then open;
-// `--lan host` or `--lan join` plays a LAN match (LanPlayer) and stops when it has ended.
+// `--lan host` or `--lan join` plays a LAN match (LanPlayer) and stops in the frame it has ended.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -32,7 +32,7 @@ public static class Program
                 open = "";
                 Debug.Log("Open windows: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<ClosableWindowCtrl>().Select(w => w.name)));
             }
-            if (initRan && lan != null && frame % 50 == 0 && LanPlayer.Step(lan)) break;
+            if (initRan && lan != null && (frame % 50 == 0 || SceneController.instance.warEnded) && LanPlayer.Step(lan)) break;
             System.Threading.Thread.Sleep(1);
         }
     }

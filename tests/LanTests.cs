@@ -47,7 +47,9 @@ public class LanTests
         {
             string[] lost = Seen(own, "lost unit").Select(g => g.Key).ToArray();
             Assert.Subset(Seen(other, "killed enemy").Select(g => g.Key).ToHashSet(), lost.ToHashSet());
-            Assert.EndsWith(", deaths " + lost.Length, own.Split('\n').Single(line => line.StartsWith("LAN: match ended")).Trim());
+            // A unit killed there in the frame that ends the match here is lost after its deaths are shown.
+            int deaths = int.Parse(own.Split('\n').Single(line => line.StartsWith("LAN: match ended")).Trim().Split(' ').Last());
+            Assert.InRange(deaths, lost.Length - 1, lost.Length);
             ILookup<string, string> enemies = Seen(other, "enemy");
             Assert.Contains(Seen(own, "unit"), unit => unit.Count() > 1 && enemies[unit.Key].Count() > 1);
         }
