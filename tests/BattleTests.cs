@@ -33,11 +33,11 @@ public class BattleTests
     }
 
     // Mission 3 at rank 2: the bunker that rank 2 unlocks stands with its gunner, the waves come,
-    // and soldiers sent as courage allows win it.
+    // and soldiers trained to level 2, sent as courage allows, win it.
     [Fact]
     public void MissionThreeWithItsBunkerIsPlayedThroughItsWavesAndWon()
     {
-        SceneController scene = PlayMission("{\"campaign_wins\":2,\"xp\":100}");
+        SceneController scene = PlayMission("{\"campaign_wins\":2,\"xp\":100,\"item_level_56\":2}");
         Assert.Equal("CAMPAIGN_03", scene.stage.missionData.name);
         Game.Until(() => Enemies(74).Any(), 200);
         Assert.Single(Enemies(75));
