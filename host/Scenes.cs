@@ -209,6 +209,8 @@ public static class Scenes
     {
         Animator animator = owner.GetComponent<Animator>() ?? owner.gameObject.AddComponent<Animator>();
         if (owner is ClosableWindowCtrl) animator.clipEndEvents["hide"] = owner is TutorialMessageWindowCtrl ? "OnAnimationEndEvent" : "CloseEvent";
+        // An opened crate's reward item is collected as its open clip ends.
+        if (owner is CrateCollectItemCtrl) animator.clipEndEvents["open"] = "Collect";
         return animator;
     }
 
@@ -246,7 +248,8 @@ public static class Scenes
                 sprite.spriteGroup = new SpriteGroup(n) { spriteSets = new[] { "Idle", "Run", "Attack", "Entry", "FallBack", "FallFront" }
                     .Select(a => new SpriteSet(a, new[] { new Texture2D(1, 1) }, 1, 12, new float[7])).ToArray() };
             template.SetActive(false);
-            return new GameObjectPooler { itemToPool = template, amountToPool = 5 };
+            // The money bonus is not pooled: destroyed on its return, it takes its tap point with it.
+            return new GameObjectPooler { itemToPool = template, amountToPool = own == typeof(MoneyBonusItemPrefabCtrl) ? 0 : 5 };
         }).ToArray();
     }
 

@@ -99,6 +99,8 @@ public class CollectRewardsWindowCtrl : ClosableWindowCtrl {
 					LocalStore.instance.AddBoosterGift(itemId, count);
 				}
 			}
+			// Cleared as the rewards are, so that a later rewards window does not hand them out again.
+			SceneController.instance.earnedGifts = null;
 		}
 
 		Close();

@@ -1283,6 +1283,8 @@ public class Items
                 if (LocalStore.instance.currentRank >= unit.unlockRank)
                 {
                     var currentUnitLevel = LocalStore.instance.GetItemLevel(unitId);
+                    // A unit at the top level has no next level to upgrade to.
+                    if (currentUnitLevel >= GetUnitLevels().Count) continue;
 
                     // Indexed by level number, not by unit: a unit at level 2 reads
                     // GetUnitLevelItem(3), which is list index 2.

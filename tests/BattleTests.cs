@@ -78,7 +78,7 @@ public class BattleTests
     }
 
     // Drag-and-drop items placed by the camera's drag handlers: a mine goes off under an enemy
-    // that walks onto it, and a generator's money bonus, tapped, pays its courage.
+    // that walks onto it, and a generator's money bonus, tapped, pays its courage once.
     [Fact]
     public void ADraggedMineGoesOffUnderAnEnemyAndADraggedGeneratorsBonusIsCollectedByATap()
     {
@@ -106,6 +106,8 @@ public class BattleTests
         int courage = scene.currentCouragePoints;
         tap.OnClickThis();
         Assert.Equal(courage + 30, scene.currentCouragePoints);
+        // The collected bonus takes its tap point with it, so its spot pays nothing again.
+        Game.Until(() => tap == null, 500);
     }
 
     static int UserUnits()
@@ -181,7 +183,7 @@ public class BattleTests
 
     // Mission 2 won for the first time pays its rewards (70 coins, raised to 126) and its gifts:
     // a production pack and the legendary crate, which opens; won again it pays its sub rewards
-    // (23 coins, raised to 42) and no gifts.
+    // (23 coins, raised to 42) and no gifts. The crate pays its rewards, and the gifts are given once.
     [Theory]
     [InlineData(1, 126, true)]
     [InlineData(2, 42, false)]
@@ -200,6 +202,22 @@ public class BattleTests
         Game.Frames(200);
         Assert.Equal(gifts ? 1 : 0, LocalStore.instance.GetBoosterGiftCount(106));
         Assert.Equal(gifts, CrateOpenWindowCtrl.instance != null && CrateOpenWindowCtrl.instance.isActiveAndEnabled);
+        if (!gifts) return;
+
+        // The crate, tapped, pays what it shows (300 coins and 2 fuel) and closes.
+        int fuel = LocalStore.instance.fuelCount;
+        CrateOpenWindowCtrl.instance.OnClickCrate();
+        Game.Until(() => !CrateOpenWindowCtrl.instance.isActiveAndEnabled, 400);
+        Assert.Equal((500 + coins + 300, fuel + 2), (LocalStore.instance.coinCount, LocalStore.instance.fuelCount));
+
+        // The gifts are handed out once: the daily reward's window gives only its own reward.
+        UIController.instance.ShowDailyRewardsWindow();
+        Game.Until(() => DailyRewardsWindowCtrl.instance.MiddleContainer.GetComponentInChildren<DailyRewardItemCtrl>()?.ClaimButton.activeSelf == true, 1000);
+        DailyRewardsWindowCtrl.instance.MiddleContainer.GetComponentInChildren<DailyRewardItemCtrl>().OnClickClaimButton();
+        Game.Until(() => LocalStore.instance.coinCount == 500 + coins + 400, 200);
+        Game.Frames(300);
+        Assert.Equal(1, LocalStore.instance.GetBoosterGiftCount(106));
+        Assert.False(CrateOpenWindowCtrl.instance.isActiveAndEnabled);
     }
 
     // The boss waits on the enemy side: fought with soldiers it dies and its next level is saved;

@@ -48,7 +48,7 @@ public class ShopTests
     }
 
     // The military crate pack (shop item 290) costs 200 coins and opens crate 291: 100 coins
-    // and 20 xp, each collected by a tap on it.
+    // and 20 xp, each collected as it opens, before the window closes.
     [Fact]
     public void ABoughtCrateOpensAndItsRewardsAreCollectedIntoTheSave()
     {
@@ -58,9 +58,7 @@ public class ShopTests
         Object.FindObjectOfType<PurchaseItemWindowCtrl>().OnClickBuyButton();
         Game.Until(() => CrateOpenWindowCtrl.instance != null && CrateOpenWindowCtrl.instance.isActiveAndEnabled, 10);
         CrateOpenWindowCtrl.instance.OnClickCrate();
-        Game.Until(() => Object.FindObjectsOfType<CrateCollectItemCtrl>().Length == 2, 200);
-        foreach (CrateCollectItemCtrl reward in Object.FindObjectsOfType<CrateCollectItemCtrl>()) reward.Collect();
-        Game.Frames(100);
+        Game.Until(() => !CrateOpenWindowCtrl.instance.isActiveAndEnabled, 400);
 
         Assert.Equal(400, PlayerPrefs.GetInt("coin_count", 0));
         Assert.Equal(20, LocalStore.instance.xp);

@@ -81,6 +81,19 @@ public class TroopsTests
         Assert.Equal(200, LocalStore.instance.coinCount);
     }
 
+    // The top level (5) bought shows the soldier at that level with no action left, and the main
+    // menu still refreshes.
+    [Fact]
+    public void TheTopLevelIsBoughtAndLeavesNoActionWhileTheMenusStillRefresh()
+    {
+        UnitsStatsComponentCtrl stats = Select(OpenTroops(2000, ",\"xp\":1700,\"item_level_56\":4"), 56);
+        stats.OnClickActionButton();
+        Assert.Equal(5, LocalStore.instance.GetItemLevel(56));
+        Assert.Contains("(Level 5)", stats.UnitNameText.text);
+        Assert.False(stats.ActionPanel.activeSelf);
+        MainMenuWindowCtrl.instance.Refresh();
+    }
+
     // The machine gunner (59) is hired for 300 coins; until then the deck refuses it.
     [Theory]
     [InlineData(500, true)]
