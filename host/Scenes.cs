@@ -227,7 +227,9 @@ public static class Scenes
         // mission 101's row of waypoints (56.7 long, 0.2 from the clamp) on x 0.
         scene.StageItemBase.CameraClampLeft.localPosition = new Vector3(-28.55f, 0, 0);
         scene.stageItemBGPrefabs = Names("bgpn").Select(n => ((Component)Prefab(typeof(StageItemBgPrefabCtrl), n, false)).gameObject).ToArray();
-        scene.userUnitsPooler.amountToPool = scene.enemyUnitsPooler.amountToPool = 10;
+        // The unit lookups and counts read only the first amountToPool units of a pool, so each pool
+        // holds every unit alive at once; a LAN match has had more than 20 on one side.
+        scene.userUnitsPooler.amountToPool = scene.enemyUnitsPooler.amountToPool = 50;
         scene.sceneItemPrefabsPoolers = Pools<SceneItemPrefabCtrl>(Names("apn"));
         scene.sceneItemSpritesPoolers = Pools<SceneItemSpriteCtrl>(Names("psn"));
         scene.sceneItemUIPooler = Pools<HealthBarPrefabCtrl>(new[] { "HealthBarPrefab" }).Concat(Pools<RaisingTextPrefabCtrl>(new[] { "RaisingTextPrefab" })).ToArray();

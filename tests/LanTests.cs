@@ -42,11 +42,15 @@ public class LanTests
         Assert.Contains("; the result window shows Anna against Ben", hostLog);
 
         // Each side's moves are applied on the other: a unit killed there is lost here and counted
-        // in the deaths, and a unit that passes a trench here passes one, mirrored, there.
+        // in the deaths, a unit lost here was killed there, and a unit that passes a trench here
+        // passes one, mirrored, there.
         foreach ((string own, string other) in new[] { (hostLog, joinerLog), (joinerLog, hostLog) })
         {
             string[] lost = Seen(own, "lost unit").Select(g => g.Key).ToArray();
-            Assert.Subset(Seen(other, "killed enemy").Select(g => g.Key).ToHashSet(), lost.ToHashSet());
+            string[] kills = Seen(other, "killed enemy").Select(g => g.Key).ToArray();
+            Assert.Subset(kills.ToHashSet(), lost.ToHashSet());
+            // Each unit killed there is lost here, but for those killed after this side's match ended.
+            Assert.Equal(kills.TakeWhile(lost.Contains), kills.Where(lost.Contains));
             // A unit killed there in the frame that ends the match here is lost after its deaths are shown.
             int deaths = int.Parse(own.Split('\n').Single(line => line.StartsWith("LAN: match ended")).Trim().Split(' ').Last());
             Assert.InRange(deaths, lost.Length - 1, lost.Length);
