@@ -29,7 +29,7 @@ public class AdController : MonoBehaviour {
 			_androidID = secure.CallStatic <string> ("getString", contentResolver, "android_id");
 		}
 
-		_googleSwitch = (UnityEngine.Random.Range(0,1) == 1);
+		_googleSwitch = (UnityEngine.Random.Range(0,2) == 1);
 	}
 
 	public void InitializeUnityAds () 

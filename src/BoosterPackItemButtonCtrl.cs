@@ -37,7 +37,7 @@ public class BoosterPackItemButtonCtrl: MonoBehaviour {
 		if (_startedUsingBoosterPack) {
 			string minutes = Mathf.Floor(_remainingTime / 60).ToString("00");
 			// Example: 125.4 seconds shows as 02:05.
-			string seconds = (_remainingTime % 60).ToString("00");
+			string seconds = Mathf.Floor(_remainingTime % 60).ToString("00");
 			Text.text = string.Format("{0}:{1}", minutes, seconds);
 		}
 	}

@@ -54,7 +54,7 @@ public class BossItemCtrl : UIBehaviour
     List<Data.UnitLevelItemData> bossLevels = Items.instance.GetBossLevels();
     int levelMax = bossLevels.Count;
     int currentLevel = LocalStore.instance.GetBossLevel(bossId);
-    LevelProgressBar.SetText($"LEVEL {currentLevel}");
+    LevelProgressBar.SetText($"LEVEL {Mathf.Min(currentLevel, levelMax)}");
     // Progress is the current level over the number of levels; for example, level 3 of 10 gives
     // 0.3.
     LevelProgressBar.SetProgress( (float) currentLevel / (float) levelMax);

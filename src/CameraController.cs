@@ -172,7 +172,7 @@ public class CameraController : MonoBehaviour
         _touchCountChanged = false;
 
         int touches = 0;
-        bool fromMouse = true;
+        bool fromMouse = Input.touchCount == 0;
         if(Input.touchCount == 0)
         {
             if(Input.GetMouseButtonDown(0) || Input.GetMouseButton(0))

@@ -76,6 +76,8 @@ public class CrateCollectItemCtrl : MonoBehaviour {
 			LocalStore.instance.xp += count;
 		} else if (itemId == 257) {
 			LocalStore.instance.fuelCount += count;
+		} else if (itemId == 272) {
+			LocalStore.instance.cashCount += count;
 		} else if (itemId == 108 || itemId == 106 || itemId == 107) {
 			LocalStore.instance.AddBoosterGift(itemId, count);
 		}

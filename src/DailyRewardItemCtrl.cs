@@ -53,9 +53,9 @@ public class DailyRewardItemCtrl : MonoBehaviour {
 				int diffHours = _dailyRewardItemData.time / 3600;
 				int diffMin = (_dailyRewardItemData.time % 3600) / 60;
 				int diffSec = (_dailyRewardItemData.time % 3600) % 60;
-				// The TimeSpan mixes a negative hour count with positive minutes and seconds. For
+				// The TimeSpan goes back by the reward's time less 10 seconds. For
 				// a time of 3600 it is -3590 seconds, which leaves 10 seconds on the countdown.
-				collectedTime = collectedTime.Add(new TimeSpan(-diffHours, diffMin, diffSec + 10));
+				collectedTime = collectedTime.Add(new TimeSpan(-diffHours, -diffMin, -diffSec + 10));
 			}
 
 			LocalStore.instance.SetRewardCollected(rewardId, collectedTime);

@@ -9,6 +9,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -264,8 +265,8 @@ public class Data
             string time = Utils.GetString(data, new List<string>() { "A", "atv" });
             if (time != null)
             {
-                attackStartTimeMin = float.Parse(time.Split(':')[0]);
-                attackStartTimeMax = float.Parse(time.Split(':')[1]);
+                attackStartTimeMin = float.Parse(time.Split(':')[0], CultureInfo.InvariantCulture);
+                attackStartTimeMax = float.Parse(time.Split(':')[1], CultureInfo.InvariantCulture);
                 attackCycles = int.Parse(time.Split(':')[2]);
             }
 
@@ -660,22 +661,22 @@ public class Data
             string waveRepeatationTime = Utils.GetString(data, new List<string>() { "C", "wrt" }, "");
             if (string.IsNullOrEmpty(waveRepeatationTime) == false)
             {
-                waveRepeatationTimeMin = float.Parse(waveRepeatationTime.Split(':')[0]);
-                waveRepeatationTimeMax = float.Parse(waveRepeatationTime.Split(':')[1]);
+                waveRepeatationTimeMin = float.Parse(waveRepeatationTime.Split(':')[0], CultureInfo.InvariantCulture);
+                waveRepeatationTimeMax = float.Parse(waveRepeatationTime.Split(':')[1], CultureInfo.InvariantCulture);
             }
 
             string waitTime = Utils.GetString(data, new List<string>() { "C", "wt" }, "");
             if (string.IsNullOrEmpty(waitTime) == false)
             {
-                waitTimeMin = float.Parse(waitTime.Split(':')[0]);
-                waitTimeMax = float.Parse(waitTime.Split(':')[1]);
+                waitTimeMin = float.Parse(waitTime.Split(':')[0], CultureInfo.InvariantCulture);
+                waitTimeMax = float.Parse(waitTime.Split(':')[1], CultureInfo.InvariantCulture);
             }
 
             string wearMaskLogic = Utils.GetString(data, new List<string>() { "C", "wml" }, "");
             if (string.IsNullOrEmpty(wearMaskLogic) == false)
             {
-                wearMaskLogicMin = float.Parse(wearMaskLogic.Split(':')[0]);
-                wearMaskLogicMax = float.Parse(wearMaskLogic.Split(':')[1]);
+                wearMaskLogicMin = float.Parse(wearMaskLogic.Split(':')[0], CultureInfo.InvariantCulture);
+                wearMaskLogicMax = float.Parse(wearMaskLogic.Split(':')[1], CultureInfo.InvariantCulture);
             }
 
             prefabName = Utils.GetString(data, new List<string>() { "C", "pn" }, "");
@@ -1012,10 +1013,10 @@ public class Data
             // are read.
             string[] rectInfo = data["rect"].str.Split(',');
             rect = new Rect();
-            rect.x = float.Parse(rectInfo[0]);
-            rect.y = float.Parse(rectInfo[1]);
-            rect.width = float.Parse(rectInfo[2]);
-            rect.height = float.Parse(rectInfo[3]);
+            rect.x = float.Parse(rectInfo[0], CultureInfo.InvariantCulture);
+            rect.y = float.Parse(rectInfo[1], CultureInfo.InvariantCulture);
+            rect.width = float.Parse(rectInfo[2], CultureInfo.InvariantCulture);
+            rect.height = float.Parse(rectInfo[3], CultureInfo.InvariantCulture);
             textureWidth = (int)data["texture_width"].n;
             textureHeight = (int)data["texture_height"].n;
 
@@ -1351,10 +1352,10 @@ public class Data
             {
                 int maxCount = randomItems[itemId];
                 // The count comes from UnityEngine.Random.Range called with maxCount and half of
-                // it. If the same id is also among the guaranteed items, Add throws.
+                // it. If the same id is also among the guaranteed items, the counts add up.
                 int count = UnityEngine.Random.Range(maxCount, maxCount / 2);
 
-                items.Add(itemId, count);
+                items[itemId] = items.ContainsKey(itemId) ? items[itemId] + count : count;
             }
 
             return items;

@@ -84,7 +84,8 @@ public class DynamicsHelperCtrl : MonoBehaviour {
             {
                 // One direction is chosen for the whole flock.
                 bool goRight = Random.value > 0.5f;
-                for (int i = 0; i < Random.Range(1, 4); i++)
+                int birdsCount = Random.Range(1, 4);
+                for (int i = 0; i < birdsCount; i++)
                 {
                     GameObject birdItem = CreateDynamicItem("BirdItem");
                     birdItem.GetComponent<BirdItemCtrl>().SetData(goRight);
@@ -111,7 +112,7 @@ public class DynamicsHelperCtrl : MonoBehaviour {
 
     public void StartDistantSmoke()
     {
-        Vector3 pos = smokePoints[Random.Range(0, smokePoints.Length - 1)].position;
+        Vector3 pos = smokePoints[Random.Range(0, smokePoints.Length)].position;
         CreateDynamicItem("SmokeItem").transform.localPosition = pos;
     }
 

@@ -299,6 +299,8 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
     public void ResetRangeCirclePosition()
     {
         if (!RangeCircle.gameObject.activeSelf) return;
+        // In artillery mode the circle stays on the officer.
+        if (SceneController.instance.artilleryControllingOfficer != null) return;
 
         var frontUnit = SceneController.instance.GetFrontUnitUser();
 

@@ -3,7 +3,7 @@
  * fills an IOResponse from the JSON fields status, code, message and data, and adds the raw body,
  * headers and texture. Any texture is cached by URL for TryGetTexture. Other end states call the
  * error callback and then the shared OnConnectionFailed hook. RequestGetTexture builds a texture
- * from the response bytes without caching it.
+ * from the response bytes without caching it, and gives null when no image arrived.
  */
 using System;
 using System.Collections.Generic;
@@ -92,6 +92,11 @@ public class IO {
             }
         }) {Timeout = TimeSpan.FromSeconds(10) };
 
+        if (postData != null && methodType != HTTPMethods.Get) {
+            request.SetHeader("Content-Type", "application/json");
+            request.RawData = System.Text.Encoding.UTF8.GetBytes(postData.ToString());
+        }
+
         request.Send();
     }
 
@@ -102,8 +107,11 @@ public class IO {
             // LoadImage replaces this size and format with those of the decoded image.
             Texture2D texture = new Texture2D(0, 0, TextureFormat.ETC2_RGBA8, false);
 
-            texture.LoadImage(resp.Data);
-            texture.Apply();
+            if (req.State == HTTPRequestStates.Finished && texture.LoadImage(resp.Data)) {
+                texture.Apply();
+            } else {
+                texture = null;
+            }
             
             if ( callback != null ) {
                 callback(texture);

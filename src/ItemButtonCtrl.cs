@@ -81,11 +81,11 @@ public class ItemButtonCtrl : MonoBehaviour
 
         // Cost type 151 uses the courage colour and 152 the rage colour; any other type keeps the
         // existing colour.
-        if (_itemData.cost.costType == 151)
+        if (PriceText != null && _itemData.cost.costType == 151)
         {
             PriceText.color = UIController.instance.couragePointsColor;
         }
-        else if (_itemData.cost.costType == 152)
+        else if (PriceText != null && _itemData.cost.costType == 152)
         {
             PriceText.color = UIController.instance.ragePointsColor;
         }

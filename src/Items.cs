@@ -165,6 +165,8 @@ public class Items
             {
                 _config = new JSONObject(data.text, -2, false, false);
             }
+
+            data.Dispose();
         }
 
         // With no config (file absent in the editor or a request error) nothing is filled and the
@@ -583,12 +585,12 @@ public class Items
     }
 
     /// <summary>
-    /// Levels are 1-based; any level equal to or above the list count yields null, and level 0
+    /// Levels are 1-based; any level above the list count yields null, and level 0
     /// throws ArgumentOutOfRangeException.
     /// </summary>
     public UnitLevelItemData GetBossLevelItem(int level)
     {
-        if (level >= _bossLevelItems.Count)
+        if (level > _bossLevelItems.Count)
         {
             return null;
         }

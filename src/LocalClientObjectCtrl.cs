@@ -39,7 +39,7 @@ public class LocalClientObjectCtrl : MonoBehaviour
 		// Waits 0.1 s after emitting the event, before connections and handlers are dropped.
 		yield return new WaitForSeconds(0.1f);
 
-		NetworkServer.DisconnectAll();
+		client.Disconnect();
 		UnRegisterHandlers();
 	}
 

@@ -29,6 +29,7 @@ public class LocalGameWindowCtrl : ClosableWindowCtrl
   //==PROTECTED FIELDS==
   //==PRIVATE FIELDS==
   private int _selectedConnectionIndex;//For list items from ServerDiscovery
+  private string _selectedIPAddress;//Of the host that RefreshUI showed last
 
   //==PUBLIC MEMBERS==
   public override void SetOptions (ClosableWindowOptions options) {
@@ -56,8 +57,10 @@ public class LocalGameWindowCtrl : ClosableWindowCtrl
   public void OnClickHostButton() {
     _CreateServerDiscovery(true);
     ActivateJoinLobbyPage(true);
+    JoinLobbyActionButton.SetActive(true);
     JoinLobbyActionButtonText.text = "Start";
     JoinLobbyActionButtonText.gameObject.SetActive(true);
+    MultiplayerController.instance.opponentConnected = false;
     MultiplayerController.instance.CreateQuickGame(Data.MultiplayerMode.LOCAL_WIFI,true);
     MultiplayerController.instance.UpdateUsers();
   }
@@ -94,6 +97,7 @@ public class LocalGameWindowCtrl : ClosableWindowCtrl
     MultiplayerController.instance.localMultiplayerConnectedIP = ServerDiscovery.connectionList[_selectedConnectionIndex].ipAddress;
     MultiplayerController.instance.localMultiplayerOpponentName = ServerDiscovery.connectionList[_selectedConnectionIndex].name;
     MultiplayerController.instance.opponentConnected = true;
+    MultiplayerController.instance.isHost = false;
     MultiplayerController.instance.CreateQuickGame(Data.MultiplayerMode.LOCAL_WIFI,false);
     MultiplayerController.instance.UpdateUsers();
   }
@@ -101,16 +105,13 @@ public class LocalGameWindowCtrl : ClosableWindowCtrl
   public void UpdateConnectionInfos(ServerDiscovery.ConnectionInfo[] list) {
     // Keeps the same host selected across refreshes by matching its IP. For example, if the
     // selected host moves from index 2 to index 0 in the new list, the index becomes 0; if the
-    // host is gone, it falls back to 0. The old IP is read from the current connectionList, and
-    // RefreshUI then indexes connectionList with the new index, so connectionList must hold the
-    // new entries by then.
-    int oldConnectionIndex = _selectedConnectionIndex;
+    // host is gone, it falls back to 0. RefreshUI then indexes connectionList with the new index,
+    // so connectionList must hold the new entries by then.
     _selectedConnectionIndex = 0;
     if (ServerDiscovery.connectionList != null && ServerDiscovery.connectionList.Length > 0) {
-      //We are refreshing list. Save old selected item
-      string oldSelectedIPAddress = ServerDiscovery.connectionList[oldConnectionIndex].ipAddress;
+      //We are refreshing list. Keep old selected item
       for (int i = 0; i < list.Length; i++) {
-        if (list[i].ipAddress == oldSelectedIPAddress) {
+        if (list[i].ipAddress == _selectedIPAddress) {
           _selectedConnectionIndex = i;
         }
       }
@@ -124,6 +125,7 @@ public class LocalGameWindowCtrl : ClosableWindowCtrl
     FoundedPlayersCountText.text = "FOUND "+listCount+" PLAYERS";
     if (listCount > 0) {
       PlayerNameText.text = ServerDiscovery.connectionList[_selectedConnectionIndex].name;
+      _selectedIPAddress = ServerDiscovery.connectionList[_selectedConnectionIndex].ipAddress;
     }
     else
       PlayerNameText.text = "(LOOKING FOR PLAYERS)";

@@ -379,6 +379,9 @@ public class LocalStore
     }
     public void SetAllTroopsData(JSONObject data)
     {
+        if (data == null)
+            return;
+
         //hired data and levels
         int[] allTroops = Items.instance.GetMarketItem(159).GetItems();
 
@@ -492,9 +495,9 @@ public class LocalStore
         DateTime dt = DateTime.Now;
         dt = dt.Subtract(TimeSpan.FromSeconds(elapsedTime));
 
-        // Saved as a local, culture-formatted DateTime string and read back with
+        // Saved as a local, culture-independent DateTime string and read back with
         // DateTime.TryParse.
-        SetData("fuel_production_start_time", dt.ToString());
+        SetData("fuel_production_start_time", dt.ToString("s"));
         if (!isLoadingUser)
             OnChangedUserData();
     }
@@ -524,7 +527,7 @@ public class LocalStore
     public void SetRewardCollected(int rewardId, DateTime dateTime)
     {
         string key = "daily_reward_" + rewardId.ToString();
-        SetData(key, dateTime.ToString());
+        SetData(key, dateTime.ToString("s"));
 
         if (!isLoadingUser)
             OnChangedUserData();
@@ -542,7 +545,7 @@ public class LocalStore
             int h = rewardItem.time / 3600;
             int m = (rewardItem.time % 3600) / 60;
             int s = (rewardItem.time % 3600) % 60;
-            dt = dt.Add(new TimeSpan(-h, m, s + 10)); //10 sec is to load main menu and notification will appear in a second
+            dt = dt.Add(new TimeSpan(-h, -m, -s + 10)); //10 sec is to load main menu and notification will appear in a second
         }
         return dt;
     }
@@ -944,6 +947,9 @@ public class LocalStore
         JSONObject bossData = Utils.GetObject(data, new List<string> { "boss_wins" }, null);
         SetAllBossData(bossData);
 
+        JSONObject truckData = Utils.GetObject(data, new List<string> { "truck" }, null);
+        SetAllTruckData(truckData);
+
         JSONObject troopsData = Utils.GetObject(data, new List<string> { "troops_data" }, null);
         SetAllTroopsData(troopsData);
 
@@ -1058,6 +1064,18 @@ public class LocalStore
 
         return json;
     }
+    public void SetAllTruckData(JSONObject data)
+    {
+        if (data == null)
+            return;
+
+        SelectTruck(Utils.GetInt(data, new List<string> { "selected" }, -1));
+        foreach (int itemId in Items.instance.GetMarketItem(260).GetItems())
+        {
+            string levelKey = "item_level_" + itemId.ToString();
+            SetItemLevel(itemId, Utils.GetInt(data["levels"], new List<string> { levelKey }, 0));
+        }
+    }
     #endregion
 
     #region Tutorial Tooltips
@@ -1111,7 +1129,7 @@ public class LocalStore
 
         foreach (string tooltipKey in tutorialToolTipKeys)
         {
-            if (data.keys.Contains(tooltipKey))
+            if (data.keys != null && data.keys.Contains(tooltipKey))
             {
                 SetData("tutorial_tooltip_" + tooltipKey, 1);
             }

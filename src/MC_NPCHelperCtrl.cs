@@ -61,7 +61,7 @@ public class MC_NPCHelperCtrl
     int _lastOpenedTrenchIndex;
     /// <summary>
     /// Set from outside; while it is true and no mask is active, _Decide picks the mask instead of
-    /// its random choice.
+    /// its random choice, from difficulty 3 upward.
     /// </summary>
     public bool isMaskNeeded;
 
@@ -194,7 +194,7 @@ public class MC_NPCHelperCtrl
             return;
         }
         int randomItemId = _itemIDs[UnityEngine.Random.Range(0, _itemIDs.Length)];
-        if (isMaskNeeded && !_isMaskActivated)
+        if (isMaskNeeded && !_isMaskActivated && _difficultyLevel >= 3)
         {
             randomItemId = (int)EventIDs.MASK;
         }
@@ -205,7 +205,7 @@ public class MC_NPCHelperCtrl
             _lastOpenedTrenchIndex -= 1;
             if (_lastOpenedTrenchIndex < 0)
             {
-                _lastOpenedTrenchIndex = SceneController.instance.stage.WaypointsHelper.Trenches.Length;
+                _lastOpenedTrenchIndex = SceneController.instance.stage.WaypointsHelper.Trenches.Length - 1;
             }
             SceneController.instance.OpenTrenchEnemy(_lastOpenedTrenchIndex);
             return;
@@ -270,6 +270,7 @@ public class MC_NPCHelperCtrl
             if (randomItemId == (int)EventIDs.MASK)
             {
                 UseMask();
+                _moneyResource -= itemData.cost.cost;
             }
             else
             {
@@ -281,8 +282,10 @@ public class MC_NPCHelperCtrl
                 }
                 if (randomItemId == (int)EventIDs.GAS)
                 {
-                    // Gas lands on the trench recorded in stage.occuppiedTrenchEnemy.
-                    position = SceneController.instance.stage.WaypointsHelper.Trenches[SceneController.instance.stage.occuppiedTrenchEnemy].transform.position;
+                    // Gas lands on the trench recorded in stage.occuppiedTrenchEnemy, or on the
+                    // last one while the enemy holds none.
+                    int trenchIndex = Mathf.Min(SceneController.instance.stage.occuppiedTrenchEnemy, SceneController.instance.stage.WaypointsHelper.Trenches.Length - 1);
+                    position = SceneController.instance.stage.WaypointsHelper.Trenches[trenchIndex].transform.position;
                 }
                 SceneItemBaseCtrl item = SceneController.instance.AddSceneItem(randomItemId, null, true, position);
                 // New units take the current mask state, so units spawned while a mask is active
@@ -303,7 +306,7 @@ public class MC_NPCHelperCtrl
         List<SceneItemBaseCtrl> aircrafts = SceneController.instance.GetUserUnits((int)EventIDs.SOLDIER);
         if (aircrafts.Count > 0)
         {
-            position = aircrafts[UnityEngine.Random.Range(0, aircrafts.Count - 1)].GetPosition();
+            position = aircrafts[UnityEngine.Random.Range(0, aircrafts.Count)].GetPosition();
         }
         return position;
     }

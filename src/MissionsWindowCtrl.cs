@@ -112,7 +112,10 @@ public class MissionsWindowCtrl : ClosableWindowCtrl
       list = data
     });
     // Scrolls the list back to the mission that was selected before the re-render.
-    FocusToItem(selectedItem);
+    if (selectedItem != null)
+    {
+      FocusToItem(selectedItem);
+    }
   }
 
   public void RenderBosses()
@@ -254,7 +257,7 @@ public class MissionsWindowCtrl : ClosableWindowCtrl
   {
     // The win check here applies in every environment, unlike the production-only check in
     // OnClickMissionItem.
-    if (selectedItem.mission > LocalStore.instance.campaignWins + 1)
+    if (selectedItem == null || selectedItem.mission > LocalStore.instance.campaignWins + 1)
     {
       return;
     }
@@ -290,7 +293,7 @@ public class MissionsWindowCtrl : ClosableWindowCtrl
     {
       multiplier = Utils.GetFloat(costData.data, new List<string> { "data", "C", "v" }, 0f);
     }
-    if (SceneController.instance.currentMissionType == MissionType.CAMPAIGN)
+    if (selectedItem != null && SceneController.instance.currentMissionType == MissionType.CAMPAIGN)
     {
       int missionCount = selectedItem.mission;
       // Only runs when the selected mission is beyond the last win and below 100.
@@ -310,7 +313,7 @@ public class MissionsWindowCtrl : ClosableWindowCtrl
           // mission.
           LocalStore.instance.campaignWins = i;
 
-          TutorialItemData tutorialItem = Items.instance.GetTutorialItem(missionCount);
+          TutorialItemData tutorialItem = Items.instance.GetTutorialItem(i);
           if (tutorialItem != null)
           {
             LocalStore.instance.MarkTutorialAsPlayed(tutorialItem.itemId);

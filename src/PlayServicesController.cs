@@ -291,6 +291,8 @@ public class PlayServicesController : MonoBehaviour
     /// </summary>
     private IEnumerator LoadDataFromCloudRoutin(Action<string> callback)
     {
+        // A pending save still uses isProcessing and loadedData, so it finishes first.
+        while (isProcessing) yield return null;
         isProcessing = true;
         // Reset so that a successful read with no bytes leaves null, which Synchronize treats as
         // "no cloud save yet".

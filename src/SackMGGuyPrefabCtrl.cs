@@ -20,8 +20,8 @@ public class SackMGGuyPrefabCtrl : SceneItemPrefabCtrl
     {
         _parent = GetComponentInParent<SceneItemBaseCtrl>();
 
-        // The spawn is delayed, so the IDLE set just below reaches only this unit and not the
-        // helper.
+        // The spawn is delayed, so the IDLE set just below reaches the helper only once it has
+        // spawned.
         StartCoroutine(_InstantiateSackMGGuyController());
 
         SetState(Data.State.IDLE);
@@ -53,6 +53,7 @@ public class SackMGGuyPrefabCtrl : SceneItemPrefabCtrl
 
         _sackMGGuyController = SceneController.instance.AddSceneItem(74, null, true, SackMGGuyControllerPosition.position);
         _sackMGGuyController.RenderHelper.prefabInstance.SetSortingOrder(_parent.RenderHelper.sortingOrder);
+        _sackMGGuyController.RenderHelper.SetState(_currentState);
         // The helper's lifetime is tied to the owner, so it does not stay on the field after the
         // owner dies.
         _parent.OnItemKilledEvent += () =>

@@ -36,6 +36,7 @@ public class ScaleWidthCamera : MonoBehaviour {
 
     public void Refresh()
     {
+        if (MainCamera == null) return;
 
         // The float cast keeps targetWidth / Screen.width from truncating. Example: 640 on a 1080
         // by 1920 screen gives h 1138, orthographicSize 5.69 and camera y 2.845.

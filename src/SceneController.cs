@@ -44,7 +44,7 @@ public class SceneController : MonoBehaviour {
     public GameObject[] dynamicsItemPrefabs;
 	/// <summary>
 	/// currentMission holds a campaign id or a boss id depending on this type; LoadCampaign and
-	/// LoadBoss do not set the type, so callers must set it before loading.
+	/// LoadBoss set both.
 	/// </summary>
 	[HideInInspector] public MissionType currentMissionType;
 	[HideInInspector] public int currentMission;
@@ -889,9 +889,10 @@ public class SceneController : MonoBehaviour {
     }
 	/// <summary>
 	/// The stage is built before InitLoadMission resets pools and resources, and currentMissionType
-	/// must already be CAMPAIGN because InitLoadMission reads it for the starting courage.
+	/// is set first because InitLoadMission reads it for the starting courage.
 	/// </summary>
 	public void LoadCampaign(int campaignId){
+		currentMissionType = MissionType.CAMPAIGN;
 		currentMission = campaignId;
         UIController.instance.ShowMissionLoadingWindow(campaignId);
         _LoadCampaignStage (campaignId);
@@ -903,6 +904,7 @@ public class SceneController : MonoBehaviour {
 	/// records the boss's name.
 	/// </summary>
 	public void LoadBoss(int bossId){
+		currentMissionType = MissionType.BOSSES;
 		currentMission = bossId;
 		UIController.instance.ShowMissionLoadingWindow(bossId);
 		_LoadBossStage (bossId);
@@ -1095,8 +1097,8 @@ public class SceneController : MonoBehaviour {
     /// <summary>
     /// The warEnded guard lets only the first of Victory or Defeated take effect. Rewards and gifts
     /// come from mission data. campaignWins only grows, and only for non-multiplayer missions below
-    /// 100. A boss win raises that boss's level, clamped to the number of boss levels: level 3 of 5
-    /// becomes 4, while level 5 stays 5.
+    /// 100. A boss win raises that boss's level, clamped to one past the last boss level: level 3
+    /// of 5 becomes 4, and level 5 becomes 6, which marks the boss as completed.
     /// </summary>
     public void Victory(){
 		if (warEnded) {
@@ -1125,7 +1127,7 @@ public class SceneController : MonoBehaviour {
         {
             int level = LocalStore.instance.GetBossLevel(currentMission);
             level++;
-            level = Mathf.Clamp(level, 1, Items.instance.GetBossLevels().Count);
+            level = Mathf.Clamp(level, 1, Items.instance.GetBossLevels().Count + 1);
             LocalStore.instance.SetBossLevel(currentMission, level);
         }
 	}
@@ -1391,11 +1393,6 @@ public class SceneController : MonoBehaviour {
 	/// </summary>
 	void _OnOfficerKilledEvent(){
 		ExitArtillery ();
-		if (artilleryControllingOfficer != null) {
-			artilleryControllingOfficer.OnItemKilledEvent -= _OnOfficerKilledEvent;
-            artilleryControllingOfficer.OnItemMovedEvent -= _OnOfficerMovedEvent;
-            artilleryControllingOfficer = null;
-		}
 	}
 
 	void _OnOfficerMovedEvent(){
@@ -1413,12 +1410,17 @@ public class SceneController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Stops a pending delay so the flag cannot turn back on after exiting.
+	/// Stops a pending delay so the flag cannot turn back on after exiting, and releases the officer.
 	/// </summary>
 	public void ExitArtillery (){
 		isOnArtilleryMode = false;
 		if (_OnArtilleryModeCoroutine != null) {
 			StopCoroutine (_OnArtilleryModeCoroutine);
+		}
+		if (artilleryControllingOfficer != null) {
+			artilleryControllingOfficer.OnItemKilledEvent -= _OnOfficerKilledEvent;
+            artilleryControllingOfficer.OnItemMovedEvent -= _OnOfficerMovedEvent;
+            artilleryControllingOfficer = null;
 		}
         GameOverlayWindowCtrl.instance.OnExitArtilleryMode();
     }
@@ -1510,6 +1512,9 @@ public class SceneController : MonoBehaviour {
 			isGasAttackEnemy = false;
 		} else {
 			isGasAttackUser = false;
+			if (isOnMultiplayerMode && MultiplayerController.instance.mode == MultiplayerMode.NPC) {
+				MultiplayerController.instance.npcHelper.isMaskNeeded = false;
+			}
 		}
 	}
     #endregion
@@ -1668,7 +1673,7 @@ public class SceneController : MonoBehaviour {
         }
         if (_allowedDragAndDropPosition && _readyDropUnit != -1 && Items.instance.GetSceneItemById(_readyDropUnit).dragRangeFromFrontUnit) {
             SceneItemBaseCtrl frontUnit = GetFrontUnitUser();
-            if(_specialItemData == null)
+            if(_specialItemData == null || _specialItemData.itemId != _readyDropUnit)
             {
                 _specialItemData = Items.instance.GetSceneItemById(_readyDropUnit);
             }

@@ -133,6 +133,9 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
         _isAttackStartedForBuilding = false;
         _doAttackForAttackBuildingCoroutine = null;
 
+        _isAttackStartedForUserArtillery = false;
+        _doAttackForUserArtilleryCoroutine = null;
+
         _isAttackStartedForAircraft = false;
         _doAttackForAircraftCoroutine = null;
 
@@ -856,7 +859,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
         if (_parent.itemData.splashAttackRadiusSpeed > 0)
         {
             // A growing barrage widens its radius each frame, and that radius is passed to
-            // DoSplashAttackOnPoint without a cap.
+            // DoSplashAttackOnPoint capped at splashAttackRadius.
             _radius += Time.deltaTime * _parent.itemData.splashAttackRadiusSpeed;
         }
         // A shell lands only once every hitSpeed seconds.
@@ -869,7 +872,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
             _parent.PlayAttackEffects();
             _lastHitTime = Time.time;
             float radiusTemp = Mathf.Clamp(_radius, 0, _parent.itemData.splashAttackRadius);
-            DoSplashAttackOnPoint(point, _radius, true);
+            DoSplashAttackOnPoint(point, radiusTemp, true);
             // Each shell counts as one cycle, so attackCycles limits how many times
             // UpdateAttackForUserArtillery may start a new barrage.
             _attackCycle += 1;

@@ -155,6 +155,7 @@ public class SceneItemBaseCtrl : MonoBehaviour
         // Set before any trench is reached, then replaced in OnUserUnitReachedTrench or
         // OnEnemyUnitReachedTrench.
         currentTrenchIndex = isEnemy ? 999 : -1;
+        OnItemMovedEvent = null;
         SetPosition(position);
         lastAimedTime = 0.0f;
         waitingToUnload = false;
@@ -170,6 +171,7 @@ public class SceneItemBaseCtrl : MonoBehaviour
         // Clearing the delegate first drops the handler an earlier SetData added, leaving one
         // trench handler that matches the side.
         WalkHelper.OnReachedTrench = null;
+        WalkHelper.OnReachedGuardPosition = null;
 
         if(isEnemy)
         {
@@ -200,7 +202,6 @@ public class SceneItemBaseCtrl : MonoBehaviour
 
         isMaskActivated = false;
         OnItemKilledEvent = null;
-        OnItemMovedEvent = null;
         _attackFxs = null;
         isTrenchOpenForMultiplayer = false;
 

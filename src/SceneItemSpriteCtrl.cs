@@ -358,7 +358,7 @@ public class SceneItemSpriteCtrl : MonoBehaviour {
 		
 		// Returns when the frame has not changed, so the UVs are only rewritten when a new frame
 		// is due.
-		if (spriteGroup == null && _currentSpriteSet == null || frame == _currentFrame)
+		if (spriteGroup == null && _currentSpriteSet == null || frame != -1 && frame == _currentFrame)
 			return;
 
 		if (frame == -1) {

@@ -19,7 +19,8 @@ public class SceneItemWalkHelperCtrl : MonoBehaviour {
     public bool isWalking = false; 
 
     /// <summary>
-    /// Starts at ±999999 so the guard callback cannot fire until the guard position is set.
+    /// Starts at ±999999, behind the unit, so the first guard position that SetData assigns lies
+    /// ahead of it and is accepted.
     /// </summary>
     public float guardPositionX;
     public bool walkStarted;

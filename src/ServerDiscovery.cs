@@ -3,7 +3,7 @@
  * heard recently. As a client, it adds each new sender address and pushes back its expiry on every
  * repeat broadcast. A coroutine drops entries not heard within _timeout seconds. Each change
  * rebuilds connectionList and passes it to LocalGameWindowCtrl if one exists. SetAsServer stops
- * that cleanup and broadcasts instead.
+ * the listening and that cleanup and broadcasts instead.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -66,6 +66,9 @@ public class ServerDiscovery : NetworkDiscovery
 	{
 		if (_CleanupExpiredEntriesCoroutine != null)
 			StopCoroutine(_CleanupExpiredEntriesCoroutine);
+
+		if (isClient)
+			StopBroadcast();
 	}
 
 	public IEnumerator CleanupExpiredEntries()

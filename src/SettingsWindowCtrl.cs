@@ -192,8 +192,8 @@ public class SettingsWindowCtrl : ClosableWindowCtrl {
     }
 
     public void OnClickTest2Button() {
-        DateTime startTime = System.DateTime.Now;
-        DateTime.TryParse(PlayerPrefs.GetString("test_time"), out startTime);
+        DateTime startTime;
+        if (!DateTime.TryParse(PlayerPrefs.GetString("test_time"), out startTime)) startTime = System.DateTime.Now;
         
         // Logs the seconds component (0–59) of the elapsed time taken mod 10; for example, 1
         // minute 37 seconds logs 7.

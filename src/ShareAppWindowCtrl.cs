@@ -1,7 +1,7 @@
 /*
  * Offers a reward for sharing the app. On opening, it reads the reward amount from the game config
  * item and shows it. The share button starts a coroutine that opens the Android share chooser
- * (skipped in the editor) and waits until the application reports focus again. It then credits the
+ * and waits until the app reports focus again (both skipped in the editor). It then credits the
  * reward through SceneController, refreshes the main menu and closes. Close always stores the
  * "shared_app" flag and notifies the local store, so the flag is also set when the window is
  * closed without sharing.
@@ -27,8 +27,8 @@ public class ShareAppWindowCtrl : ClosableWindowCtrl {
     /// </summary>
     int _rewardCount = 0;
     /// <summary>
-    /// Updated only by OnApplicationFocus and polled by the share coroutine to detect the return to
-    /// the app.
+    /// Reset as a share starts, updated by OnApplicationFocus and polled by the share coroutine to
+    /// detect the return to the app.
     /// </summary>
     bool isFocus = false;
     /// <summary>
@@ -90,9 +90,9 @@ public class ShareAppWindowCtrl : ClosableWindowCtrl {
         string subject = "Best Military strategy game!";
         string body = "Play this strategic military game for free. Get WarTroops from the link below. \n\nEnjoy! \nhttps://play.google.com/store/apps/details?id=com.dralevia.wartroops&hl=en";
         isProcessing = true;
+        isFocus = Application.isEditor;
 
-        // In the editor no intent is sent, but the coroutine still waits for focus and then grants
-        // the reward.
+        // In the editor no intent is sent and no focus is lost, so the reward is granted at once.
         if (!Application.isEditor) {
             AndroidJavaClass intentClass = new AndroidJavaClass("android.content.Intent");
             AndroidJavaObject intentObject = new AndroidJavaObject("android.content.Intent");
@@ -106,7 +106,7 @@ public class ShareAppWindowCtrl : ClosableWindowCtrl {
             currentActivity.Call("startActivity", chooser);
         }
 
-        // WaitUntil checks isFocus every frame. The coroutine resumes only after
+        // WaitUntil checks isFocus every frame. On a device the coroutine resumes only after
         // OnApplicationFocus has reported true, meaning the player came back from the chooser.
         yield return new WaitUntil(() => {
             return isFocus;

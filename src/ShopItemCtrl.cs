@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine.EventSystems;
 using TMPro;
 
@@ -45,9 +46,9 @@ public class ShopItemCtrl : UIBehaviour {
         ResourceIcon.gameObject.SetActive(shopItemData.cost.costType != 274);
 
         if (product != null && shopItemData.cost.costType == 274) {
-            // Takes only the first character of the localized price; for "$4.99" this shows "$",
+            // Takes what stands before the localized price's first digit; for "$4.99" this shows "$",
             // and the cost text below shows "4.99".
-            PriceStringText.text = product.metadata.localizedPriceString.Substring(0, 1);
+            PriceStringText.text = Regex.Match(product.metadata.localizedPriceString, @"^\D*").Value;
         } else {
             // Non-274 cost types, and type 274 without a product, look up the resource item for
             // the cost type to get the icon sprite.
@@ -56,9 +57,9 @@ public class ShopItemCtrl : UIBehaviour {
         }
 
         if (product != null) {
-            // Whenever a product exists, the cost text is the localized price after its first
-            // character. Without a product it shows the configured cost number.
-            CostText.text = product.metadata.localizedPriceString.Substring(1);
+            // Whenever a product exists, the cost text is the localized price from its first
+            // digit on. Without a product it shows the configured cost number.
+            CostText.text = Regex.Replace(product.metadata.localizedPriceString, @"^\D*", "");
         } else {
             CostText.text = shopItemData.cost.cost.ToString();
         }

@@ -34,9 +34,13 @@ public class ShopWindowCtrl : ClosableWindowCtrl {
         }
             
 
-        // The handler is added on every SetOptions call, and each subscription triggers another
-        // Refresh when initialization fires.
+        // Removed first, so a reopened window holds one subscription.
+        IAPController.instance.OnInitializedEvent -= OnInitializedEvent;
         IAPController.instance.OnInitializedEvent += OnInitializedEvent;
+    }
+
+    void OnDestroy() {
+        IAPController.instance.OnInitializedEvent -= OnInitializedEvent;
     }
 
     public void Refresh() {

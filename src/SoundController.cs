@@ -155,7 +155,7 @@ public class SoundController : MonoBehaviour
 		if (!isSoundEffectsOn) return;
 		if (string.IsNullOrEmpty(name)) return;
 
-		// On Android the tap sound goes through the native pool, so PlaySound's loop and volume
+		// On Android the tap sound goes through the native pool, so PlaySound's loop
 		// handling is not applied to it.
 		if (Application.platform == RuntimePlatform.Android && name == "button_tap")
         {
@@ -194,7 +194,7 @@ public class SoundController : MonoBehaviour
 		int soundId;
 		if (_soundFileIDMap.TryGetValue(name, out soundId))
         {
-			AndroidNativeAudio.play(soundId, 1.0f, -1.0f, 1, 0, 1.0f);
+			AndroidNativeAudio.play(soundId, volume, -1.0f, 1, 0, 1.0f);
 		}
 	}
 

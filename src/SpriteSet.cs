@@ -154,6 +154,7 @@ public class SpriteSet {
 		this.posY = (int)rect.y;
 		this.width = originalWidth;
 		this.height = originalHeight;
+		_InitPositions ();
 		// Clears every pixel to transparent so padding and unused cells carry nothing from the new
 		// texture.
 		for (int i = 0; i < packedTexture.width; i++) {
@@ -234,7 +235,7 @@ public class SpriteSet {
 			}
 		}
 
-		return new Rect (minX, minY, maxX - minX, maxY - minY);
+		return new Rect (minX, minY, maxX - minX + 1, maxY - minY + 1);
 	}
 
 	private void _CropImages(Rect rect){

@@ -375,7 +375,7 @@ public class StageItemBaseCtrl : MonoBehaviour
 	/// Sums hitPoints plus cruelness of player foot units within 1 unit of positionX along x.
 	/// Example: units at 10.3 and 10.9 count for positionX 10, and one at 12 does not. For items
 	/// with dragRangeFromFrontUnit, a positionX left of the enemy front unit minus item 195's
-	/// radius skips every unit and scores 0.
+	/// radius skips every unit and scores 0; with no enemy out, the end point is the front.
 	/// </summary>
 	float _GetEnemyWeightageAtPosition(float positionX, int forUnit)
 	{
@@ -392,7 +392,7 @@ public class StageItemBaseCtrl : MonoBehaviour
 			if (SceneController.instance.userUnitsPooler.pooledItems [i].gameObject.activeInHierarchy && !SceneController.instance.userUnitsPooler.pooledItems [i].waitingToUnload) {
 				SceneItemBaseCtrl unit = SceneController.instance.userUnitsPooler.pooledItems [i];
 				if (!unit.itemData.dragAndDrop && !unit.itemData.isVehicle) {
-					if (forItemData.dragRangeFromFrontUnit && positionX < frontUnit.currentPositionX - sandbagsData.radius) {
+					if (forItemData.dragRangeFromFrontUnit && positionX < (frontUnit != null ? frontUnit.currentPositionX : WaypointsHelper.EndPoint.position.x) - sandbagsData.radius) {
 						continue;
 					}
 					if (Mathf.Abs (unit.currentPositionX - positionX) <= 1f) {
@@ -404,17 +404,18 @@ public class StageItemBaseCtrl : MonoBehaviour
 		return weightage;
 	}
 
-	int _GetUsableAttackUnitId()
+	int _GetUsableAttackUnitId(List<int> rejectedIds = null)
 	{
 		// Builds a weighted pool: each NPC unlocked at the current rank appears probablility × 100
 		// times, truncated, so 0.3 gives 30 entries.
 		int[] units = Items.instance.GetNPCList ();
 		List<int> avaibleList = new List<int>();
+		rejectedIds = rejectedIds ?? new List<int>();
 
 		for (int i = 0; i < units.Length; i++) {
 			int unitId = units [i];
 			SceneItemData data = Items.instance.GetSceneItemById (unitId);
-			if (data.npcUnlockRank <= LocalStore.instance.currentRank) {
+			if (data.npcUnlockRank <= LocalStore.instance.currentRank && !rejectedIds.Contains (unitId)) {
 				int prob = (int) (data.probablility * 100);
 				for (int j = 0; j < prob; j++) {
 					avaibleList.Add (unitId);
@@ -424,7 +425,9 @@ public class StageItemBaseCtrl : MonoBehaviour
 
 		int index = -1;
 		if (avaibleList.Count > 0) {
-			index = avaibleList [UnityEngine.Random.Range (0, avaibleList.Count - 1)];
+			index = avaibleList [UnityEngine.Random.Range (0, avaibleList.Count)];
+		} else {
+			return -1;
 		}
 
 		SceneItemData sceneItemData = Items.instance.GetSceneItemById (index);
@@ -453,9 +456,10 @@ public class StageItemBaseCtrl : MonoBehaviour
 		if (canUse) {
 			_npcItemLastUsedTimes [index] = Time.time;
 		} else {
-			// On rejection it draws again by recursion until some item passes the cooldown and
-			// limits.
-			return _GetUsableAttackUnitId ();
+			// On rejection it draws again among the others, until some item passes the cooldown and
+			// limits or none is left.
+			rejectedIds.Add (index);
+			return _GetUsableAttackUnitId (rejectedIds);
 		}
 		return index;
 	}
@@ -553,7 +557,7 @@ public class StageItemBaseCtrl : MonoBehaviour
 		}
 		return (SceneController.instance.isOnMultiplayerMode
 			&& MultiplayerController.instance.mode == MultiplayerMode.NPC
-			&& (IsTrenchOccuppiedEnemy (trenchIndex - 2) || temporaryOpenedTrench == trenchIndex));
+			&& (IsTrenchOccuppiedEnemy (trenchIndex - 2) || temporaryOpenedTrenchEnemy == trenchIndex));
 	}
 
 	public void OpenTrench (int trenchIndex)

@@ -34,7 +34,7 @@ public class TimeJobs
 		{
 			JobData job = jobs[i];
 
-			if(Time.time >= job.startTime)
+			if(Time.realtimeSinceStartup >= job.startTime)
 			{
 				float endTime = Time.realtimeSinceStartup - job.startTime;
 

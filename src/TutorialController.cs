@@ -32,6 +32,7 @@ public class TutorialController : MonoBehaviour
 	private ItemButtonCtrl _soldierButton;
 	private TrenchActionButtonCtrl _trenchActionButton;
 	private int _soldierButtonClickCount;
+	private SceneItemBaseCtrl _firstUnit;
 	/// <summary>
 	/// The latest enemy dropped by a tutorial; the intro waits for its first such enemy to be
 	/// killed.
@@ -233,7 +234,8 @@ public class TutorialController : MonoBehaviour
 
 		_soldierButton.GetComponent<Button>().onClick.RemoveListener(OnClickSoldierButtonListener);
 
-		SceneController.instance.lastDroppedUnit.WalkHelper.OnReachedTrench += OnFirstUnitReachedTrench;
+		_firstUnit = SceneController.instance.lastDroppedUnit;
+		_firstUnit.WalkHelper.OnReachedTrench += OnFirstUnitReachedTrench;
 
 		GameOverlayWindowCtrl.instance.ShowMoneyResourcePanel(true);
 
@@ -244,9 +246,7 @@ public class TutorialController : MonoBehaviour
 
 	public void OnFirstUnitReachedTrench(int trench)
 	{
-		// Unsubscribes from lastDroppedUnit, so that field must still hold the unit that was
-		// subscribed to.
-		SceneController.instance.lastDroppedUnit.WalkHelper.OnReachedTrench -= OnFirstUnitReachedTrench;
+		_firstUnit.WalkHelper.OnReachedTrench -= OnFirstUnitReachedTrench;
 
 		_trenchActionButton = GameOverlayWindowCtrl.instance.GetTrenchActionButton(0);
 		_trenchActionButton.GetComponent<Button>().onClick.AddListener(OnClickTrenchActionButtonListener);
@@ -275,6 +275,8 @@ public class TutorialController : MonoBehaviour
 
 		UIController.instance.ShowTutorialWindow("Courage Points", "Courage accumulates automatically.\nSpend it to hire units.", "courage_resource_thumb");
 		TutorialWindowCtrl.instance.OnClose += () => {
+			TutorialWindowCtrl.instance.OnClose = null;
+
 			// When the window closes, two more half-health enemies drop and intro id 112 is marked
 			// as played.
 			for (int i = 0; i < 2; ++i)

@@ -248,12 +248,12 @@ public class UIController : MonoBehaviour
         // Log messages are also discarded during the tutorial, not stored for later.
         if (TutorialController.instance.isTutorialPlaying) { return; }
 
-        // Caps the log at three entries: when three children are present, the one at index 2 is
+        // Caps the log at three entries: every child from index 2 on is
         // destroyed before the new one is added. Example: with A, B, C shown, a priority message D
         // removes C and ends up as D, A, B.
-        if (MessageLogContainer.transform.childCount == 3)
+        for (int i = 2; i < MessageLogContainer.transform.childCount; i++)
         {
-            Destroy(MessageLogContainer.transform.GetChild(2).gameObject);
+            Destroy(MessageLogContainer.transform.GetChild(i).gameObject);
         }
 
         // This local named instance hides the static field of the same name inside this method.

@@ -262,6 +262,7 @@ public class WaypointsHelperCtrl : MonoBehaviour
         }
         else if (SceneController.instance.currentMissionType == Data.MissionType.BOSSES)
         {
+            currentMission = LocalStore.instance.GetBossLevel(SceneController.instance.currentMission);
             TRENCH_GAP = 3f + currentMission / 35f;
         }
 

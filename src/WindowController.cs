@@ -220,7 +220,7 @@ public class WindowController : MonoBehaviour
     GameObject _GetWindowInstance(ClosableWindowCtrl windowPrefab, ClosableWindowOptions options)
     {
         GameObject clonedWindow;
-        if(options != null && options.singleton != null)
+        if(options != null && !string.IsNullOrEmpty(options.singleton))
         {
             if(_singletons.TryGetValue(options.singleton, out clonedWindow) == true)
             {

@@ -223,7 +223,7 @@ public class ResultWindowCtrl : ClosableWindowCtrl
       GetRewardByAdPanel.SetActive(false);
       Dictionary<int, int> rewards = new Dictionary<int, int>();
       rewards.Add(148, _rewardByAdCount);
-      _coinResourceItem.SetData(new ResourceItemOptions()
+      _coinResourceItem?.SetData(new ResourceItemOptions()
       {
         count = _coinResourceItem.data.count + _rewardByAdCount,
         itemId = 148

@@ -16,9 +16,12 @@ namespace UnityEngine
             Reach(methodName);
             if (methodName != "startActivity") return;
             // The started app (a share chooser) takes the screen and the player leaves it at once:
-            // the game loses focus now and gets it back on the next frame.
-            Runtime.Focus(false);
-            Runtime.NextFrame(() => Runtime.Focus(true));
+            // the game runs one more frame, loses focus and gets it back on the frame after.
+            Runtime.NextFrame(() => Runtime.NextFrame(() =>
+            {
+                Runtime.Focus(false);
+                Runtime.NextFrame(() => Runtime.Focus(true));
+            }));
         }
         public T Call<T>(string methodName, params object[] args) { return Reach<T>(methodName); }
         public T CallStatic<T>(string methodName, params object[] args) { return Reach<T>(methodName); }

@@ -225,6 +225,7 @@ namespace UnityEngine.Networking
     {
         readonly Handlers side = new Handlers();
         NetworkConnection connection;
+        TcpClient tcp;
 
         public bool Configure(ConnectionConfig config, int maxConnections) { return config != null && maxConnections > 0; }
         public void RegisterHandler(short msgType, NetworkMessageDelegate handler) { side.handlers[msgType] = handler; }
@@ -232,7 +233,7 @@ namespace UnityEngine.Networking
 
         public void Connect(string serverIp, int serverPort)
         {
-            TcpClient tcp = new TcpClient();
+            tcp = new TcpClient();
             tcp.ConnectAsync(serverIp, serverPort).ContinueWith(t =>
             {
                 if (t.IsFaulted) side.inbox.Enqueue(new NetworkMessage { msgType = MsgType.Disconnect, reader = new NetworkReader(new byte[0]) });
@@ -241,10 +242,12 @@ namespace UnityEngine.Networking
         }
 
         public bool Send(short msgType, MessageBase msg) { return connection != null && connection.Send(msgType, msg); }
+        public void Disconnect() { tcp?.Close(); }
     }
 
     // Local-network discovery: the server broadcasts broadcastData once a second of game time on
-    // broadcastPort; a client listens there and reports each broadcast it hears.
+    // broadcastPort; a client listens there and reports each broadcast it hears. A running
+    // discovery refuses another start.
     public class NetworkDiscovery : MonoBehaviour
     {
         public int broadcastPort = 47777;
@@ -258,14 +261,11 @@ namespace UnityEngine.Networking
         float nextBroadcast;
         readonly ConcurrentQueue<KeyValuePair<string, string>> heard = new ConcurrentQueue<KeyValuePair<string, string>>();
 
-        public bool Initialize()
-        {
-            StopBroadcast();
-            return true;
-        }
+        public bool Initialize() { return true; }
 
         public bool StartAsServer()
         {
+            if (running) return false;
             socket = new UdpClient { EnableBroadcast = true };
             isServer = true;
             nextBroadcast = 0;
@@ -274,6 +274,7 @@ namespace UnityEngine.Networking
 
         public bool StartAsClient()
         {
+            if (running) return false;
             try
             {
                 socket = new UdpClient();

@@ -28,6 +28,8 @@ namespace UnityEngine
             task = Run(url, postData, headers);
         }
 
+        public void Dispose() { bytes = null; }
+
         async Task Run(string url, byte[] postData, Dictionary<string, string> headers)
         {
             try
