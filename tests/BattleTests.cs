@@ -154,6 +154,20 @@ public class BattleTests
     }
 
     [Fact]
+    public void ABoosterPackUsedAfterAPauseEndsOnTime()
+    {
+        SceneController scene = PlayEmptyField("{\"campaign_wins\":1,\"booster_106\":1}");
+        scene.Pause(true);
+        Game.Frames(200);
+        scene.Pause(false);
+        Items.instance.GetBoosterPackItem(106).duration = 1;
+        Assert.True(scene.DropBoosterPacks(106, null));
+        Game.Frames(45);
+        Assert.True(scene.isProduction2XBoosterPackActive);
+        Game.Until(() => !scene.isProduction2XBoosterPackActive, 10);
+    }
+
+    [Fact]
     public void AWonMissionShowsItsResultAndSavesItsRewards()
     {
         SceneController scene = PlayMission();
@@ -246,6 +260,149 @@ public class BattleTests
         Assert.Equal(fight ? 2 : 1, LocalStore.instance.GetBossLevel(224));
     }
 
+    // The last of the boss's three levels is fought for its own rewards; then the boss is completed.
+    [Fact]
+    public void TheBosssTopLevelPaysItsRewardsAndCompletesTheBoss()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":1,\"xp\":250,\"boss_level_224\":3}"));
+        Game.OpenMissions().GetComponentInChildren<MissionTypeTabComponentCtrl>().tabs[1].OnClickThis();
+        BossItemCtrl boss = MissionsWindowCtrl.instance.DataList.GetComponentsInChildren<BossItemCtrl>().Single();
+        Assert.True(boss.FightButton.gameObject.activeSelf);
+        boss.OnClickFightButton();
+        Game.Frames(150);
+
+        // Waypoints built for it lie 3 + level / 35 apart between two trenches.
+        WaypointsHelperCtrl waypoints = SceneController.instance.stage.WaypointsHelper;
+        waypoints.CreateWaypointsAndTrenches();
+        Assert.Equal(3 + 3 / 35f, waypoints.Points[4].position.x - waypoints.Points[3].position.x, 0.001f);
+
+        Enemies(61).Single().Kill();
+        ResultWindowCtrl.instance.OnClickOKButton();
+        Game.Until(() => LocalStore.instance.coinCount == 500 + 600, 200);
+        Assert.Equal((true, false, "LEVEL 3"), (boss.CompletedPanel.activeSelf, boss.FightButton.gameObject.activeSelf, boss.LevelProgressBar.LabelText.text));
+    }
+
+    // The development build's ad window stands for the reward ad.
+    [Fact]
+    public void TheRewardAdEndsOnAWinThatPaysNoCoins()
+    {
+        SceneController scene = PlayMission("{\"campaign_wins\":3}");
+        scene.stage.missionData.rewards.Remove(148);
+        scene.Victory();
+        __Config.env = Data.ENVIRONMENT.DEVELOPMENT;
+        try { ResultWindowCtrl.instance.OnClickGetButton(); }
+        finally { __Config.env = Data.ENVIRONMENT.PRODUCTION; }
+        Object.FindObjectOfType<AdWindowCtrl>().OnClickFinishButton();
+        Assert.Equal(0, scene.earnedRewards[148]);
+    }
+
+    [Fact]
+    public void AUnitButtonWithoutAPriceTextDropsItsUnit()
+    {
+        PlayMission().currentCouragePoints = 15;
+        ItemButtonCtrl button = GameOverlayWindowCtrl.instance.GetItemButton(56);
+        button.PriceText = null;
+        button.Init();
+        button.RefreshState();
+        button.OnClickThis();
+        Assert.Equal(1, UserUnits());
+    }
+
+    // Rank 1 unlocks the soldier (56) and the officer (57) for the waves.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AWaveWithEveryEnemyLockedOrStillPreparingDropsNoneAndTheNextWaveComes(bool locked)
+    {
+        SceneController scene = PlayEmptyField();
+        Data.SceneItemData soldier = Items.instance.GetSceneItemById(56), officer = Items.instance.GetSceneItemById(57);
+        if (locked) soldier.npcUnlockRank = officer.npcUnlockRank = 2; else soldier.npcPrepareTime = officer.npcPrepareTime = 1e6f;
+        scene.stage.StartUnitWaves();
+        Game.Frames(50);
+        Assert.Null(scene.GetFrontUnitEnemy());
+
+        (soldier.npcUnlockRank, soldier.npcPrepareTime) = (1, 0);
+        Game.Until(() => Enemies(56).Any(), 1000);
+    }
+
+    [Fact]
+    public void AWavesGrenadeIsThrownFromTheEndPointWhileNoEnemyIsOut()
+    {
+        SceneController scene = PlayEmptyField();
+        foreach (int id in Items.instance.GetNPCList()) Items.instance.GetSceneItemById(id).npcUnlockRank = id == 195 ? 1 : 9;
+        Data.SceneItemData grenade = Items.instance.GetSceneItemById(195);
+        (grenade.dragRangeFromFrontUnit, grenade.npcPrepareTime) = (true, 0);
+        scene.AddSceneItem(56, null, false, scene.stage.WaypointsHelper.EndPoint.position - new Vector3(1, 0, 0));
+        scene.stage.StartUnitWaves();
+        Assert.Single(Enemies(195));
+    }
+
+    // The range circle is sized by the camera's width, which the host's camera does not carry.
+    static SceneController PlayWithRangeCircle()
+    {
+        SceneController scene = PlayEmptyField();
+        Camera.main.gameObject.AddComponent<ScaleWidthCamera>().MainCamera = Camera.main;
+        scene.currentCouragePoints = 100;
+        return scene;
+    }
+
+    [Fact]
+    public void EachDraggedItemIsDroppedWithinItsOwnRangeOfTheFrontUnit()
+    {
+        SceneController scene = PlayWithRangeCircle();
+        foreach ((int itemId, float radius, int dropped) in new[] { (251, 1f, 0), (211, 5f, 1) })
+        {
+            Data.SceneItemData item = Items.instance.GetSceneItemById(itemId);
+            (item.dragRangeFromFrontUnit, item.radius) = (true, radius);
+            Vector3 point = new Vector3(4, scene.stage.GroundLevel.position.y - 0.5f, 0);
+            scene.ReadyDragAndDropUnit(itemId);
+            scene.OnUpdateDragAndDrop(point);
+            scene.OnStopDragAndDrop(point);
+            Assert.Equal(dropped, scene.GetUserUnitCount(itemId));
+        }
+    }
+
+    [Fact]
+    public void ArtilleryModeKeepsItsCircleOnTheOfficerAndReleasesHimOnExit()
+    {
+        SceneController scene = PlayWithRangeCircle();
+        SceneItemBaseCtrl officer = scene.AddSceneItem(57, null, false, new Vector3(1, 0, 0));
+        scene.AddSceneItem(57, null, false, new Vector3(0.5f, 0, 0));
+        scene.AddSceneItem(59, null, false, new Vector3(6, 0, 0));
+        GameOverlayWindowCtrl overlay = GameOverlayWindowCtrl.instance;
+        for (int i = 0; i < 2; i++)
+        {
+            scene.DropSpecialItem(57);
+            Game.Frames(2);
+            float shown = overlay.RangeCircle.anchoredPosition.x;
+            overlay.ResetArtilleryRangeCirclePosition();
+            Assert.Equal(overlay.RangeCircle.anchoredPosition.x, shown);
+            Game.Until(() => scene.isOnArtilleryMode, 50);
+            Assert.Same(officer, scene.artilleryControllingOfficer);
+            overlay.OnClickSpecialItemModeExitButton();
+            Assert.Null(officer.OnItemMovedEvent);
+        }
+    }
+
+    // Artillery (76) has a splash radius of 1.5; here its shells do not scatter.
+    [Fact]
+    public void ArtilleryReusedBeforeItsBarrageFiresAndAGrowingSplashStopsAtItsRadius()
+    {
+        SceneController scene = PlayEmptyField();
+        Data.SceneItemData data = Items.instance.GetSceneItemById(76);
+        (data.attackRange, data.splashAttackRadiusSpeed) = (0, 10);
+        SceneItemBaseCtrl Place(int itemId, bool isEnemy, float x) => scene.AddSceneItem(itemId, null, isEnemy, new Vector3(x, 0, 0));
+        SceneItemBaseCtrl artillery = Place(76, false, 20);
+        Game.Frames(10);
+        artillery.Unload();
+        Assert.Same(artillery, Place(76, false, 20));
+
+        SceneItemBaseCtrl near = Place(90, true, 20.5f), far = Place(90, true, 23);
+        Game.Frames(300);
+        Assert.InRange(near.healthPoints, 1, 299);
+        Assert.Equal(300, far.healthPoints);
+    }
+
     // A press runs the button's own handler, then what the tutorial added to its onClick.
     static void Press(Component button)
     {
@@ -262,11 +419,22 @@ public class BattleTests
         TutorialWindowCtrl.instance.Close();
 
         Press(GameOverlayWindowCtrl.instance.GetItemButton(56));
+        // A second soldier is hired before the first reaches the trench, which ends the step for the first.
+        SceneItemBaseCtrl first = SceneController.instance.lastDroppedUnit;
+        SceneController.instance.currentCouragePoints = 5;
+        Assert.NotNull(SceneController.instance.DropUnit(56));
         Game.Until(() => GameOverlayWindowCtrl.instance.GetTrenchActionButton(0) != null && Object.FindObjectsOfType<TutorialArrowCtrl>().Any());
         Press(GameOverlayWindowCtrl.instance.GetTrenchActionButton(0));
+        Assert.Single(first.WalkHelper.OnReachedTrench.GetInvocationList());
 
         Game.Until(() => TutorialWindowCtrl.instance.isActiveAndEnabled && TutorialWindowCtrl.instance.OnClose != null, 6000);
         TutorialWindowCtrl.instance.Close();
         Assert.True(LocalStore.instance.IsTutorialPlayed(112));
+
+        // A later tutorial window does not drop the last step's enemies again.
+        int enemies = Enemies(56).Length;
+        UIController.instance.ShowTutorialWindow("Swipe", "", null);
+        TutorialWindowCtrl.instance.Close();
+        Assert.Equal(enemies, Enemies(56).Length);
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -13,10 +12,7 @@ public class FeedbackTests
     [InlineData("", false)]
     public void FeedbackIsPostedWithTheAppInfoAndAnEmptyTextIsNot(string text, bool posted)
     {
-        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        int port = ((IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
+        int port = Game.FreePort();
         using HttpListener server = new HttpListener();
         server.Prefixes.Add("http://localhost:" + port + "/");
         server.Start();

@@ -2,6 +2,8 @@
 // start are gone, Main's statics are as at a process start, and the save is the given folder.
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -40,6 +42,29 @@ public static class Game
         UIController.instance.ShowMissionsWindow();
         Until(() => MissionsWindowCtrl.instance != null && MissionsWindowCtrl.instance.selectedItem != null);
         return MissionsWindowCtrl.instance;
+    }
+
+    // What the game prints, the exceptions of its callbacks included, while the action runs.
+    public static string Log(Action action)
+    {
+        StringWriter log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try { action(); }
+        finally { Console.SetOut(console); }
+        return log.ToString();
+    }
+
+    public static FieldInfo Field(object owner, string name)
+    {
+        return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+    }
+
+    public static int FreePort()
+    {
+        using TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        return ((IPEndPoint)free.LocalEndpoint).Port;
     }
 
     public static void Frames(int count)

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 public class LanTests
@@ -93,6 +95,74 @@ public class LanTests
 
         Receive("{\"actionName\":\"roomAction\",\"data\":{\"actionName\":\"dropArtillery\",\"data\":{\"userId\":\"2\",\"posX\":-3,\"posY\":0}}}");
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<ParticleItemCtrl>(), shot => shot.transform.position == new UnityEngine.Vector3(3, 0, 0));
+    }
+
+    [Fact]
+    public void TheChosenHostStaysChosenAsOthersLeaveAndADiscoveryTurnsFromListeningToHosting()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":1}"));
+        UIController.instance.ShowLocalGameWindow();
+        LocalGameWindowCtrl window = LocalGameWindowCtrl.instance;
+        ServerDiscovery discovery = window.ServerDiscovery;
+        discovery.OnReceivedBroadcast("127.0.0.2", "Anna");
+        discovery.OnReceivedBroadcast("127.0.0.3", "Ben");
+        discovery.OnReceivedBroadcast("127.0.0.4", "Cleo");
+        window.OnClickRightButton();
+        Game.Until(() =>
+        {
+            discovery.OnReceivedBroadcast("127.0.0.3", "Ben");
+            discovery.OnReceivedBroadcast("127.0.0.4", "Cleo");
+            return discovery.connectionList.Length == 2;
+        }, 200);
+        Assert.Equal("Ben", window.PlayerNameText.text);
+        window.OnClickRightButton();
+        Game.Until(() => { discovery.OnReceivedBroadcast("127.0.0.4", "Cleo"); return discovery.connectionList.Length == 1; }, 200);
+        Assert.Equal(("FOUND 1 PLAYERS", "Cleo"), (window.FoundedPlayersCountText.text, window.PlayerNameText.text));
+
+        discovery.SetAsServer();
+        Assert.Equal((true, false), (discovery.isServer, discovery.isClient));
+        window.Close();
+    }
+
+    // The other side is a bare listener on this machine.
+    [Fact]
+    public void APlayerWhoGoesBackFromALobbyIsDisconnectedAndCanTakeTheOtherRole()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":1}"));
+        UIController.instance.ShowLocalGameWindow();
+        LocalGameWindowCtrl window = LocalGameWindowCtrl.instance;
+        MultiplayerController multiplayer = MultiplayerController.instance;
+        void Back() { window.OnClickBackButton(); Game.Frames(20); }
+        int port = __Config.localMultiplayerPort;
+        try
+        {
+            __Config.localMultiplayerPort = Game.FreePort();
+            window.OnClickHostButton();
+            Back();
+
+            using TcpListener other = new TcpListener(IPAddress.Loopback, __Config.localMultiplayerPort = Game.FreePort());
+            other.Start();
+            window.ServerDiscovery.OnReceivedBroadcast("127.0.0.1", "Anna");
+            window.OnClickJoinButton();
+            Assert.Equal(("2", "1"), (multiplayer.player.id, multiplayer.opponent.id));
+            using Socket connection = other.AcceptSocket();
+            Game.Until(() => connection.Available > 0);
+            Back();
+            connection.ReceiveTimeout = 3000;
+            while (connection.Receive(new byte[1024]) > 0) { }
+
+            __Config.localMultiplayerPort = Game.FreePort();
+            window.OnClickHostButton();
+            Assert.True(window.JoinLobbyActionButton.activeSelf);
+            window.OnClickJoinLobbyActionButton();
+            Assert.False(SceneController.instance.warStarted);
+            Back();
+        }
+        finally
+        {
+            __Config.localMultiplayerPort = port;
+            UnityEngine.Networking.NetworkServer.Shutdown();
+        }
     }
 
     // The units of the lines "LAN: <news> <id> ...", each with the last words of its lines.

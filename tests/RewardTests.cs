@@ -57,7 +57,11 @@ public class RewardTests
         Assert.True(MainMenuWindowCtrl.instance.ShareButton.activeSelf);
         MainMenuWindowCtrl.instance.OnClickShareButton();
         Game.Until(() => ShareAppWindowCtrl.instance != null && ShareAppWindowCtrl.instance.isActiveAndEnabled, 10);
+        // The game had the focus before the tap, which is no return from the chooser.
+        Runtime.Focus(true);
         ShareAppWindowCtrl.instance.OnClickShareButton();
+        Game.Frames(1);
+        Assert.Null(SceneController.instance.earnedRewards);
         Game.Until(() => LocalStore.instance.coinCount == 510, 200);
         Game.Until(() => !ShareAppWindowCtrl.instance.isActiveAndEnabled, 200);
         Assert.True(LocalStore.instance.GetDataBool("shared_app", false));

@@ -24,4 +24,19 @@ public class SaveTests
         Assert.False(LocalStore.instance.isSoundEffectsOn);
         Assert.False(LocalStore.instance.isMusicOn);
     }
+
+    // The profile travels as text, as to the cloud; this player has seen no tooltip yet.
+    [Fact]
+    public void APackedProfileIsRestoredWithItsTruckAndAlsoWithoutItsTroops()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":4,\"truck_id\":263,\"item_level_259\":2,\"item_level_56\":1}"));
+        string profile = LocalStore.instance.GetUserData().ToString();
+        Game.Start(Game.NewSave("{\"campaign_wins\":1}"));
+        LocalStore store = LocalStore.instance;
+        store.SetUserData(new JSONObject(profile));
+        Assert.Equal((4, 263, 2, 1), (store.campaignWins, store.GetSelectedTruck(), store.GetItemLevel(259), store.GetItemLevel(56)));
+
+        store.SetUserData(new JSONObject("{\"campaign_wins\":5,\"booster_gifts\":{\"booster_106\":3}}"));
+        Assert.Equal((5, 3, 1), (store.campaignWins, store.GetBoosterGiftCount(106), store.GetItemLevel(56)));
+    }
 }

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 public class ShopTests
@@ -36,23 +38,25 @@ public class ShopTests
     public void ARealMoneyItemIsNotFoundInTheStoreAndGivesNothing()
     {
         Game.Start(Game.NewSave("{\"campaign_wins\":1,\"cash_count\":5}"));
-        System.IO.StringWriter log = new System.IO.StringWriter();
-        System.IO.TextWriter console = System.Console.Out;
-        System.Console.SetOut(log);
-        try { TapCard(288); Game.Frames(100); }
-        finally { System.Console.SetOut(console); }
+        string log = Game.Log(() => { TapCard(288); Game.Frames(100); });
 
-        Assert.Contains("BuyProductID: FAIL", log.ToString());
+        Assert.Contains("BuyProductID: FAIL", log);
         Assert.Null(Object.FindObjectOfType<PurchaseItemWindowCtrl>());
         Assert.Equal(5, PlayerPrefs.GetInt("cash_count", 0));
     }
 
     // The military crate pack (shop item 290) costs 200 coins and opens crate 291: 100 coins
-    // and 20 xp, each collected as it opens, before the window closes.
-    [Fact]
-    public void ABoughtCrateOpensAndItsRewardsAreCollectedIntoTheSave()
+    // and 20 xp, each collected as it opens, before the window closes. Guaranteed cash is paid
+    // too, and guaranteed xp adds to the xp drawn from the random pool.
+    [Theory]
+    [InlineData(0, 0)]
+    [InlineData(5, 0)]
+    [InlineData(0, 7)]
+    public void ABoughtCrateOpensAndItsRewardsAreCollectedIntoTheSave(int cash, int xp)
     {
         Game.Start(Game.NewSave("{\"campaign_wins\":1,\"coin_count\":500}"));
+        if (cash > 0) Items.instance.GetCrateItem(291).guaranteed[272] = cash;
+        if (xp > 0) Items.instance.GetCrateItem(291).guaranteed[155] = xp;
         IAPController.instance.Buy(290);
         Game.Until(() => Object.FindObjectOfType<PurchaseItemWindowCtrl>() != null, 10);
         Object.FindObjectOfType<PurchaseItemWindowCtrl>().OnClickBuyButton();
@@ -61,6 +65,24 @@ public class ShopTests
         Game.Until(() => !CrateOpenWindowCtrl.instance.isActiveAndEnabled, 400);
 
         Assert.Equal(400, PlayerPrefs.GetInt("coin_count", 0));
-        Assert.Equal(20, LocalStore.instance.xp);
+        Assert.Equal(20 + xp, LocalStore.instance.xp);
+        Assert.Equal(20 + cash, LocalStore.instance.cashCount);
+    }
+
+    // The store lists the cash pack with its price, and still does not sell it.
+    [Fact]
+    public void ACardShowsTheStoresPriceWhereverItsCurrencySignStands()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":1}"));
+        Product product = new Product { definition = new ProductDefinition("cash_pack_1", ProductType.Consumable), metadata = new ProductMetadata() };
+        ProductCollection products = ((IStoreController)Game.Field(IAPController.instance, "controller").GetValue(IAPController.instance)).products;
+        ((List<Product>)Game.Field(products, "all").GetValue(products)).Add(product);
+        foreach ((string sign, string amount) in new[] { ("$", "4.99"), ("US$", "4.99"), ("", "4,99 kr"), ("", "") })
+        {
+            product.metadata.localizedPriceString = sign + amount;
+            UIController.instance.ShowShopWindow();
+            ShopItemCtrl card = Object.FindObjectsOfType<ShopItemCtrl>().Single(c => c.RewardText.text == "50 Cash");
+            Assert.Equal((sign, amount), (card.PriceStringText.text, card.CostText.text));
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -37,5 +38,17 @@ public class StartTests
         MultiplayerWindowCtrl.instance.OnClickOnlineButton();
         Assert.False(RemoteConfig.instance.onlineMultiplayerEnabled);
         Assert.Equal("Sorry! Not available.", MessageWindowCtrl.instance.MessageText.text);
+    }
+
+    [Fact]
+    public void TheGameStartsOnADeviceThatWritesDecimalsWithAComma()
+    {
+        CultureInfo own = CultureInfo.CurrentCulture, comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = " ";
+        CultureInfo.CurrentCulture = comma;
+        try { Game.Start(); }
+        finally { CultureInfo.CurrentCulture = own; }
+        Assert.Equal(0.5f, Items.instance.GetSceneItemById(141).attackStartTimeMin);
     }
 }

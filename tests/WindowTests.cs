@@ -95,4 +95,35 @@ public class WindowTests
         Assert.Equal(1, SceneController.instance.currentMission);
         Assert.Equal("CAMPAIGN_01", SceneController.instance.stage.missionData.name);
     }
+
+    // With more wins than listed missions, no mission is the next one.
+    [Fact]
+    public void TheMissionsWindowOpensWithNoMissionSelected()
+    {
+        Game.Start(Game.NewSave("{\"campaign_wins\":15}"));
+        Assert.DoesNotContain("Exception", Game.Log(() => { UIController.instance.ShowMissionsWindow(); Game.Frames(20); }));
+        Assert.Null(MissionsWindowCtrl.instance.selectedItem);
+    }
+
+    [Fact]
+    public void AWindowWithAnEmptySingletonKeyShowsAgainAfterItClosed()
+    {
+        StartAtMenu();
+        for (int i = 0; i < 2; i++)
+        {
+            WindowController.instance.ShowWindow(UIController.instance.SettingsWindow, new SettingsWindowOptions { noQueue = true, singleton = "" });
+            Assert.NotNull(Shown<SettingsWindowCtrl>());
+            Shown<SettingsWindowCtrl>().Close();
+            Game.Until(() => Shown<SettingsWindowCtrl>() == null, 5);
+        }
+    }
+
+    [Fact]
+    public void TheMessageLogKeepsThreeEntriesWhenSeveralArriveInOneFrame()
+    {
+        StartAtMenu();
+        foreach (string message in new[] { "A", "B", "C", "D", "E" }) UIController.instance.ShowMessageLog(message, Color.white, true);
+        Game.Frames(1);
+        Assert.Equal(new[] { "E", "D", "C" }, UIController.instance.MessageLogContainer.GetComponentsInChildren<MessageLogItemCtrl>().Select(m => m.Text.text));
+    }
 }
