@@ -39,9 +39,9 @@ public class BossItemCtrl : UIBehaviour
   }
 
   public void OnClickFightButton() {
-    // Pays the mission cost in item 257 first. Only if payment succeeds does it close the missions
-    // window and load the boss. The same id and cost are shown on the button below.
-    if (SceneController.instance.UseCost(257,Items.instance.missionCost)) {
+    // Pays the mission cost in fuel first. Only if payment succeeds does it close the missions
+    // window and load the boss. The same resource and cost are shown on the button below.
+    if (SceneController.instance.UseCost((int)Data.ResourceItemIDs.FUEL,Items.instance.missionCost)) {
       MissionsWindowCtrl.instance.Close();
       SceneController.instance.LoadBoss(bossId);
     }
@@ -95,7 +95,7 @@ public class BossItemCtrl : UIBehaviour
     }
     FightButtonResourceItem.SetData(new ResourceItemOptions{
       count = Items.instance.missionCost,
-      itemId = 257,
+      itemId = (int)Data.ResourceItemIDs.FUEL,
     });
   }
 }

@@ -20,19 +20,19 @@ public class CollectItemCtrl : MonoBehaviour {
 		this.itemId = itemId;
 
 		string spriteName = "";
-		if (itemId == 148) {
+		if (itemId == (int)Data.ResourceItemIDs.COIN) {
 			spriteName = "coin_icon";
-		} else if (itemId == 155) {
+		} else if (itemId == (int)Data.ResourceItemIDs.XP) {
 			spriteName = "xp_icon";
-		} else if (itemId == 257) {
+		} else if (itemId == (int)Data.ResourceItemIDs.FUEL) {
 			spriteName = "fuel_icon";
-		} else if (itemId == 272) {
+		} else if (itemId == (int)Data.ResourceItemIDs.CASH) {
 			spriteName = "cash_icon";
-		} else if (itemId == 108) {
+		} else if (itemId == (int)Data.BoosterPackItemIDs.ATTACK_2X) {
 			spriteName = "booster_attack_icon";
-		} else if (itemId == 106) {
+		} else if (itemId == (int)Data.BoosterPackItemIDs.PRODUCTION_2X) {
 			spriteName = "booster_production_icon";
-		} else if (itemId == 107) {
+		} else if (itemId == (int)Data.BoosterPackItemIDs.SHIELD) {
 			spriteName = "booster_shield_icon";
 		}
 		Image.sprite = UIController.instance.GetSpriteByName(spriteName);
@@ -49,11 +49,11 @@ public class CollectItemCtrl : MonoBehaviour {
 
 		// Coins fly to the coin panel and fuel to the fuel panel. XP and every other id keep the
 		// back button as target.
-		if (itemId == 155) {
+		if (itemId == (int)Data.ResourceItemIDs.XP) {
 			target = WindowController.instance.BackButton.transform;
-		} else if (itemId == 148) {
+		} else if (itemId == (int)Data.ResourceItemIDs.COIN) {
 			target = WindowController.instance.CoinResourcePanel.transform;
-		} else if (itemId == 257) {
+		} else if (itemId == (int)Data.ResourceItemIDs.FUEL) {
 			target = WindowController.instance.FuelResourcePanel.transform;
 		}
 	}

@@ -63,13 +63,13 @@ public class CollectRewardsWindowCtrl : ClosableWindowCtrl {
 			var itemId = kvp.Key;
 			var count = kvp.Value;
 
-			if (itemId == 148) {
+			if (itemId == (int)Data.ResourceItemIDs.COIN) {
 				LocalStore.instance.coinCount += count;
-			} else if (itemId == 155) {
+			} else if (itemId == (int)Data.ResourceItemIDs.XP) {
 				LocalStore.instance.xp += count;
-			} else if (itemId == 272) {
+			} else if (itemId == (int)Data.ResourceItemIDs.CASH) {
 				LocalStore.instance.cashCount += count;
-			} else if (itemId == 257) {
+			} else if (itemId == (int)Data.ResourceItemIDs.FUEL) {
 				LocalStore.instance.fuelCount += count;
 			}
 		}
@@ -89,13 +89,13 @@ public class CollectRewardsWindowCtrl : ClosableWindowCtrl {
 				var itemId = kvp.Key;
 				var count = kvp.Value;
 
-				// Only gift ids 292 and 291 with a positive count open a crate window, one window
+				// Only crate gifts with a positive count open a crate window, one window
 				// per id; booster packs are stored as a crate's booster rewards are.
-				if (itemId == 292 || itemId == 291) {
+				if (itemId == (int)Data.CrateIDs.LEGENDARY_CRATE || itemId == (int)Data.CrateIDs.MILITARY_CRATE) {
 					if (count > 0) {
 						UIController.instance.ShowCrateOpenWindow(itemId);
 					}
-				} else if (itemId == 108 || itemId == 106 || itemId == 107) {
+				} else if (itemId == (int)Data.BoosterPackItemIDs.ATTACK_2X || itemId == (int)Data.BoosterPackItemIDs.PRODUCTION_2X || itemId == (int)Data.BoosterPackItemIDs.SHIELD) {
 					LocalStore.instance.AddBoosterGift(itemId, count);
 				}
 			}

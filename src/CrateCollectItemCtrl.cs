@@ -28,19 +28,19 @@ public class CrateCollectItemCtrl : MonoBehaviour {
 
 	public void Open () {
 		string spriteName = "";
-		if (itemId == 148) {
+		if (itemId == (int)Data.ResourceItemIDs.COIN) {
 			spriteName = "coin_icon";
-		} else if (itemId == 155) {
+		} else if (itemId == (int)Data.ResourceItemIDs.XP) {
 			spriteName = "xp_icon";
-		} else if (itemId == 257) {
+		} else if (itemId == (int)Data.ResourceItemIDs.FUEL) {
 			spriteName = "fuel_icon";
-		} else if (itemId == 272) {
+		} else if (itemId == (int)Data.ResourceItemIDs.CASH) {
 			spriteName = "cash_icon";
-		} else if (itemId == 108) {
+		} else if (itemId == (int)Data.BoosterPackItemIDs.ATTACK_2X) {
 			spriteName = "booster_attack_icon";
-		} else if (itemId == 106) {
+		} else if (itemId == (int)Data.BoosterPackItemIDs.PRODUCTION_2X) {
 			spriteName = "booster_production_icon";
-		} else if (itemId == 107) {
+		} else if (itemId == (int)Data.BoosterPackItemIDs.SHIELD) {
 			spriteName = "booster_shield_icon";
 		}
 		ItemImage.sprite = UIController.instance.GetSpriteByName(spriteName);
@@ -70,15 +70,15 @@ public class CrateCollectItemCtrl : MonoBehaviour {
 		}
 
 		// add rewards
-		if (itemId == 148) {
+		if (itemId == (int)Data.ResourceItemIDs.COIN) {
 			LocalStore.instance.coinCount += count;
-		} else if (itemId == 155) {
+		} else if (itemId == (int)Data.ResourceItemIDs.XP) {
 			LocalStore.instance.xp += count;
-		} else if (itemId == 257) {
+		} else if (itemId == (int)Data.ResourceItemIDs.FUEL) {
 			LocalStore.instance.fuelCount += count;
-		} else if (itemId == 272) {
+		} else if (itemId == (int)Data.ResourceItemIDs.CASH) {
 			LocalStore.instance.cashCount += count;
-		} else if (itemId == 108 || itemId == 106 || itemId == 107) {
+		} else if (itemId == (int)Data.BoosterPackItemIDs.ATTACK_2X || itemId == (int)Data.BoosterPackItemIDs.PRODUCTION_2X || itemId == (int)Data.BoosterPackItemIDs.SHIELD) {
 			LocalStore.instance.AddBoosterGift(itemId, count);
 		}
 	}

@@ -49,7 +49,7 @@ public class DailyRewardItemCtrl : MonoBehaviour {
 			DateTime collectedTime = DateTime.Now;
 
 			// Test daily play reward
-			if (rewardId == 197) {
+			if (rewardId == (int)Data.DailyRewardItemIDs.FOUR_HOUR_REWARD) {
 				int diffHours = _dailyRewardItemData.time / 3600;
 				int diffMin = (_dailyRewardItemData.time % 3600) / 60;
 				int diffSec = (_dailyRewardItemData.time % 3600) % 60;

@@ -60,12 +60,12 @@ public class DeckContentItemCtrl : UIBehaviour {
             Thumb.sprite = UIController.instance.GetSpriteByName(itemData.renderData.thumbName);
             if (PriceText != null) PriceText.text = itemData.cost.cost.ToString();
 
-            // Cost type 151 uses the courage-points colour and 152 the rage-points colour. Other
+            // A cost in courage points or rage points uses that resource's colour. Other
             // types keep the text colour they already had.
-            if(itemData.cost.costType == 151) {
+            if(itemData.cost.costType == (int)ResourceItemIDs.COURAGE_POINTS) {
                 PriceText.color = UIController.instance.couragePointsColor;
             } else
-            if (itemData.cost.costType == 152) {
+            if (itemData.cost.costType == (int)ResourceItemIDs.RAGE_POINTS) {
                 PriceText.color = UIController.instance.ragePointsColor;
             }
 

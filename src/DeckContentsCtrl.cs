@@ -34,16 +34,16 @@ public class DeckContentsCtrl : MonoBehaviour {
     public void RenderUnitItems() {
         UnitsItemsDataList.Clear();
 
-        // Market item 159 supplies the full unit list in its display order.
-        int[] unitItems = Items.instance.GetMarketItem(159).GetItems();
+        // The UNIT_LIST market item supplies the full unit list in its display order.
+        int[] unitItems = Items.instance.GetMarketItem((int)MarketIDs.UNIT_LIST).GetItems();
 
         List<int> deck = LocalStore.instance.GetDeck();
 
         List<UIBehaviourOptions> list = new List<UIBehaviourOptions>();
         for (int i = 0; i < unitItems.Length; i++) {
             int unitItemId = unitItems[i];
-            // Id 68 never appears, and units already in the deck are left out of this list.
-            if (unitItemId == 68 || deck.Contains(unitItemId)) continue;
+            // The mask never appears, and units already in the deck are left out of this list.
+            if (unitItemId == (int)SceneItemIDs.MASK || deck.Contains(unitItemId)) continue;
 
             SceneItemData sceneItemData = Items.instance.GetSceneItemById(unitItemId);
 
@@ -82,12 +82,12 @@ public class DeckContentsCtrl : MonoBehaviour {
 
         List<int> deck = LocalStore.instance.GetDeck();
 
-        // An empty deck gets unit 56 added, and the method runs again so the list is built from
+        // An empty deck gets the soldier added, and the method runs again so the list is built from
         // the new deck.
         if(deck.Count > 0) {
             foreach (int i in deck) {
-                // Id 68 gets no tile but still counts toward deck.Count in the slot maths below.
-                if (i == 68) continue;
+                // The mask gets no tile but still counts toward deck.Count in the slot maths below.
+                if (i == (int)SceneItemIDs.MASK) continue;
 
                 DeckContentItemOptions uibehaviourOptions = new DeckContentItemOptions();
                 uibehaviourOptions.id = i;
@@ -95,7 +95,7 @@ public class DeckContentsCtrl : MonoBehaviour {
                 list.Add(uibehaviourOptions);
             }
         } else {
-            LocalStore.instance.AddToDeck(56);
+            LocalStore.instance.AddToDeck((int)SceneItemIDs.SOLDIER);
             RenderTroops();
 
             return;
@@ -120,7 +120,7 @@ public class DeckContentsCtrl : MonoBehaviour {
 
         // Sorts the deck tiles into market order in the same way as the unit list; empty slots
         // keep their place after them.
-        int[] unitItems = Items.instance.GetMarketItem(159).GetItems();
+        int[] unitItems = Items.instance.GetMarketItem((int)MarketIDs.UNIT_LIST).GetItems();
 
         for (int i = unitItems.Length - 1; i >= 0; i--) {
             UIBehaviour itemCtrl = TroopsDataList.GetItem(unitItems[i]);

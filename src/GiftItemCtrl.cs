@@ -1,6 +1,6 @@
 /*
  * Turns a gift entry into a booster pack item shown at 0.7 scale under this object, but only for
- * item ids 108, 106 and 107; any other id adds nothing.
+ * the three booster pack ids; any other id adds nothing.
  */
 using UnityEngine;
 
@@ -16,21 +16,21 @@ public class GiftItemCtrl : MonoBehaviour {
 		var isValid = false;
 
 		switch (data.itemId) {
-			case 108: {
+			case (int)Data.BoosterPackItemIDs.ATTACK_2X: {
 				isValid = true;
 
 
 				break;
 			}
 
-			case 106: {
+			case (int)Data.BoosterPackItemIDs.PRODUCTION_2X: {
 				isValid = true;
 
 
 				break;
 			}
 
-			case 107: {
+			case (int)Data.BoosterPackItemIDs.SHIELD: {
 				isValid = true;
 
 

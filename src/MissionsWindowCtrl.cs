@@ -122,9 +122,9 @@ public class MissionsWindowCtrl : ClosableWindowCtrl
   {
     ComingSoonLabel.SetActive(false);
     BottomContainer.SetActive(false);
-    // Boss ids come from the items of market item 223, and each id becomes the id of one list
+    // Boss ids come from the items of BOSS_LIST, and each id becomes the id of one list
     // entry.
-    int[] bossIds = Items.instance.GetMarketItem(223).GetItems();
+    int[] bossIds = Items.instance.GetMarketItem((int)MarketIDs.BOSS_LIST).GetItems();
     List<UIBehaviourOptions> data = new List<UIBehaviourOptions>();
     for (int i = 0; i < bossIds.Length; i++)
     {
@@ -235,12 +235,12 @@ public class MissionsWindowCtrl : ClosableWindowCtrl
         }
       }
     }
-    // Shows the entry cost as missionCost of resource 257, the same pair that OnClickPlayButton
+    // Shows the entry cost as missionCost of fuel, the same pair that OnClickPlayButton
     // spends.
     PlayButtonResourceItem.SetData(new ResourceItemOptions()
     {
       count = Items.instance.missionCost,
-      itemId = 257
+      itemId = (int)ResourceItemIDs.FUEL
     });
   }
 
@@ -270,9 +270,9 @@ public class MissionsWindowCtrl : ClosableWindowCtrl
     {
       return;
     }
-    // The window closes and the mission loads only when UseCost reports that the cost of resource
-    // 257 was paid.
-    if (SceneController.instance.UseCost(257, Items.instance.missionCost))
+    // The window closes and the mission loads only when UseCost reports that the cost in fuel
+    // was paid.
+    if (SceneController.instance.UseCost((int)ResourceItemIDs.FUEL, Items.instance.missionCost))
     {
       Close();
       SceneController.instance.LoadCampaign(selectedItem.mission);
@@ -286,7 +286,7 @@ public class MissionsWindowCtrl : ClosableWindowCtrl
   /// </summary>
   public void OnClickFinishButton()
   {
-    // Starts at 1, so item 148 is left unscaled when the GAME_CONFIGS entry is missing.
+    // Starts at 1, so the coins are left unscaled when the GAME_CONFIGS entry is missing.
     float multiplier = 1f;
     ItemData costData = Items.instance.GetItemByName("GAME_CONFIGS", "GET_REWARD_BY_AD_MULTIPLYER");
     if (costData != null)
@@ -300,13 +300,13 @@ public class MissionsWindowCtrl : ClosableWindowCtrl
       if (LocalStore.instance.campaignWins < missionCount && missionCount < 100)
       {
         // With campaignWins 2 and mission 5 selected, missions 3, 4 and 5 are credited in turn,
-        // and item 148 in each reward table is multiplied and truncated to an integer.
+        // and the coins in each reward table are multiplied and truncated to an integer.
         for (int i = LocalStore.instance.campaignWins + 1; i <= missionCount; i++)
         {
           Dictionary<int, int> rewards = Items.instance.GetRewardsFromMission(i, MissionType.CAMPAIGN);
-          if (rewards.ContainsKey(148))
+          if (rewards.ContainsKey((int)ResourceItemIDs.COIN))
           {
-            rewards[148] = (int)(rewards[148] * multiplier);
+            rewards[(int)ResourceItemIDs.COIN] = (int)(rewards[(int)ResourceItemIDs.COIN] * multiplier);
           }
           SceneController.instance.AddToEarnedRewards(rewards);
           // campaignWins moves forward once per credited mission, so it ends equal to the selected

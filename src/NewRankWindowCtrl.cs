@@ -1,6 +1,6 @@
 /*
  * Rank-up window. It shows the new rank and lists every unit that unlocks at exactly that rank.
- * The candidates are the item keys of market item 159, each looked up as a scene item and kept
+ * The candidates are the item keys of UNIT_LIST, each looked up as a scene item and kept
  * when its unlockRank equals the level in NewLevelWindowOptions. Each kept unit is shown with an
  * UnlockedUnitItem prefab and added to the player's deck at that moment. The static instance also
  * makes the missions window refuse to start play.
@@ -39,7 +39,7 @@ public class NewRankWindowCtrl : ClosableWindowCtrl
   private void _SetOptions(NewLevelWindowOptions options)
   {
     RankText.text = "Rank " + options.level.ToString();
-    MarketItemData marketItem = Items.instance.GetMarketItem(159);
+    MarketItemData marketItem = Items.instance.GetMarketItem((int)MarketIDs.UNIT_LIST);
     List<int> unlockedUnityIds = new List<int>();
     foreach (KeyValuePair<int, int> entry in marketItem.items)
     {

@@ -2,7 +2,7 @@
  * Pause menu shown during a mission. Opening it pauses the scene, titles the window with the
  * current boss name or campaign number, and shows the retry cost. Resume unpauses and closes. Menu
  * and retry both show a non-reward ad and unpause before they unload or restart the mission, and
- * retry does so only after the cost of resource 257 is paid. The mute button switches all sound on
+ * retry does so only after the cost in fuel is paid. The mute button switches all sound on
  * or off.
  */
 using static Data;
@@ -53,7 +53,7 @@ public class PauseWindowCtrl : ClosableWindowCtrl
     PlayButtonResourceItem.SetData(new ResourceItemOptions()
     {
       count = Items.instance.missionCost,
-      itemId = 257
+      itemId = (int)ResourceItemIDs.FUEL
     });
   }
 
@@ -85,7 +85,7 @@ public class PauseWindowCtrl : ClosableWindowCtrl
   public void OnClickRetryButton()
   {
     // When UseCost fails, nothing happens and the game stays paused.
-    if (SceneController.instance.UseCost(257, Items.instance.missionCost))
+    if (SceneController.instance.UseCost((int)ResourceItemIDs.FUEL, Items.instance.missionCost))
     {
       AdController.instance.ShowNonRewardAd();
       SceneController.instance.Pause(false);

@@ -1,5 +1,5 @@
 /*
- * Rate-the-app window. It offers an amount of item 148 read from the GAME_CONFIGS entry
+ * Rate-the-app window. It offers an amount of coins read from the GAME_CONFIGS entry
  * RATE_APP_REWARD. Pressing rate credits that amount, opens the store page, and records the
  * rated_app flag in LocalStore before closing.
  */
@@ -49,7 +49,7 @@ public class RateAppWindowCtrl : ClosableWindowCtrl
     // The reward is credited through AddToEarnedRewards and then CheckAndUpdateEarnedRewards, in
     // that order, before the store page is opened.
     System.Collections.Generic.Dictionary<int, int> rewards = new System.Collections.Generic.Dictionary<int, int>();
-    rewards.Add(148, _rewardCount);
+    rewards.Add((int)ResourceItemIDs.COIN, _rewardCount);
     SceneController.instance.AddToEarnedRewards(rewards);
     SceneController.instance.CheckAndUpdateEarnedRewards();
     Application.OpenURL("https://play.google.com/store/apps/details?id=com.dralevia.wartroops&hl=en");

@@ -26,9 +26,9 @@ public class ResourceItemCtrl : MonoBehaviour {
 		var imageName = "";
 		var color = Color.white;
 
-		if (data.itemId == Items.ITEM_CRATE_MILITARY) {
+		if (data.itemId == (int)CrateIDs.MILITARY_CRATE) {
 			imageName = "crate_military_icon";
-		} else if (data.itemId == Items.ITEM_CRATE_LEGENDARY) {
+		} else if (data.itemId == (int)CrateIDs.LEGENDARY_CRATE) {
 			imageName = "crate_legendary_icon";
 		} else {
 			var item = Items.instance.GetResourceItem(data.itemId);
@@ -43,19 +43,19 @@ public class ResourceItemCtrl : MonoBehaviour {
 					case 150:
 						break;
 
-					case Items.ITEM_CASH:
+					case (int)ResourceItemIDs.COIN:
 						color = UIController.instance.coinColor;
 						break;
 
-					case Items.ITEM_COURAGE_POINTS:
+					case (int)ResourceItemIDs.COURAGE_POINTS:
 						color = UIController.instance.couragePointsColor;
 						break;
 
-					case Items.ITEM_RAGE_POINTS:
+					case (int)ResourceItemIDs.RAGE_POINTS:
 						color = UIController.instance.ragePointsColor;
 						break;
 
-					case Items.ITEM_XP:
+					case (int)ResourceItemIDs.XP:
 						color = UIController.instance.xpColor;
 						break;
 				}

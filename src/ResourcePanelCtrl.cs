@@ -34,70 +34,70 @@ public class ResourcePanelCtrl : MonoBehaviour {
 
 		// ITEM_PREMIUM follows cash events and ITEM_CASH follows coin events, matching the counts
 		// Refresh reads for them.
-		if (resourceItemId == Items.ITEM_PREMIUM) {
+		if (resourceItemId == (int)ResourceItemIDs.CASH) {
 			LocalStore.instance.OnChangeCashCountEvent += Refresh;
 		}
 
-		if (resourceItemId == Items.ITEM_CASH) {
+		if (resourceItemId == (int)ResourceItemIDs.COIN) {
 			LocalStore.instance.OnChangeCoinCountEvent += Refresh;
 		}
 
-		if (resourceItemId == Items.ITEM_FUEL) {
+		if (resourceItemId == (int)ResourceItemIDs.FUEL) {
 			LocalStore.instance.OnChangeFuelCountEvent += Refresh;
 		}
 
-		if (resourceItemId == Items.ITEM_XP) {
+		if (resourceItemId == (int)ResourceItemIDs.XP) {
 			LocalStore.instance.OnChangeXPCountEvent += Refresh;
 		}
 
-		if (resourceItemId == Items.ITEM_COURAGE_POINTS) {
+		if (resourceItemId == (int)ResourceItemIDs.COURAGE_POINTS) {
 			SceneController.instance.OnChangeCouragePointsCountEvent += Refresh;
 		}
 
-		if (resourceItemId == Items.ITEM_RAGE_POINTS) {
+		if (resourceItemId == (int)ResourceItemIDs.RAGE_POINTS) {
 			SceneController.instance.OnChangeRagePointsEvent += Refresh;
 		}
 	}
 
 	void OnDestroy() {
-		if (resourceItemId == Items.ITEM_PREMIUM) {
+		if (resourceItemId == (int)ResourceItemIDs.CASH) {
 			LocalStore.instance.OnChangeCashCountEvent -= Refresh;
 		}
 
-		if (resourceItemId == Items.ITEM_CASH) {
+		if (resourceItemId == (int)ResourceItemIDs.COIN) {
 			LocalStore.instance.OnChangeCoinCountEvent -= Refresh;
 		}
 
-		if (resourceItemId == Items.ITEM_FUEL) {
+		if (resourceItemId == (int)ResourceItemIDs.FUEL) {
 			LocalStore.instance.OnChangeFuelCountEvent -= Refresh;
 		}
 
-		if (resourceItemId == Items.ITEM_XP) {
+		if (resourceItemId == (int)ResourceItemIDs.XP) {
 			LocalStore.instance.OnChangeXPCountEvent -= Refresh;
 		}
 
-		if (resourceItemId == Items.ITEM_COURAGE_POINTS) {
+		if (resourceItemId == (int)ResourceItemIDs.COURAGE_POINTS) {
 			SceneController.instance.OnChangeCouragePointsCountEvent -= Refresh;
 		}
 
-		if (resourceItemId == Items.ITEM_RAGE_POINTS) {
+		if (resourceItemId == (int)ResourceItemIDs.RAGE_POINTS) {
 			SceneController.instance.OnChangeRagePointsEvent -= Refresh;
 		}
 	}
 	
 	public void Refresh() {
-		// Stays 0 for premium and cash, so their bar, if assigned, shows empty.
+		// Stays 0 for cash and coins, so their bar, if assigned, shows empty.
 		var progress = 0f;
 
 		switch (resourceItemId) {
-			case Items.ITEM_PREMIUM:
+			case (int)ResourceItemIDs.CASH:
 				_SetCount(LocalStore.instance.cashCount);
 				break;
-			case Items.ITEM_CASH:
+			case (int)ResourceItemIDs.COIN:
 				_SetCount(LocalStore.instance.coinCount);
 				break;
-			case Items.ITEM_FUEL:
-				var fuelItem = Items.instance.GetResourceItem(Items.ITEM_FUEL);
+			case (int)ResourceItemIDs.FUEL:
+				var fuelItem = Items.instance.GetResourceItem((int)ResourceItemIDs.FUEL);
 
 				progress = (float)LocalStore.instance.fuelCount / (float)fuelItem.max;
 
@@ -121,14 +121,14 @@ public class ResourcePanelCtrl : MonoBehaviour {
 					}
 				}
 				break;
-			case Items.ITEM_COURAGE_POINTS:
-				var couragePointsItem = Items.instance.GetResourceItem(Items.ITEM_COURAGE_POINTS);
+			case (int)ResourceItemIDs.COURAGE_POINTS:
+				var couragePointsItem = Items.instance.GetResourceItem((int)ResourceItemIDs.COURAGE_POINTS);
 
 				progress = (float)SceneController.instance.currentCouragePoints / (float)couragePointsItem.max;
 
 				_SetCount(SceneController.instance.currentCouragePoints);
 				break;
-			case Items.ITEM_XP:
+			case (int)ResourceItemIDs.XP:
 				var currentLevel = Items.instance.GetPlayerRankFromXP(LocalStore.instance.xp);
 				Data.PlayerLevelItemData currentLevelItem = Items.instance.GetPlayerLevelItem(currentLevel);
 				Data.PlayerLevelItemData nextLevelItem = Items.instance.GetPlayerLevelItem(currentLevel + 1);
@@ -139,8 +139,8 @@ public class ResourcePanelCtrl : MonoBehaviour {
 				// this gives 60 / 150 = 0.4, while the text reads 160/250.
 				progress = (float)(LocalStore.instance.xp - currentLevelItem.requiredXP) / (float)(nextLevelItem.requiredXP - currentLevelItem.requiredXP);
 				break;
-			case Items.ITEM_RAGE_POINTS:
-				var ragePointsItem = Items.instance.GetResourceItem(Items.ITEM_RAGE_POINTS);
+			case (int)ResourceItemIDs.RAGE_POINTS:
+				var ragePointsItem = Items.instance.GetResourceItem((int)ResourceItemIDs.RAGE_POINTS);
 
 				progress = (float)SceneController.instance.currentRagePoints / (float)ragePointsItem.max;
 

@@ -1,8 +1,8 @@
 /*
  * Result window for a single-player mission. SetOptions fills in the title, spending and death
  * counts, the mission name, the reward and gift rows on victory, and an upgrade hint plus the
- * retry cost on defeat. It also works out how much of item 148 a rewarded ad would add and keeps
- * the item-148 reward row so the ad callback can raise its shown count. The OK, retry and ad
+ * retry cost on defeat. It also works out how many coins a rewarded ad would add and keeps
+ * the coin reward row so the ad callback can raise its shown count. The OK, retry and ad
  * buttons read that state to return to a menu, restart the mission after charging its cost, or pay
  * the ad bonus.
  */
@@ -42,12 +42,12 @@ public class ResultWindowCtrl : ClosableWindowCtrl
   private ResultWindowOptions _options;
   private bool _isVictory;
   /// <summary>
-  /// The reward row for item 148, set only on victory when the rewards contain that item;
+  /// The reward row for coins, set only on victory when the rewards contain coins;
   /// OnClickGetButton adds the ad bonus to its shown count.
   /// </summary>
   private ResourceItemCtrl _coinResourceItem;
   /// <summary>
-  /// The ad bonus: the item-148 reward multiplied by the config multiplier and truncated.
+  /// The ad bonus: the coin reward multiplied by the config multiplier and truncated.
   /// </summary>
   private int _rewardByAdCount;
 
@@ -110,7 +110,7 @@ public class ResultWindowCtrl : ClosableWindowCtrl
           itemId = itemId,
           count = entry.Value
         });
-        if (itemId == 148)
+        if (itemId == (int)ResourceItemIDs.COIN)
         {
           _coinResourceItem = resourceItemCtrl;
         }
@@ -157,7 +157,7 @@ public class ResultWindowCtrl : ClosableWindowCtrl
       RetryButtonResourceItem.SetData(new ResourceItemOptions()
       {
         count = Items.instance.missionCost,
-        itemId = 257
+        itemId = (int)ResourceItemIDs.FUEL
       });
     }
     HintPanel.SetActive(showHint && !options.victory);
@@ -172,14 +172,14 @@ public class ResultWindowCtrl : ClosableWindowCtrl
     }
     if (rewards != null)
     {
-      // A reward of 45 of item 148 with multiplier 1.5 gives 67.5, truncated to 67; with no item
-      // 148 the bonus is 0. When rewards is null, the bonus keeps its earlier value.
-      _rewardByAdCount = (int)((rewards.ContainsKey(148) ? rewards[148] : 0) * multiplier);
+      // A reward of 45 coins with multiplier 1.5 gives 67.5, truncated to 67; with no
+      // coins the bonus is 0. When rewards is null, the bonus keeps its earlier value.
+      _rewardByAdCount = (int)((rewards.ContainsKey((int)ResourceItemIDs.COIN) ? rewards[(int)ResourceItemIDs.COIN] : 0) * multiplier);
     }
     GetRewardByAdResourceItem.SetData(new ResourceItemOptions()
     {
       count = _rewardByAdCount,
-      itemId = 148
+      itemId = (int)ResourceItemIDs.COIN
     });
     // The ad offer shows only after a victory on a mission numbered above 3.
     GetRewardByAdPanel.SetActive(SceneController.instance.currentMission > 3 && options.victory);
@@ -204,8 +204,8 @@ public class ResultWindowCtrl : ClosableWindowCtrl
 
   public void OnClickRetryButton()
   {
-    // The restart happens only when UseCost pays the retry cost of resource 257.
-    if (SceneController.instance.UseCost(257, Items.instance.missionCost))
+    // The restart happens only when UseCost pays the retry cost in fuel.
+    if (SceneController.instance.UseCost((int)ResourceItemIDs.FUEL, Items.instance.missionCost))
     {
       AdController.instance.ShowNonRewardAd();
       SceneController.instance.RestartMission();
@@ -222,11 +222,11 @@ public class ResultWindowCtrl : ClosableWindowCtrl
     {
       GetRewardByAdPanel.SetActive(false);
       Dictionary<int, int> rewards = new Dictionary<int, int>();
-      rewards.Add(148, _rewardByAdCount);
+      rewards.Add((int)ResourceItemIDs.COIN, _rewardByAdCount);
       _coinResourceItem?.SetData(new ResourceItemOptions()
       {
         count = _coinResourceItem.data.count + _rewardByAdCount,
-        itemId = 148
+        itemId = (int)ResourceItemIDs.COIN
       });
       SceneController.instance.AddToEarnedRewards(rewards);
     });

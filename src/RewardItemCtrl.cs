@@ -54,20 +54,20 @@ public class RewardItemCtrl : MonoBehaviour {
 				case 150:
 					break;
 
-				case Items.ITEM_CASH:
+				case (int)Data.ResourceItemIDs.COIN:
 					color = coinColor;
 					break;
 
-				case Items.ITEM_COURAGE_POINTS:
+				case (int)Data.ResourceItemIDs.COURAGE_POINTS:
 					// Courage points take the moneyColor field.
 					color = moneyColor;
 					break;
 
-				case Items.ITEM_RAGE_POINTS:
+				case (int)Data.ResourceItemIDs.RAGE_POINTS:
 					color = ragePointsColor;
 					break;
 
-				case Items.ITEM_XP:
+				case (int)Data.ResourceItemIDs.XP:
 					color = xpColor;
 					break;
 			}

@@ -115,9 +115,9 @@ public class ShareAppWindowCtrl : ClosableWindowCtrl {
         isProcessing = false;
 
         Dictionary<int, int> earnedRewards = new Dictionary<int, int>();
-        // The reward is keyed by resource id 148 with _rewardCount as the amount; SceneController
+        // The reward is keyed by the coin id with _rewardCount as the amount; SceneController
         // applies it in the next call.
-        earnedRewards.Add(148, _rewardCount);
+        earnedRewards.Add((int)ResourceItemIDs.COIN, _rewardCount);
         
         SceneController.instance.AddToEarnedRewards(earnedRewards);
         SceneController.instance.CheckAndUpdateEarnedRewards();

@@ -40,17 +40,17 @@ public class ShopItemCtrl : UIBehaviour {
         Product product = IAPController.instance.GetProduct(shopItemData.id);
 
         RewardText.text = shopItemData.name;
-        // Cost type 274 shows the price-string text instead of the resource icon; every other cost
+        // A REAL_CASH cost shows the price-string text instead of the resource icon; every other cost
         // type shows the icon.
-        PriceStringText.gameObject.SetActive(shopItemData.cost.costType == 274);
-        ResourceIcon.gameObject.SetActive(shopItemData.cost.costType != 274);
+        PriceStringText.gameObject.SetActive(shopItemData.cost.costType == (int)ResourceItemIDs.REAL_CASH);
+        ResourceIcon.gameObject.SetActive(shopItemData.cost.costType != (int)ResourceItemIDs.REAL_CASH);
 
-        if (product != null && shopItemData.cost.costType == 274) {
+        if (product != null && shopItemData.cost.costType == (int)ResourceItemIDs.REAL_CASH) {
             // Takes what stands before the localized price's first digit; for "$4.99" this shows "$",
             // and the cost text below shows "4.99".
             PriceStringText.text = Regex.Match(product.metadata.localizedPriceString, @"^\D*").Value;
         } else {
-            // Non-274 cost types, and type 274 without a product, look up the resource item for
+            // Other cost types, and REAL_CASH without a product, look up the resource item for
             // the cost type to get the icon sprite.
             ResourceItemData resourceItemData = Items.instance.GetResourceItem(shopItemData.cost.costType);
             ResourceIcon.sprite = UIController.instance.GetSpriteByName(resourceItemData.spriteName);
@@ -68,11 +68,11 @@ public class ShopItemCtrl : UIBehaviour {
 
         int resType = GetRewardType();
 
-        // Reward type 272 selects CashColor, 148 selects CoinColor, and anything else, including
+        // Reward type CASH selects CashColor, COIN selects CoinColor, and anything else, including
         // -1 for no rewards, selects CrateColor.
-        if (resType == 272) {
+        if (resType == (int)ResourceItemIDs.CASH) {
             BG.color = CashColor;
-        } else if (resType == 148) {
+        } else if (resType == (int)ResourceItemIDs.COIN) {
             BG.color = CoinColor;
         } else {
             BG.color = CrateColor;

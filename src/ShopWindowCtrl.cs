@@ -50,7 +50,7 @@ public class ShopWindowCtrl : ClosableWindowCtrl {
     public void RenderItems() {
 
         // Market-set ids in display order; each becomes one ShopSetItemCtrl row.
-        int[] listOfItemSets = new int[] { 287, 285, 286 };
+        int[] listOfItemSets = new int[] { (int)ShopIDs.CRATE_LIST, (int)ShopIDs.CASH_LIST, (int)ShopIDs.GOLD_LIST };
 
         List<UIBehaviourOptions> list = new List<UIBehaviourOptions>();
         for(int i = 0; i < listOfItemSets.Length; i++) {

@@ -182,8 +182,8 @@ public class TutorialController : MonoBehaviour
 	private IEnumerator _PlayTutorialSoldiersStep1()
 	{
 		// Enemy's soldier drop to the battlefield
-		_soldier = SceneController.instance.DropEnemy(56);
-		// The intro drops one enemy of item 56 at half health and hides the overlay behind the
+		_soldier = SceneController.instance.DropEnemy((int)SceneItemIDs.SOLDIER);
+		// The intro drops one enemy soldier at half health and hides the overlay behind the
 		// tutorial scope. After 1.5 s it stops the money refill and sets courage to exactly one
 		// unit's cost, so the player can afford one soldier.
 		_soldier.WalkHelper.StartWalk();
@@ -197,7 +197,7 @@ public class TutorialController : MonoBehaviour
 
 		SceneController.instance.StopRefillMoney();
 
-		SceneItemData itemData = Items.instance.GetSceneItemById(56);
+		SceneItemData itemData = Items.instance.GetSceneItemById((int)SceneItemIDs.SOLDIER);
 		SceneController.instance.currentCouragePoints = itemData.cost.cost;
 
 		GameOverlayWindowCtrl.instance.RefreshItemButtons();
@@ -215,9 +215,9 @@ public class TutorialController : MonoBehaviour
 
 			GameOverlayWindowCtrl.instance.LoadForTutorialSoldiersStep1();
 
-			// Item 56 is the same unit the enemy dropped, so this button hires one soldier for the
+			// The soldier is the same unit the enemy dropped, so this button hires one soldier for the
 			// player.
-			_soldierButton = GameOverlayWindowCtrl.instance.GetItemButton(56);
+			_soldierButton = GameOverlayWindowCtrl.instance.GetItemButton((int)SceneItemIDs.SOLDIER);
 			_soldierButton.GetComponent<Button>().onClick.AddListener(OnClickSoldierButtonListener);
 
 			UIController.instance.ShowTutorialArrow(_soldierButton.gameObject, 0);
@@ -277,17 +277,17 @@ public class TutorialController : MonoBehaviour
 		TutorialWindowCtrl.instance.OnClose += () => {
 			TutorialWindowCtrl.instance.OnClose = null;
 
-			// When the window closes, two more half-health enemies drop and intro id 112 is marked
+			// When the window closes, two more half-health enemies drop and the intro is marked
 			// as played.
 			for (int i = 0; i < 2; ++i)
 			{
 				// Enemy's soldier drop to the battlefield
-				_soldier = SceneController.instance.DropEnemy(56);
+				_soldier = SceneController.instance.DropEnemy((int)SceneItemIDs.SOLDIER);
 				_soldier.WalkHelper.StartWalk();
 				_soldier.healthPoints = (int)((float)_soldier.healthPoints / 2f);
 			}
 
-			LocalStore.instance.MarkTutorialAsPlayed(112);
+			LocalStore.instance.MarkTutorialAsPlayed((int)TutorialIDs.TUTORIAL_INTRO);
 		};
 	}
 
@@ -311,7 +311,7 @@ public class TutorialController : MonoBehaviour
         for (int i = 0; i < 2; ++i)
         {
 			// Enemy's soldier drop to the battlefield
-			_soldier = SceneController.instance.DropEnemy(56);
+			_soldier = SceneController.instance.DropEnemy((int)SceneItemIDs.SOLDIER);
 			_soldier.WalkHelper.StartWalk();
 			_soldier.healthPoints = (int)((float)_soldier.healthPoints / 2f);
 		}
@@ -321,7 +321,7 @@ public class TutorialController : MonoBehaviour
 
 		yield return new WaitForSeconds(1.5f);
 
-		SceneItemData itemData = Items.instance.GetSceneItemById(195);
+		SceneItemData itemData = Items.instance.GetSceneItemById((int)SceneItemIDs.GRANADE);
 		SceneController.instance.currentRagePoints = itemData.cost.cost * 2;
 
 		GameOverlayWindowCtrl.instance.RefreshItemButtons();
@@ -336,7 +336,7 @@ public class TutorialController : MonoBehaviour
 			GameOverlayWindowCtrl.instance.ShowTutorialScope(false);
 			GameOverlayWindowCtrl.instance.ShowMoneyResourcePanel(true);
 
-			_granadeButton = GameOverlayWindowCtrl.instance.GetItemButton(195);
+			_granadeButton = GameOverlayWindowCtrl.instance.GetItemButton((int)SceneItemIDs.GRANADE);
 			// Listening to both drag start and click means either gesture advances the step.
 			_granadeButton.OnStartDrag.AddListener(OnClickGranadeButtonListener);
 			_granadeButton.GetComponent<Button>().onClick.AddListener(OnClickGranadeButtonListener);
@@ -367,7 +367,7 @@ public class TutorialController : MonoBehaviour
 
 	private IEnumerator _OnAfterDragAndDrop()
 	{
-		// After 2 s the rage window appears. When it closes, id 117 is marked as played and three
+		// After 2 s the rage window appears. When it closes, the tutorial is marked as played and three
 		// enemies drop at full health.
 		yield return new WaitForSeconds(2f);
 
@@ -376,12 +376,12 @@ public class TutorialController : MonoBehaviour
 
 			TutorialWindowCtrl.instance.OnClose = null;
 
-			LocalStore.instance.MarkTutorialAsPlayed(117);
+			LocalStore.instance.MarkTutorialAsPlayed((int)TutorialIDs.DRAG_N_DROP);
 
 			for (int i = 0; i < 3; ++i)
 			{
 				// Enemy's soldier drop to the battlefield
-				_soldier = SceneController.instance.DropEnemy(56);
+				_soldier = SceneController.instance.DropEnemy((int)SceneItemIDs.SOLDIER);
 				_soldier.WalkHelper.StartWalk();
 			}
 		};
@@ -403,7 +403,7 @@ public class TutorialController : MonoBehaviour
 	private IEnumerator _PlayTutorialSwipeStep1()
 	{
 		// The swipe chain has no unit or button steps. After 1.5 s it shows one window, and
-		// closing it marks id 118, lets the stage initialise its units and ends the tutorial.
+		// closing it marks it played, lets the stage initialise its units and ends the tutorial.
 		yield return new WaitForSeconds(1.5f);
 
 		UIController.instance.ShowTutorialWindow("Swipe", "Swipe the screen to view the whole battlefield!", "swipe_thumb");
@@ -411,7 +411,7 @@ public class TutorialController : MonoBehaviour
 
 			TutorialWindowCtrl.instance.OnClose = null;
 
-			LocalStore.instance.MarkTutorialAsPlayed(118);
+			LocalStore.instance.MarkTutorialAsPlayed((int)TutorialIDs.TUTORIAL_SWIPE);
 
 			SceneController.instance.stage.InitUnits();
 
@@ -426,7 +426,7 @@ public class TutorialController : MonoBehaviour
 	private void _PlayTutorialArtilleryStep1()
 	{
 		// Enemy's machine gun guy drop to the battlefield
-		_machineGunGuy = SceneController.instance.DropEnemy(59);
+		_machineGunGuy = SceneController.instance.DropEnemy((int)SceneItemIDs.MACHINEGUNGUY);
 		// The artillery chain runs step 1, then an artillery click leads to step 2, an officer
 		// click to step 3, a second artillery click to step 4 and a ground tap to step 5. Each
 		// listener removes itself before it starts the next coroutine.
@@ -508,7 +508,7 @@ public class TutorialController : MonoBehaviour
 
 		GameOverlayWindowCtrl.instance.TrenchActionButtonsContainer.gameObject.SetActive(true);
 
-		LocalStore.instance.MarkTutorialAsPlayed(117);
+		LocalStore.instance.MarkTutorialAsPlayed((int)TutorialIDs.DRAG_N_DROP);
 	}
 
 	public void OnClickArtilleryButtonListener()
@@ -541,7 +541,7 @@ public class TutorialController : MonoBehaviour
 		UIController.instance.HideTutorialArrow();
 
 		// The tap is passed to the stage so it still acts as a normal ground tap. Step 5 then
-		// waits 3 s, ends the tutorial and marks id 117 as played.
+		// waits 3 s, ends the tutorial and marks DRAG_N_DROP as played.
 		SceneController.instance.stage.OnTapGround(evt);
 
 		StartCoroutine(_PlayTutorialArtilleryStep5());

@@ -300,9 +300,9 @@ public class UnitsStatsComponentCtrl : MonoBehaviour
 
     public void LoadItemButtons()
     {
-        // Market entry 159 supplies the troop ids and 260 the truck ids. Id 68 is left out of the
+        // UNIT_LIST supplies the troop ids and TRUCK_LIST the truck ids. The mask is left out of the
         // list.
-        MarketItemData marketItem = Items.instance.GetMarketItem(type == Type.TROOP ? 159 : 260);
+        MarketItemData marketItem = Items.instance.GetMarketItem(type == Type.TROOP ? (int)MarketIDs.UNIT_LIST : (int)MarketIDs.TRUCK_LIST);
         int[] ids = marketItem.GetItems();
 
         List<UIBehaviourOptions> UIOptions = new List<UIBehaviourOptions>();
@@ -310,7 +310,7 @@ public class UnitsStatsComponentCtrl : MonoBehaviour
         for(int i = 0; i < ids.Length; ++i)
         {
             int id = ids[i];
-            if(id == 68)
+            if(id == (int)SceneItemIDs.MASK)
                 continue;
 
             // Troops start with the first entry selected. Trucks select the saved truck, or the

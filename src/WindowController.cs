@@ -139,7 +139,7 @@ public class WindowController : MonoBehaviour
 
     /// <summary>
     /// Undoes what the window's options turned on. A window shown over another window leaves the
-    /// background, buttons and truck preview alone. Passing 259 does not matter here, because
+    /// background, buttons and truck preview alone. Passing the jeep does not matter here, because
     /// ShowTruckContainer ignores the id when hiding.
     /// </summary>
     public void CloseWindowActions(ClosableWindowCtrl window)
@@ -163,7 +163,7 @@ public class WindowController : MonoBehaviour
 
             if(window.options.showTruckContainer)
             {
-                ShowTruckContainer(false, 259);
+                ShowTruckContainer(false, (int)Data.SceneItemIDs.JEEP);
             }
         }
     
@@ -315,7 +315,7 @@ public class WindowController : MonoBehaviour
     }
 
     /// <summary>
-    /// An id of -1 resolves to LocalStore's saved truck. If that is also -1, 259 is used. The id is
+    /// An id of -1 resolves to LocalStore's saved truck. If that is also -1, the jeep is used. The id is
     /// looked up only when the container is being shown.
     /// </summary>
     public void ShowTruckContainer(bool isTrue, int itemId)
@@ -329,7 +329,7 @@ public class WindowController : MonoBehaviour
             }
             if(itemId == -1)
             {
-                itemId = 259;
+                itemId = (int)Data.SceneItemIDs.JEEP;
             }
             ShowArmatureUIPrefab(itemId);
         }
