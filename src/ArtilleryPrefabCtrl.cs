@@ -60,7 +60,7 @@ public class ArtilleryPrefabCtrl : SceneItemPrefabCtrl
 
         Vector3 pos = ArtilleryControllerPosition.position;
         pos.z = 0;
-        _artilleryController = SceneController.instance.AddSceneItem(74, null, true, pos);
+        _artilleryController = SceneController.instance.AddSceneItem((int)Data.SceneItemIDs.ARTILLERY_CONTROLLER, null, true, pos);
         _artilleryController.RenderHelper.prefabInstance.SetSortingOrder(_parent.RenderHelper.sortingOrder);
         _artilleryController.OnItemKilledEvent += () =>
         {

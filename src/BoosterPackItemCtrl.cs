@@ -50,13 +50,13 @@ public class BoosterPackItemCtrl : MonoBehaviour
 			// Ids other than these three keep the glow's current colour.
 			switch (data.itemId)
 			{
-				case 108:
+				case (int)Data.BoosterPackItemIDs.ATTACK_2X:
 					Glow.color = boosterAttackColor;
 					break;
-				case 106:
+				case (int)Data.BoosterPackItemIDs.PRODUCTION_2X:
 					Glow.color = boosterProductionColor;
 					break;
-				case 107:
+				case (int)Data.BoosterPackItemIDs.SHIELD:
 					Glow.color = boosterShieldColor;
 					break;
 

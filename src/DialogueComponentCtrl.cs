@@ -30,8 +30,8 @@ public class DialogueComponentCtrl : MonoBehaviour {
 		this.target = target;
 
 		Data.DialoguesData data = target.isEnemy ?
-			Items.instance.GetDialogueItem(271) :
-			Items.instance.GetDialogueItem(269); 
+			Items.instance.GetDialogueItem((int)Data.MiscIDs.DIALOGUES_ENEMY) :
+			Items.instance.GetDialogueItem((int)Data.MiscIDs.DIALOGUES_PLAYER); 
 		
 		string dialogue = data.dialogues[UnityEngine.Random.Range(0, data.dialogues.Length)];
 		MessageText.text = dialogue;

@@ -63,7 +63,7 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
     public GameObject TimeoutCatastropheOverlay;
 
     /// <summary>
-    /// Replaced in LoadItemButtons by the button created for id 68. RefreshItemButtons shows it
+    /// Replaced in LoadItemButtons by the button created for the mask. RefreshItemButtons shows it
     /// only during a user or enemy gas attack while the user's mask is not active.
     /// </summary>
     public ItemButtonCtrl buttonMask;
@@ -426,7 +426,7 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
     }
 
     /// <summary>
-    /// Hides the unit bar while aiming and sizes the circle from item 76's radius with factor 2
+    /// Hides the unit bar while aiming and sizes the circle from the artillery's radius with factor 2
     /// rather than the drag factor 2.25. For example, targetWidth 20 and radius 3 give 12.
     /// </summary>
     public void OnArtilleryMode()
@@ -436,7 +436,7 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
         RangeCircle.gameObject.SetActive(true);
         ResetArtilleryRangeCirclePosition();
 
-        var itemData = Items.instance.GetSceneItemById(76);
+        var itemData = Items.instance.GetSceneItemById((int)SceneItemIDs.USER_ARTILLERY);
 
         var scaleCamera = Camera.main.gameObject.GetComponent<ScaleWidthCamera>();
 
@@ -570,8 +570,8 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
         _itemButtons = new List<ItemButtonCtrl>();
 
         var items = LocalStore.instance.GetDeck();
-        // Id 68 is appended after the deck ids, and its button is kept as buttonMask.
-        items.Add(68);
+        // The mask is appended after the deck ids, and its button is kept as buttonMask.
+        items.Add((int)SceneItemIDs.MASK);
 
         foreach (var id in items)
         {
@@ -581,7 +581,7 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
 
             _itemButtons.Add(button);
 
-            if (id == 68)
+            if (id == (int)SceneItemIDs.MASK)
             {
                 buttonMask = button;
             }
@@ -633,15 +633,15 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
 
             if (SceneController.instance.isAttack2XBoosterPackActive)
             {
-                activeBoosterPackItemId = 108;
+                activeBoosterPackItemId = (int)BoosterPackItemIDs.ATTACK_2X;
             }
             else if (SceneController.instance.isProduction2XBoosterPackActive)
             {
-                activeBoosterPackItemId = 106;
+                activeBoosterPackItemId = (int)BoosterPackItemIDs.PRODUCTION_2X;
             }
             else if (SceneController.instance.isShieldBoosterPackActive)
             {
-                activeBoosterPackItemId = 107;
+                activeBoosterPackItemId = (int)BoosterPackItemIDs.SHIELD;
             }
 
             var item = Items.instance.GetBoosterPackItem(activeBoosterPackItemId);
@@ -723,13 +723,13 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
     }
 
     /// <summary>
-    /// Leaves only the button for id 56 visible; the others are hidden, not destroyed.
+    /// Leaves only the soldier's button visible; the others are hidden, not destroyed.
     /// </summary>
     public void LoadForTutorialSoldiersStep1()
     {
         foreach (var itemButton in _itemButtons)
         {
-            itemButton.gameObject.SetActive(itemButton.itemId == 56);
+            itemButton.gameObject.SetActive(itemButton.itemId == (int)SceneItemIDs.SOLDIER);
         }
     }
 

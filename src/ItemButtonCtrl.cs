@@ -79,13 +79,13 @@ public class ItemButtonCtrl : MonoBehaviour
         if(PriceText != null)
             PriceText.text = _itemData.cost.cost.ToString();
 
-        // Cost type 151 uses the courage colour and 152 the rage colour; any other type keeps the
+        // A cost in courage or rage uses that resource's colour; any other type keeps the
         // existing colour.
-        if (PriceText != null && _itemData.cost.costType == 151)
+        if (PriceText != null && _itemData.cost.costType == (int)ResourceItemIDs.COURAGE_POINTS)
         {
             PriceText.color = UIController.instance.couragePointsColor;
         }
-        else if (PriceText != null && _itemData.cost.costType == 152)
+        else if (PriceText != null && _itemData.cost.costType == (int)ResourceItemIDs.RAGE_POINTS)
         {
             PriceText.color = UIController.instance.ragePointsColor;
         }

@@ -72,7 +72,7 @@ public class MoneyBonusItemTapPointCtrl : MonoBehaviour
 
         _parent.UIHelper.ShowRaisingText(Items.instance.moneyBonusThresholdLimit.ToString(), UIController.instance.couragePointsColor, "courage_points_icon", 2, true);
 
-        var resource = Items.instance.GetResourceItem(151);
+        var resource = Items.instance.GetResourceItem((int)ResourceItemIDs.COURAGE_POINTS);
 
         SceneController.instance.currentCouragePoints += Items.instance.moneyBonusThresholdLimit;
         // The result is clamped between 0 and the courage maximum. With 90 points, a bonus of 20

@@ -51,7 +51,7 @@ public class SackMGGuyPrefabCtrl : SceneItemPrefabCtrl
     {
         yield return new WaitForSeconds(0.5f);
 
-        _sackMGGuyController = SceneController.instance.AddSceneItem(74, null, true, SackMGGuyControllerPosition.position);
+        _sackMGGuyController = SceneController.instance.AddSceneItem((int)Data.SceneItemIDs.ARTILLERY_CONTROLLER, null, true, SackMGGuyControllerPosition.position);
         _sackMGGuyController.RenderHelper.prefabInstance.SetSortingOrder(_parent.RenderHelper.sortingOrder);
         _sackMGGuyController.RenderHelper.SetState(_currentState);
         // The helper's lifetime is tied to the owner, so it does not stay on the field after the

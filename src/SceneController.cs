@@ -472,7 +472,7 @@ public class SceneController : MonoBehaviour {
     }
 	
 	/// <summary>
-	/// Charges the cost of scene item 68 and, if it was paid, masks the user's side and counts the
+	/// Charges the cost of the mask and, if it was paid, masks the user's side and counts the
 	/// mask as used; nothing happens before the war starts.
 	/// </summary>
 	public bool DropMask(){
@@ -480,7 +480,7 @@ public class SceneController : MonoBehaviour {
 			return false;
 		}
 
-        SceneItemData specialItemData = Items.instance.GetSceneItemById(68);
+        SceneItemData specialItemData = Items.instance.GetSceneItemById((int)SceneItemIDs.MASK);
 		if (UseCost (specialItemData.cost.costType, specialItemData.cost.cost)) {
 			UseMask (false);
             IncrementUsedItems((int)SceneItemIDs.MASK);
@@ -1277,11 +1277,11 @@ public class SceneController : MonoBehaviour {
     
 	/// <summary>
 	/// Masks every live unit on one side and restarts that side's deactivation coroutine, so a
-	/// second use resets the timer to the full duration from scene item 68. Only user masks are
+	/// second use resets the timer to the full duration of the mask item. Only user masks are
 	/// sent to the multiplayer room.
 	/// </summary>
 	public void UseMask(bool isEnemy){
-        SceneItemData specialItemData = Items.instance.GetSceneItemById(68);
+        SceneItemData specialItemData = Items.instance.GetSceneItemById((int)SceneItemIDs.MASK);
         if (!isEnemy) {
             isMaskActivatedUser = true;
             for (int i = 0; i < userUnitsPooler.amountToPool; i++)
@@ -1359,13 +1359,13 @@ public class SceneController : MonoBehaviour {
     IEnumerator _maskDeactivationEnemyCoroutine = null;
 
 	/// <summary>
-	/// Picks the live user unit with id 57 that is furthest right, i.e. has the highest x, and
+	/// Picks the live user officer that is furthest right, i.e. has the highest x, and
 	/// hooks its kill and move events. If none is alive, the previous officer reference stays. The
 	/// mode flag itself only turns on after the coroutine's half-second delay.
 	/// </summary>
 	public void OnArtilleryMode ()
 	{
-		List<SceneItemBaseCtrl> units = GetUserUnits (57);
+		List<SceneItemBaseCtrl> units = GetUserUnits ((int)SceneItemIDs.OFFICER);
 		SceneItemBaseCtrl artilleryControllingOfficerCandidate = null;
 		float posX = -9999;
 		foreach (SceneItemBaseCtrl unit in units) {
@@ -1847,7 +1847,7 @@ public class SceneController : MonoBehaviour {
 
     /// <summary>
     /// Positions within 0.3 of the start point are moved to 0.5 right of it. Example: start at x
-    /// -10 and requested x -9.8 gives x -9.5. Scene item 153 spawns on the user side, and the
+    /// -10 and requested x -9.8 gives x -9.5. The money bonus spawns on the user side, and the
     /// callback runs when it is killed.
     /// </summary>
     public SceneItemBaseCtrl CreateMoneyBonusItem(Vector3 position, UnityAction callback)
@@ -1857,7 +1857,7 @@ public class SceneController : MonoBehaviour {
             position = stage.WaypointsHelper.StartPoint.position;
             position.x += 0.5f;
         }
-        SceneItemBaseCtrl newItem = AddSceneItem(153, null, false, position);
+        SceneItemBaseCtrl newItem = AddSceneItem((int)SceneItemIDs.MONEY_BONUS_ITEM, null, false, position);
         newItem.OnItemKilledEvent += callback;
         return newItem;
     }
@@ -2081,11 +2081,11 @@ public class SceneController : MonoBehaviour {
 	public bool enemySniperPresence = false;
 	public bool userSniperPresence = false;
 	/// <summary>
-	/// Recounted after drops and kills by checking for any live unit with id 58 on each side.
+	/// Recounted after drops and kills by checking for any live sniper on each side.
 	/// </summary>
 	public void UpdateSniperPresence(){
-		userSniperPresence = GetUserUnitCount (58) > 0;
-		enemySniperPresence = GetEnemyUnitCount (58) > 0;
+		userSniperPresence = GetUserUnitCount ((int)SceneItemIDs.SNIPER) > 0;
+		enemySniperPresence = GetEnemyUnitCount ((int)SceneItemIDs.SNIPER) > 0;
 	}
 
     /// <summary>

@@ -178,19 +178,19 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
         }
         // The item id alone picks the routine; any id not listed here gets the default unit
         // targeting.
-        if (_parent.itemData.itemId == 195)
+        if (_parent.itemData.itemId == (int)Data.SceneItemIDs.GRANADE)
         {
             UpdateAttackForGranade();
         }
-        else if (_parent.itemData.itemId == 66)
+        else if (_parent.itemData.itemId == (int)Data.SceneItemIDs.GAS)
         {
             UpdateAttackForGas();
         }
-        else if (_parent.itemData.itemId == 76)
+        else if (_parent.itemData.itemId == (int)Data.SceneItemIDs.USER_ARTILLERY)
         {
             UpdateAttackForUserArtillery();
         }
-        else if (_parent.itemData.itemId == 141)
+        else if (_parent.itemData.itemId == (int)Data.SceneItemIDs.AIRCRAFT)
         {
             UpdateAttackForAircraft();
         }
@@ -211,7 +211,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
             _gasAttackStartTime = Time.time;
             _radius = 0;
             _parent.RenderHelper.SetState(Data.State.ATTACK);
-            if (_parent.itemData.itemId == 66)
+            if (_parent.itemData.itemId == (int)Data.SceneItemIDs.GAS)
                 SceneController.instance.OnGasAttackStarted(_parent.isEnemy);
         }
         
@@ -223,7 +223,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
                 _parent.Kill();
                 _gasAttackStarted = false;
                 _parent.RenderHelper.SetState(Data.State.DESTROYED);
-                if (_parent.itemData.itemId == 66)
+                if (_parent.itemData.itemId == (int)Data.SceneItemIDs.GAS)
                     SceneController.instance.OnGasAttackEnded(_parent.isEnemy);
             }
             else
@@ -293,7 +293,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
             _parent.PlayAttackEffects();
             DoSplashAttackOnPoint(_parent.transform.position, _parent.itemData.splashAttackRadius);
             _parent.Unload();
-            if(_parent.itemData.itemId == 251)
+            if(_parent.itemData.itemId == (int)Data.SceneItemIDs.MINE)
             {
                 CameraController.instance.ShakeCamera();
             }
@@ -333,11 +333,11 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
                         SceneItemBaseCtrl currentUnit = units[i];
                         if (currentUnit.itemData.healthPoints != 0 && currentUnit.itemData.isAttackableByUnits)
                         {
-                            // Attack buildings never pick vehicles, and id 58 does the same in
+                            // Attack buildings never pick vehicles, and the sniper does the same in
                             // splash mode.
                             if (!_parent.itemData.isAttackBuilding || !currentUnit.itemData.isVehicle)
                             {
-                                if (_parent.itemData.itemId != 58 || !currentUnit.itemData.isVehicle)
+                                if (_parent.itemData.itemId != (int)Data.SceneItemIDs.SNIPER || !currentUnit.itemData.isVehicle)
                                 {
                                     if (!_parent.itemData.attackTrenchOnly || currentUnit.isInTrench)
                                     {
@@ -403,9 +403,9 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
                                         if (diff < 0)
                                             diff = -diff;
                                         bool attack = true;
-                                        // For ids 58 and 252, vehicles are targeted only within 4
+                                        // For snipers and bazookas, vehicles are targeted only within 4
                                         // units, even when _attackRange is larger.
-                                        if (_parent.itemData.itemId == 58 || _parent.itemData.itemId == 252)
+                                        if (_parent.itemData.itemId == (int)Data.SceneItemIDs.SNIPER || _parent.itemData.itemId == (int)Data.SceneItemIDs.BAZOOKA)
                                         {
                                             if (currentUnit.itemData.isVehicle)
                                             {
@@ -703,7 +703,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
                 _radius = _parent.itemData.splashAttackRadius;
             }
             _parent.RenderHelper.SetState(Data.State.ATTACK);
-            if (_parent.itemData.itemId == 66)
+            if (_parent.itemData.itemId == (int)Data.SceneItemIDs.GAS)
                 SceneController.instance.OnGasAttackStarted(_parent.isEnemy);
             if (_parent.itemData.hitTime > 0)
             {
@@ -711,7 +711,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
                 // cycle and clears the reference so the next call can start another cycle.
                 yield return new WaitForSeconds(_parent.itemData.hitTime);
                 ResetAttackForBuilding();
-                if (_parent.itemData.itemId == 66)
+                if (_parent.itemData.itemId == (int)Data.SceneItemIDs.GAS)
                     SceneController.instance.OnGasAttackEnded(_parent.isEnemy);
             }
         }

@@ -89,7 +89,7 @@ public class SceneItemBaseCtrl : MonoBehaviour
         {
             float unloadDelay = 3.5f;
 
-            if(itemData.itemId == 66)
+            if(itemData.itemId == (int)Data.SceneItemIDs.GAS)
             {
                 unloadDelay = 3.5f;
             }
@@ -106,7 +106,7 @@ public class SceneItemBaseCtrl : MonoBehaviour
 
                 // Vehicles and the listed item ids unload without the dead-state particle; its
                 // position is supplied by SceneItemPrefabCtrl.SetState.
-                if(!itemData.isVehicle && itemData.itemId != 66 && itemData.itemId != 141 && itemData.itemId != 211 && itemData.itemId != 153 && itemData.itemId != 73)
+                if(!itemData.isVehicle && itemData.itemId != (int)Data.SceneItemIDs.GAS && itemData.itemId != (int)Data.SceneItemIDs.AIRCRAFT && itemData.itemId != (int)Data.SceneItemIDs.GENERATOR && itemData.itemId != (int)Data.SceneItemIDs.MONEY_BONUS_ITEM && itemData.itemId != (int)Data.SceneItemIDs.ARTILLERY)
                 {
                     SceneController.instance.ShowParticle("DeadStateParticleSystem", DeadStateParticleInstantiatePosition.position, 0.0f, 1.5f);
                 }
@@ -437,9 +437,9 @@ public class SceneItemBaseCtrl : MonoBehaviour
     public void OnReceiveHit(SceneItemBaseCtrl attacker)
     {
         // Gas attack
-        if(attacker.itemData.itemId == 66)
+        if(attacker.itemData.itemId == (int)Data.SceneItemIDs.GAS)
         {
-            // Item 66 hits do nothing to masked targets or to items not attackable by gas.
+            // Gas hits do nothing to masked targets or to items not attackable by gas.
             if(isMaskActivated)
             {
                 return;
@@ -640,7 +640,7 @@ public class SceneItemBaseCtrl : MonoBehaviour
 
     public void ActivateMask(bool isTrue)
     {
-        // isMaskActivated is what blocks item 66 damage in OnReceiveHit.
+        // isMaskActivated is what blocks gas damage in OnReceiveHit.
         isMaskActivated = isTrue;
         RenderHelper.WearMask(isTrue);
     }
@@ -676,7 +676,7 @@ public class SceneItemBaseCtrl : MonoBehaviour
                 }
 
                 // Artillery
-                if(itemData.itemId == 76 && SceneController.instance.isOnMultiplayerMode)
+                if(itemData.itemId == (int)Data.SceneItemIDs.USER_ARTILLERY && SceneController.instance.isOnMultiplayerMode)
                 {
                     // In multiplayer, the artillery shot's position is sent to the room.
                     SceneController.instance.stage.MultiplayerHelper.EmitRoomActionForArtillery(gunPointPosition);
@@ -710,7 +710,7 @@ public class SceneItemBaseCtrl : MonoBehaviour
                 }
 
                 // Artillery
-                if(itemData.itemId == 76 && SceneController.instance.isOnMultiplayerMode)
+                if(itemData.itemId == (int)Data.SceneItemIDs.USER_ARTILLERY && SceneController.instance.isOnMultiplayerMode)
                 {
                     SceneController.instance.stage.MultiplayerHelper.EmitRoomActionForArtillery(position);
                 }

@@ -70,7 +70,7 @@ public class SceneItemPrefabCtrl : MonoBehaviour
 
         if(Armature != null) // Mission item (building)
         {
-            // Destroyed items that unload after death, and items 115 and 90, hide the armature;
+            // Destroyed items that unload after death, and the two towers, hide the armature;
             // the armature is shown again in other states.
             if(_parent.itemData.destroyAfterKill && state == Data.State.DESTROYED)
             {
@@ -81,10 +81,10 @@ public class SceneItemPrefabCtrl : MonoBehaviour
                 Armature.gameObject.SetActive(true);
             }
 
-            // Tesla gun && Sattelite base
+            // MG tower && sniper tower
             if(state == Data.State.DESTROYED)
             {
-                if(_parent.itemData.itemId == 115 || _parent.itemData.itemId == 90)
+                if(_parent.itemData.itemId == (int)Data.SceneItemIDs.MG_TOWER || _parent.itemData.itemId == (int)Data.SceneItemIDs.SNIPER_TOWER)
                 {
                     Armature.gameObject.SetActive(false);
                 }

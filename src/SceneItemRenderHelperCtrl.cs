@@ -131,9 +131,9 @@ public class SceneItemRenderHelperCtrl : MonoBehaviour
         }
 
         // Machine gun
-        if(_parent.itemData.itemId == 59)
+        if(_parent.itemData.itemId == (int)Data.SceneItemIDs.MACHINEGUNGUY)
         {
-            // Item 59's machine gun child also follows the state.
+            // The machine gunner's gun child also follows the state.
             MachineGunCtrl machineGun = GetComponentInChildren<MachineGunCtrl>();
             if(machineGun != null)
             {
@@ -177,14 +177,14 @@ public class SceneItemRenderHelperCtrl : MonoBehaviour
             randomPosX = Random.Range(-0.05f, 0.05f);
             randomPosY = Random.Range(-_randomYPosParameter, _randomYPosParameter);
 
-            // Train
-            if(_parent.itemData.itemId == 153)
+            // Money bonus
+            if(_parent.itemData.itemId == (int)Data.SceneItemIDs.MONEY_BONUS_ITEM)
             {
-                // Items 153 and 58 get a fixed y instead of the random one.
+                // The money bonus and the sniper get a fixed y instead of the random one.
                 randomPosY = 0;
             }
 
-            if(_parent.itemData.itemId == 58)
+            if(_parent.itemData.itemId == (int)Data.SceneItemIDs.SNIPER)
             {
                 randomPosY = -0.2f;
             }

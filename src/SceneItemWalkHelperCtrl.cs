@@ -54,7 +54,7 @@ public class SceneItemWalkHelperCtrl : MonoBehaviour {
 
     /// <summary>
     /// Does nothing while a walk is in progress, before the entry finishes, during a reload, or for
-    /// item id 141.
+    /// the aircraft.
     /// </summary>
     public void StartWalk()
     {
@@ -69,7 +69,7 @@ public class SceneItemWalkHelperCtrl : MonoBehaviour {
         if (_parent.AttackHelper.onReload) {
             return;
         }
-        if(_parent.itemData.itemId == 141)
+        if(_parent.itemData.itemId == (int)Data.SceneItemIDs.AIRCRAFT)
         {
             return;
         }
@@ -102,9 +102,9 @@ public class SceneItemWalkHelperCtrl : MonoBehaviour {
         if (_parent.itemData.dragAndDrop && SceneController.instance.stage.WaypointsHelper.Points[nextPointIndex] == SceneController.instance.stage.WaypointsHelper.EndPoint)
             _targetPosition -= new Vector3(0.5f, 0, 0);
 
-		// For item id 263 heading into a trench point, the target y becomes 0.05 below the
+		// For the tank heading into a trench point, the target y becomes 0.05 below the
 		// previous waypoint's y.
-		if(_parent.itemData.itemId == 263 && SceneController.instance.stage.WaypointsHelper.IsPointIsTrench(nextPointIndex)){
+		if(_parent.itemData.itemId == (int)Data.SceneItemIDs.M4_SHERMAN && SceneController.instance.stage.WaypointsHelper.IsPointIsTrench(nextPointIndex)){
 			_targetPosition.y = SceneController.instance.stage.WaypointsHelper.Points[nextPointIndex-1].position.y - 0.05f;
 		}
 

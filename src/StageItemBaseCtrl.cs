@@ -357,11 +357,11 @@ public class StageItemBaseCtrl : MonoBehaviour
 				}
 			}
 		}
-		// Ids 66 and 250 are shifted further right, and the result is held 0.2 short of EndPoint.
-		if (forUnit == 66) {
+		// Gas and paratroopers are shifted further right, and the result is held 0.2 short of EndPoint.
+		if (forUnit == (int)SceneItemIDs.GAS) {
 			position.x += 2.5f;
 		}
-		if (forUnit == 250) {
+		if (forUnit == (int)SceneItemIDs.PARATROOPER) {
 			position.x += 4f;
 		}
 		if (position.x >= WaypointsHelper.EndPoint.position.x) {
@@ -374,7 +374,7 @@ public class StageItemBaseCtrl : MonoBehaviour
 	/// <summary>
 	/// Sums hitPoints plus cruelness of player foot units within 1 unit of positionX along x.
 	/// Example: units at 10.3 and 10.9 count for positionX 10, and one at 12 does not. For items
-	/// with dragRangeFromFrontUnit, a positionX left of the enemy front unit minus item 195's
+	/// with dragRangeFromFrontUnit, a positionX left of the enemy front unit minus the grenade's
 	/// radius skips every unit and scores 0; with no enemy out, the end point is the front.
 	/// </summary>
 	float _GetEnemyWeightageAtPosition(float positionX, int forUnit)
@@ -384,7 +384,7 @@ public class StageItemBaseCtrl : MonoBehaviour
 		SceneItemData forItemData = Items.instance.GetSceneItemById (forUnit);
 		if (forItemData.dragRangeFromFrontUnit) {
 			frontUnit = SceneController.instance.GetFrontUnitEnemy ();
-			sandbagsData = Items.instance.GetSceneItemById (195);
+			sandbagsData = Items.instance.GetSceneItemById ((int)SceneItemIDs.GRANADE);
 		}
 
 		float weightage = 0;
@@ -442,8 +442,8 @@ public class StageItemBaseCtrl : MonoBehaviour
 		}
 		bool canUse = false;
 		if (Time.time - lastUsedTime >= sceneItemData.npcPrepareTime) {
-			// Item 66 is also withheld while isGasAttackUser is set.
-			if ((index == 66 && !SceneController.instance.isGasAttackUser) || index != 66) {
+			// Gas is also withheld while isGasAttackUser is set.
+			if ((index == (int)SceneItemIDs.GAS && !SceneController.instance.isGasAttackUser) || index != (int)SceneItemIDs.GAS) {
 				canUse = true;
 			}
 		}
@@ -468,7 +468,7 @@ public class StageItemBaseCtrl : MonoBehaviour
 	{
 		// These four ids use _GetSpecialItemDropPosition in waves and are skipped in the timeout
 		// burst.
-		return itemId == 141 || itemId == 195 || itemId == 66 || itemId == 250;
+		return itemId == (int)SceneItemIDs.AIRCRAFT || itemId == (int)SceneItemIDs.GRANADE || itemId == (int)SceneItemIDs.GAS || itemId == (int)SceneItemIDs.PARATROOPER;
 	}
 
 	/// <summary>
@@ -926,7 +926,7 @@ public class StageItemBaseCtrl : MonoBehaviour
 
 		if (count > 0) {
 			// Only those of these four ids unlocked at the current rank are used.
-			int[] items = { 75, 73, 90 , 115};
+			int[] items = { (int)SceneItemIDs.BUNKER, (int)SceneItemIDs.ARTILLERY, (int)SceneItemIDs.SNIPER_TOWER , (int)SceneItemIDs.MG_TOWER};
 			List<int> avaiableItems = new List<int> ();
 			for (int i = 0; i < items.Length; i++) {
 				int item = items [i];

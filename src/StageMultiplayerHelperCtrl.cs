@@ -71,7 +71,7 @@ public class StageMultiplayerHelperCtrl
             // The shot is shown where it fell, mirrored as a drop is.
             case "dropArtillery":
                 UnityEngine.Vector3 shot = new UnityEngine.Vector3 (-Utils.GetFloat (data, new List<string> { "posX" }), Utils.GetFloat (data, new List<string> { "posY" }), 0);
-                foreach (string fx in Items.instance.GetSceneItemById (76).attackFXs) {
+                foreach (string fx in Items.instance.GetSceneItemById ((int)Data.SceneItemIDs.USER_ARTILLERY).attackFXs) {
                     SceneController.instance.ShowParticle (fx, shot, 0, -1);
                 }
                 break;
