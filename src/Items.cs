@@ -26,16 +26,6 @@ public class Items
     /// </summary>
     public static Items instance;
 
-    // Resource ids under the names the panels use: ITEM_CASH is the coin and ITEM_PREMIUM the cash.
-    public const int ITEM_CASH = (int)ResourceItemIDs.COIN;
-    public const int ITEM_PREMIUM = (int)ResourceItemIDs.CASH;
-    public const int ITEM_FUEL = (int)ResourceItemIDs.FUEL;
-    public const int ITEM_XP = (int)ResourceItemIDs.XP;
-    public const int ITEM_COURAGE_POINTS = (int)ResourceItemIDs.COURAGE_POINTS;
-    public const int ITEM_RAGE_POINTS = (int)ResourceItemIDs.RAGE_POINTS;
-    public const int ITEM_CRATE_MILITARY = (int)CrateIDs.MILITARY_CRATE;
-    public const int ITEM_CRATE_LEGENDARY = (int)CrateIDs.LEGENDARY_CRATE;
-
     /// <summary>
     /// InitGameConfigs does not assign this, so it keeps its initial 8 after loading.
     /// </summary>
@@ -918,13 +908,12 @@ public class Items
     }
 
     /// <summary>
-    /// Returns the keys of a fixed market entry's items map, in the map's enumeration order. That
+    /// Returns the keys of the NPC_LIST entry's items map, in the map's enumeration order. That
     /// entry must exist, or the lookup result is null and the next access throws.
     /// </summary>
     public int[] GetNPCList()
     {
-        const int k_UnitsItemId = 265;
-        MarketItemData unitsData = GetMarketItem(k_UnitsItemId);
+        MarketItemData unitsData = GetMarketItem((int)MarketIDs.NPC_LIST);
 
         // Sized from the map's count so each key fills exactly one slot.
         int[] items = new int[unitsData.items.Count];
@@ -942,15 +931,13 @@ public class Items
     }
 
     /// <summary>
-    /// Keeps the ids from a fixed market entry whose unit unlockRank is at or below the player's
+    /// Keeps the ids from the UNIT_LIST entry whose unit unlockRank is at or below the player's
     /// current rank. Every listed id must resolve to a scene item or the check throws
     /// NullReferenceException.
     /// </summary>
     public List<int> GetUnlockedUnits()
     {
-        const int k_UnitsItemId = 159;
-
-        int[] unlockedUnitsIds = GetMarketItem(k_UnitsItemId).GetItems();
+        int[] unlockedUnitsIds = GetMarketItem((int)MarketIDs.UNIT_LIST).GetItems();
         var ret = new List<int>();
 
         for (var i = 0; i < unlockedUnitsIds.Length; i++)
@@ -972,9 +959,7 @@ public class Items
     /// </summary>
     public List<int> GetUnlockedTrucks()
     {
-        const int k_TrucksItemId = 260;
-
-        int[] unlockedTrucksIds = GetMarketItem(k_TrucksItemId).GetItems();
+        int[] unlockedTrucksIds = GetMarketItem((int)MarketIDs.TRUCK_LIST).GetItems();
         var ret = new List<int>();
 
         for (var i = 0; i < unlockedTrucksIds.Length; i++)
@@ -1261,24 +1246,22 @@ public class Items
     }
 
     /// <summary>
-    /// For each unit in a fixed market entry that the player has unlocked, reads the unit's stored
+    /// For each unit in the UNIT_LIST entry that the player has unlocked, reads the unit's stored
     /// level and checks the shared unit-level table entry one level up. A unit is listed when the
     /// current rank reaches that entry's unlockRank and SceneController reports its cost as
     /// affordable.
     /// </summary>
     public List<int> GetUpgradeAvailableUnits()
     {
-        const int k_UnitsItemId = 159;
-
-        int[] unlockedUnitsIds = GetMarketItem(k_UnitsItemId).GetItems();
+        int[] unlockedUnitsIds = GetMarketItem((int)MarketIDs.UNIT_LIST).GetItems();
         var unitsWithUpgradesAvailable = new List<int>();
 
         for (var i = 0; i < unlockedUnitsIds.Length; i++)
         {
             var unitId = unlockedUnitsIds[i];
 
-            // tmp hack for nukes
-            if (unitId != 68)
+            // The mask has no upgrades.
+            if (unitId != (int)SceneItemIDs.MASK)
             {
                 Data.SceneItemData unit = instance.GetSceneItemById(unitId);
 

@@ -193,19 +193,19 @@ public class LocalStore
             xp = 0;
         if (cashCount == -1)
         {
-            // The catalog's initialCount for resource 272 seeds cash; resources 148 and 257 below
+            // The catalog's initialCount for CASH seeds cash; COIN and FUEL below
             // seed coins and fuel the same way.
-            ResourceItemData cashData = Items.instance.GetResourceItem(272);
+            ResourceItemData cashData = Items.instance.GetResourceItem((int)ResourceItemIDs.CASH);
             cashCount = cashData.initialCount;
         }
         if (coinCount == -1)
         {
-            ResourceItemData coinsData = Items.instance.GetResourceItem(148);
+            ResourceItemData coinsData = Items.instance.GetResourceItem((int)ResourceItemIDs.COIN);
             coinCount = coinsData.initialCount;
         }
         if (fuelCount == -1)
         {
-            ResourceItemData fuelData = Items.instance.GetResourceItem(257);
+            ResourceItemData fuelData = Items.instance.GetResourceItem((int)ResourceItemIDs.FUEL);
             fuelCount = fuelData.initialCount;
         }
         if (campaignWins == -1) campaignWins = 0;
@@ -307,17 +307,17 @@ public class LocalStore
     }
 
     /// <summary>
-    /// Unhires every troop in market 159 except item 68, then zeroes their levels, then clears the
+    /// Unhires every troop in UNIT_LIST except the mask, then zeroes their levels, then clears the
     /// deck string; the clear is needed because HireTroop(false) does not take a troop out of the
     /// deck.
     /// </summary>
     public void ResetAllTroopsData()
     {
-        int[] allTroops = Items.instance.GetMarketItem(159).GetItems();
+        int[] allTroops = Items.instance.GetMarketItem((int)MarketIDs.UNIT_LIST).GetItems();
         for (int n = 0; n < allTroops.Length; n++)
         {
             int itemId = allTroops[n];
-            if (itemId == 68)
+            if (itemId == (int)SceneItemIDs.MASK)
                 continue;
             
             HireTroop(itemId, false);
@@ -325,7 +325,7 @@ public class LocalStore
         for (int n = 0; n < allTroops.Length; n++)
         {
             int itemId = allTroops[n];
-            if (itemId == 68)
+            if (itemId == (int)SceneItemIDs.MASK)
                 continue;
             
             SetItemLevel(itemId, 0);
@@ -335,7 +335,7 @@ public class LocalStore
     }
     /// <summary>
     /// Returns {"hired_data":{"&lt;id&gt;":0|1}, "levels":{"item_level_&lt;id&gt;":n},
-    /// "deck":"&lt;csv&gt;"}, the shape SetAllTroopsData reads back. Item 68 is left out, as in
+    /// "deck":"&lt;csv&gt;"}, the shape SetAllTroopsData reads back. The mask is left out, as in
     /// every troop loop in this class.
     /// </summary>
     public JSONObject GetAllTroopsData()
@@ -343,13 +343,13 @@ public class LocalStore
         JSONObject json = new JSONObject();
 
         //hired data
-        int[] allTroops = Items.instance.GetMarketItem(159).GetItems();
+        int[] allTroops = Items.instance.GetMarketItem((int)MarketIDs.UNIT_LIST).GetItems();
         JSONObject hiredData = new JSONObject();
         for (int n = 0; n < allTroops.Length; n++)
         {
             int itemId = allTroops[n];
             
-            if (itemId == 68)
+            if (itemId == (int)SceneItemIDs.MASK)
                 continue;
             
             hiredData.AddField(itemId.ToString(), IsTroopHired(itemId) ? 1 : 0);
@@ -361,7 +361,7 @@ public class LocalStore
         {
             int itemId = allTroops[n];
             
-            if (itemId == 68)
+            if (itemId == (int)SceneItemIDs.MASK)
                 continue;
             
             //{"item_level_1": 1}
@@ -383,14 +383,14 @@ public class LocalStore
             return;
 
         //hired data and levels
-        int[] allTroops = Items.instance.GetMarketItem(159).GetItems();
+        int[] allTroops = Items.instance.GetMarketItem((int)MarketIDs.UNIT_LIST).GetItems();
 
         JSONObject hiredData = data["hired_data"];
         for (int n = 0; n < allTroops.Length; n++)
         {
             int itemId = allTroops[n];
             
-            if (itemId == 68)
+            if (itemId == (int)SceneItemIDs.MASK)
                 continue;
                 
             // A troop counts as hired only if its id key is present and equals 1; ids absent from
@@ -404,7 +404,7 @@ public class LocalStore
         {
             int itemId = allTroops[n];
             
-            if (itemId == 68)
+            if (itemId == (int)SceneItemIDs.MASK)
                 continue;
             
             string levelKey = "item_level_" + itemId.ToString();
@@ -444,7 +444,7 @@ public class LocalStore
 
     public void ResetAllBossData()
     {
-        MarketItemData market = Items.instance.GetMarketItem(223);
+        MarketItemData market = Items.instance.GetMarketItem((int)MarketIDs.BOSS_LIST);
         foreach (KeyValuePair<int, int> items in market.items)
         {
             int itemId = items.Key;
@@ -455,7 +455,7 @@ public class LocalStore
     {
         JSONObject json = new JSONObject();
 
-        MarketItemData market = Items.instance.GetMarketItem(223);
+        MarketItemData market = Items.instance.GetMarketItem((int)MarketIDs.BOSS_LIST);
         foreach (KeyValuePair<int, int> items in market.items)
         {
             //{"boss_level_1": 1}
@@ -476,7 +476,7 @@ public class LocalStore
     {
         if (data == null)
             return;
-        MarketItemData market = Items.instance.GetMarketItem(223);
+        MarketItemData market = Items.instance.GetMarketItem((int)MarketIDs.BOSS_LIST);
         foreach (string key in data.keys)
         {
             SetData(key, (int)data[key].i);
@@ -685,7 +685,7 @@ public class LocalStore
             //very first start
             foreach (int itemId in Items.instance.GetUnlockedUnits())
             {
-                if (itemId != 68)
+                if (itemId != (int)SceneItemIDs.MASK)
                     AddToDeck(itemId);
             }
             SetData("checked_and_updated_for_old_users", true);
@@ -695,7 +695,7 @@ public class LocalStore
             //starts only once on update
             foreach (int itemId in Items.instance.GetUnlockedUnits())
             {
-                if (itemId != 68)
+                if (itemId != (int)SceneItemIDs.MASK)
                     HireTroop(itemId, true); //so all old users get their troops category unlocked
             }
             SetData("checked_and_updated_for_old_users", true);
@@ -704,7 +704,7 @@ public class LocalStore
     }
     /// <summary>
     /// Parses the comma-separated deck string; int.Parse throws on a malformed entry. The result
-    /// follows market 159's order, holds each id at most once and drops ids not in that market.
+    /// follows UNIT_LIST's order, holds each id at most once and drops ids not in that market.
     /// Example: stored "7,3" with market order 3, 5, 7 returns [3, 7].
     /// </summary>
     public List<int> GetDeck()
@@ -723,7 +723,7 @@ public class LocalStore
 
         //sorting deck array before return (because the sequence of crew placing could have chaned by developer)
         List<int> sortedDeck = new List<int>();
-        foreach (int itemId in Items.instance.GetMarketItem(159).GetItems())
+        foreach (int itemId in Items.instance.GetMarketItem((int)MarketIDs.UNIT_LIST).GetItems())
         {
             if (deck.Contains(itemId))
                 sortedDeck.Add(itemId);
@@ -862,9 +862,9 @@ public class LocalStore
         xp = 0;
         fuelCount = 20; //default fuel for new user
 
-        ResourceItemData cashData = Items.instance.GetResourceItem(272);
+        ResourceItemData cashData = Items.instance.GetResourceItem((int)ResourceItemIDs.CASH);
         cashCount = cashData.initialCount; //default cash for new user
-        ResourceItemData coinsData = Items.instance.GetResourceItem(148);
+        ResourceItemData coinsData = Items.instance.GetResourceItem((int)ResourceItemIDs.COIN);
         coinCount = coinsData.initialCount; //default coins for new user
 
         ResetAllDailyRewardsData();
@@ -929,13 +929,13 @@ public class LocalStore
         cashCount = Utils.GetInt(data, new List<string> { "cash_count" }, -1);
         if (cashCount == -1)
         {
-            ResourceItemData cashData = Items.instance.GetResourceItem(272);
+            ResourceItemData cashData = Items.instance.GetResourceItem((int)ResourceItemIDs.CASH);
             cashCount = cashData.initialCount;//default cash for new user
         }
         coinCount = Utils.GetInt(data, new List<string> { "coin_count" }, -1);
         if (coinCount == -1)
         {
-            ResourceItemData coinsData = Items.instance.GetResourceItem(148);
+            ResourceItemData coinsData = Items.instance.GetResourceItem((int)ResourceItemIDs.COIN);
             coinCount = coinsData.initialCount;//default coins for new user
         }
 
@@ -967,17 +967,17 @@ public class LocalStore
             xp = 0;
         if (cashCount == -1)
         {
-            ResourceItemData cashData = Items.instance.GetResourceItem(272);
+            ResourceItemData cashData = Items.instance.GetResourceItem((int)ResourceItemIDs.CASH);
             cashCount = cashData.initialCount;
         }
         if (coinCount == -1)
         {
-            ResourceItemData coinsData = Items.instance.GetResourceItem(148);
+            ResourceItemData coinsData = Items.instance.GetResourceItem((int)ResourceItemIDs.COIN);
             coinCount = coinsData.initialCount;
         }
         if (fuelCount == -1)
         {
-            ResourceItemData fuelData = Items.instance.GetResourceItem(257);
+            ResourceItemData fuelData = Items.instance.GetResourceItem((int)ResourceItemIDs.FUEL);
             fuelCount = fuelData.initialCount;
         }
         if (campaignWins == -1) campaignWins = 0;
@@ -1021,26 +1021,26 @@ public class LocalStore
             OnChangedUserData();
     }
     /// <summary>
-    /// Returns 259 when no truck is selected, which includes after ResetAllTruckData stores -1.
+    /// Returns the jeep when no truck is selected, which includes after ResetAllTruckData stores -1.
     /// </summary>
     public int GetSelectedTruck()
     {
         int selected = GetDataInt("truck_id", -1);
         if (selected == -1)
         {
-            selected = 259;
+            selected = (int)SceneItemIDs.JEEP;
         }
         return selected;
     }
 
     /// <summary>
-    /// Trucks in market 260 reuse the item_level_ keys, so their levels reset to 0 through
+    /// Trucks in TRUCK_LIST reuse the item_level_ keys, so their levels reset to 0 through
     /// SetItemLevel.
     /// </summary>
     public void ResetAllTruckData()
     {
         SetData("truck_id", -1);
-        MarketItemData market = Items.instance.GetMarketItem(260);
+        MarketItemData market = Items.instance.GetMarketItem((int)MarketIDs.TRUCK_LIST);
         int[] allTrucks = market.GetItems();
         foreach (int itemId in allTrucks)
         {
@@ -1053,7 +1053,7 @@ public class LocalStore
         json.AddField("selected", GetSelectedTruck());
 
         JSONObject levels = new JSONObject();
-        MarketItemData market = Items.instance.GetMarketItem(260);
+        MarketItemData market = Items.instance.GetMarketItem((int)MarketIDs.TRUCK_LIST);
         int[] allTrucks = market.GetItems();
         foreach (int itemId in allTrucks)
         {
@@ -1070,7 +1070,7 @@ public class LocalStore
             return;
 
         SelectTruck(Utils.GetInt(data, new List<string> { "selected" }, -1));
-        foreach (int itemId in Items.instance.GetMarketItem(260).GetItems())
+        foreach (int itemId in Items.instance.GetMarketItem((int)MarketIDs.TRUCK_LIST).GetItems())
         {
             string levelKey = "item_level_" + itemId.ToString();
             SetItemLevel(itemId, Utils.GetInt(data["levels"], new List<string> { levelKey }, 0));

@@ -231,9 +231,9 @@ public class Utils
 
 	public static int GetBossItemFromUnit(int unitId)
 	{
-		// Scans the item list of market item 223 and returns the first boss whose linkedUnit
+		// Scans the items of BOSS_LIST and returns the first boss whose linkedUnit
 		// matches, or -1 if none matches.
-		MarketItemData bossesMarketItem = Items.instance.GetMarketItem(223);
+		MarketItemData bossesMarketItem = Items.instance.GetMarketItem((int)MarketIDs.BOSS_LIST);
 		int[] bossesItems = bossesMarketItem.GetItems();
 
 		foreach(int bossItemId in bossesItems)
