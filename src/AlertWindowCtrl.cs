@@ -7,7 +7,7 @@ using UnityEngine;
 using TMPro;
 
 public class AlertWindowOptions: ClosableWindowOptions {
-	public string alerttitle;
+	public string alertTitle;
 	public string message;
 	public string button1String;
 	public string button2String;
@@ -40,7 +40,7 @@ public class AlertWindowCtrl : ClosableWindowCtrl {
 	}
 	private void _SetOptions (AlertWindowOptions options) {
 		_options = options;
-		TitleText.text = options.alerttitle;
+		TitleText.text = options.alertTitle;
 		MessageText.text = options.message;
 		Button1Text.text = options.button1String;
 		Button2Text.text = options.button2String;

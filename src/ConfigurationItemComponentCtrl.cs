@@ -37,21 +37,20 @@ public class ConfigurationItemComponentCtrl : MonoBehaviour {
         // The highest level is taken as the number of entries in the unit-level table.
         int maxLevel = Items.instance.GetUnitLevels().Count;
 
-        // The three values are for whichever stat _type selects, even though the variables are
-        // named after damage.
-        float damage = Utils.GetLevelItemValue(sceneItemData, _itemLevel, false, _type);
-        float damageMax = Utils.GetLevelItemValue(sceneItemData, maxLevel, false, _type);
-        float damageNextLevel = Utils.GetLevelItemValue(sceneItemData, _itemLevel + 1, false, _type);
+        // The three values are for whichever stat _type selects.
+        float value = Utils.GetLevelItemValue(sceneItemData, _itemLevel, false, _type);
+        float maxValue = Utils.GetLevelItemValue(sceneItemData, maxLevel, false, _type);
+        float nextLevelValue = Utils.GetLevelItemValue(sceneItemData, _itemLevel + 1, false, _type);
 
-        ValueText.text = damage.ToString();
+        ValueText.text = value.ToString();
 
         // For example, with a current value of 30, a maximum of 60 and a 200-wide bar, the filler
         // becomes 100 wide. A next-level value of 40 makes the second filler about 133 wide.
-        _SetProgress(ProgressFiller, damage / damageMax);
-        _SetProgress(ProgressFillerNextLevel, damageNextLevel / damageMax);
+        _SetProgress(ProgressFiller, value / maxValue);
+        _SetProgress(ProgressFillerNextLevel, nextLevelValue / maxValue);
 
         // Units whose value for this stat is 0 or less get no row at all.
-        gameObject.SetActive(damage > 0);
+        gameObject.SetActive(value > 0);
     }
 
     void _SetProgress(RectTransform filler, float val) {

@@ -61,20 +61,20 @@ public class CrateOpenWindowCtrl : ClosableWindowCtrl {
 			
 			GameObject crateCollectItemInstance = Utils.CreateInstance(CrateCollectItem, gameObject, true);
 			crateCollectItemInstance.GetComponent <RectTransform>().anchoredPosition = GetCrateCollectItemPosition(currentAngle, 100);
-			var cci = crateCollectItemInstance.GetComponent <CrateCollectItemCtrl>();
-			cci.SetData(itemId, count);
+			var collectItem = crateCollectItemInstance.GetComponent <CrateCollectItemCtrl>();
+			collectItem.SetData(itemId, count);
 
 			// Spreads the items evenly over a half circle, so 3 rewards sit at 0, 90 and 180
 			// degrees. With one reward the float division gives infinity, but only after the
 			// single item has been placed at 0.
 			currentAngle += 180f / (rewards.Count -1);
-			crateCollectItemInstances.Add(cci);
+			crateCollectItemInstances.Add(collectItem);
 		}
 
 		yield return new WaitForSeconds(1f);
 
-		foreach (var cci in crateCollectItemInstances) {
-			cci.Open();
+		foreach (var collectItem in crateCollectItemInstances) {
+			collectItem.Open();
 			yield return new WaitForSeconds(0.25f);
 		}
 

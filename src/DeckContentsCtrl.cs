@@ -47,13 +47,13 @@ public class DeckContentsCtrl : MonoBehaviour {
 
             SceneItemData sceneItemData = Items.instance.GetSceneItemById(unitItemId);
 
-            DeckContentItemOptions uibehaviourOptions = new DeckContentItemOptions();
-            uibehaviourOptions.id = unitItemId;
-            uibehaviourOptions.type = DeckContentItemCtrl.Type.UNIT_ITEM;
+            DeckContentItemOptions itemOptions = new DeckContentItemOptions();
+            itemOptions.id = unitItemId;
+            itemOptions.type = DeckContentItemCtrl.Type.UNIT_ITEM;
             // Interactability here depends on rank. A unit still below its unlock rank is drawn at
             // half opacity.
-            uibehaviourOptions.interactable = !deck.Contains(unitItemId) && !(LocalStore.instance.currentRank < sceneItemData.unlockRank);
-            list.Add(uibehaviourOptions);
+            itemOptions.interactable = !deck.Contains(unitItemId) && !(LocalStore.instance.currentRank < sceneItemData.unlockRank);
+            list.Add(itemOptions);
         }
 
         UnitsItemsDataList.SetData(new DataListComponentOptions() {
@@ -89,10 +89,10 @@ public class DeckContentsCtrl : MonoBehaviour {
                 // The mask gets no tile but still counts toward deck.Count in the slot maths below.
                 if (i == (int)SceneItemIDs.MASK) continue;
 
-                DeckContentItemOptions uibehaviourOptions = new DeckContentItemOptions();
-                uibehaviourOptions.id = i;
-                uibehaviourOptions.type = DeckContentItemCtrl.Type.DECK_ITEM;
-                list.Add(uibehaviourOptions);
+                DeckContentItemOptions itemOptions = new DeckContentItemOptions();
+                itemOptions.id = i;
+                itemOptions.type = DeckContentItemCtrl.Type.DECK_ITEM;
+                list.Add(itemOptions);
             }
         } else {
             LocalStore.instance.AddToDeck((int)SceneItemIDs.SOLDIER);
@@ -106,10 +106,10 @@ public class DeckContentsCtrl : MonoBehaviour {
         if(Items.instance.troopsSlots - deck.Count > 0) {
             for (int i = 0; i < Items.instance.troopsSlots - deck.Count; i++) {
 
-                DeckContentItemOptions uibehaviourOptions = new DeckContentItemOptions();
-                uibehaviourOptions.id = -1 * (i);
-                uibehaviourOptions.type = DeckContentItemCtrl.Type.EMPTY;
-                list.Add(uibehaviourOptions);
+                DeckContentItemOptions itemOptions = new DeckContentItemOptions();
+                itemOptions.id = -1 * (i);
+                itemOptions.type = DeckContentItemCtrl.Type.EMPTY;
+                list.Add(itemOptions);
             }
         }
 

@@ -220,8 +220,8 @@ public class MissionsWindowCtrl : ClosableWindowCtrl
       }
       // Gifts are added after the rewards only for missions not yet won, so with campaignWins 4,
       // mission 5 lists its gifts and mission 4 does not.
-      bool isWinnable = selectedItem.mission > LocalStore.instance.campaignWins;
-      if (isWinnable)
+      bool isFirstWin = selectedItem.mission > LocalStore.instance.campaignWins;
+      if (isFirstWin)
       {
         foreach (KeyValuePair<int, int> entry in missionItem.gifts)
         {
@@ -288,20 +288,20 @@ public class MissionsWindowCtrl : ClosableWindowCtrl
   {
     // Starts at 1, so the coins are left unscaled when the GAME_CONFIGS entry is missing.
     float multiplier = 1f;
-    ItemData costData = Items.instance.GetItemByName("GAME_CONFIGS", "GET_REWARD_BY_AD_MULTIPLYER");
-    if (costData != null)
+    ItemData multiplierConfig = Items.instance.GetItemByName("GAME_CONFIGS", "GET_REWARD_BY_AD_MULTIPLYER");
+    if (multiplierConfig != null)
     {
-      multiplier = Utils.GetFloat(costData.data, new List<string> { "data", "C", "v" }, 0f);
+      multiplier = Utils.GetFloat(multiplierConfig.data, new List<string> { "data", "C", "v" }, 0f);
     }
     if (selectedItem != null && SceneController.instance.currentMissionType == MissionType.CAMPAIGN)
     {
-      int missionCount = selectedItem.mission;
+      int selectedMission = selectedItem.mission;
       // Only runs when the selected mission is beyond the last win and below 100.
-      if (LocalStore.instance.campaignWins < missionCount && missionCount < 100)
+      if (LocalStore.instance.campaignWins < selectedMission && selectedMission < 100)
       {
         // With campaignWins 2 and mission 5 selected, missions 3, 4 and 5 are credited in turn,
         // and the coins in each reward table are multiplied and truncated to an integer.
-        for (int i = LocalStore.instance.campaignWins + 1; i <= missionCount; i++)
+        for (int i = LocalStore.instance.campaignWins + 1; i <= selectedMission; i++)
         {
           Dictionary<int, int> rewards = Items.instance.GetRewardsFromMission(i, MissionType.CAMPAIGN);
           if (rewards.ContainsKey((int)ResourceItemIDs.COIN))

@@ -40,24 +40,24 @@ public class NewRankWindowCtrl : ClosableWindowCtrl
   {
     RankText.text = "Rank " + options.level.ToString();
     MarketItemData marketItem = Items.instance.GetMarketItem((int)MarketIDs.UNIT_LIST);
-    List<int> unlockedUnityIds = new List<int>();
+    List<int> unlockedUnitIds = new List<int>();
     foreach (KeyValuePair<int, int> entry in marketItem.items)
     {
       int unitID = entry.Key;
       SceneItemData unit = Items.instance.GetSceneItemById(unitID);
       if (unit.unlockRank == options.level)
       {
-        unlockedUnityIds.Add(unitID);
+        unlockedUnitIds.Add(unitID);
       }
     }
     // The panel is cleared and rebuilt only when at least one unit matches the new rank.
-    if (unlockedUnityIds.Count > 0)
+    if (unlockedUnitIds.Count > 0)
     {
       Utils.ClearAllChildren(UnlockedUnitsPanel.transform);
-      foreach (int unitID in unlockedUnityIds)
+      foreach (int unitID in unlockedUnitIds)
       {
-        GameObject uI_UnlockedUnitItem = Utils.CreateInstance(UnlockedUnitItem, UnlockedUnitsPanel);
-        uI_UnlockedUnitItem.GetComponent<UnlockedUnitItemCtrl>().SetData(new UnlockedUnitItemOptions()
+        GameObject unlockedUnitItem = Utils.CreateInstance(UnlockedUnitItem, UnlockedUnitsPanel);
+        unlockedUnitItem.GetComponent<UnlockedUnitItemCtrl>().SetData(new UnlockedUnitItemOptions()
         {
           itemId = unitID
         });

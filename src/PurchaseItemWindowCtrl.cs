@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public class PurchaseItemWindowOptions : ClosableWindowOptions
 {
   public int shopItemId;
-  public string alerttitle;
+  public string alertTitle;
 }
 
 public class PurchaseItemWindowCtrl : ClosableWindowCtrl

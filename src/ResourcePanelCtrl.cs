@@ -32,8 +32,6 @@ public class ResourcePanelCtrl : MonoBehaviour {
 
 		Refresh();
 
-		// ITEM_PREMIUM follows cash events and ITEM_CASH follows coin events, matching the counts
-		// Refresh reads for them.
 		if (resourceItemId == (int)ResourceItemIDs.CASH) {
 			LocalStore.instance.OnChangeCashCountEvent += Refresh;
 		}

@@ -165,10 +165,10 @@ public class ResultWindowCtrl : ClosableWindowCtrl
 
     // Starts at 0, so with no GET_REWARD_BY_AD_MULTIPLYER config the ad bonus is 0.
     float multiplier = 0f;
-    ItemData costData = Items.instance.GetItemByName("GAME_CONFIGS", "GET_REWARD_BY_AD_MULTIPLYER");
-    if (costData != null)
+    ItemData multiplierConfig = Items.instance.GetItemByName("GAME_CONFIGS", "GET_REWARD_BY_AD_MULTIPLYER");
+    if (multiplierConfig != null)
     {
-      multiplier = Utils.GetFloat(costData.data, new List<string> { "data", "C", "v" }, 0f);
+      multiplier = Utils.GetFloat(multiplierConfig.data, new List<string> { "data", "C", "v" }, 0f);
     }
     if (rewards != null)
     {

@@ -86,8 +86,8 @@ public class ResultWindowMultiplayerCtrl : ClosableWindowCtrl
     }
     // The restart event goes to the opponent with an empty JSON object before the local game
     // restarts.
-    JSONObject jsObj = new JSONObject();
-    MultiplayerController.instance.EmitEvent("restartGame", jsObj);
+    JSONObject data = new JSONObject();
+    MultiplayerController.instance.EmitEvent("restartGame", data);
     MultiplayerController.instance.RestartGame();
   }
   public void OnClickGainResourcesPanel()

@@ -53,7 +53,7 @@ public class SettingsWindowCtrl : ClosableWindowCtrl {
         _SetOptions(options as SettingsWindowOptions);
 
         _RefreshMusicButton();
-        _RefreshSoudEffectsButton();
+        _RefreshSoundEffectsButton();
         _RefreshGPGSignInButton();
 
         // The right-hand container is visible only when __Config.env is DEVELOPMENT and hidden in
@@ -62,7 +62,7 @@ public class SettingsWindowCtrl : ClosableWindowCtrl {
 
         // Resetting the counter here means the eleven clicks that OnClickHackGPGButton needs start
         // over each time the window opens.
-        increment = 0;
+        _hackGPGClickCount = 0;
 
     }
 
@@ -79,7 +79,7 @@ public class SettingsWindowCtrl : ClosableWindowCtrl {
         // below then reads the new state back for the label and colour.
         SoundController.instance.SoundEffectsOn(!SoundController.instance.isSoundEffectsOn);
   
-        _RefreshSoudEffectsButton();
+        _RefreshSoundEffectsButton();
 
         // Only the switch to off is tracked; turning sound effects back on sends no event.
         if (!SoundController.instance.isSoundEffectsOn) {
@@ -90,7 +90,7 @@ public class SettingsWindowCtrl : ClosableWindowCtrl {
 
     }
 
-    void _RefreshSoudEffectsButton() {
+    void _RefreshSoundEffectsButton() {
         // "On" keeps the captured button colour and "Off" turns red; the music button below uses
         // the same rule.
         SoundEffectsButtonBG.color = SoundController.instance.isSoundEffectsOn ? _buttonColor : Color.red;
@@ -202,14 +202,14 @@ public class SettingsWindowCtrl : ClosableWindowCtrl {
     }
 
     public void OnClickHackGPGButton() {
-        increment++;
+        _hackGPGClickCount++;
 
         // Opens the leaderboard on the eleventh click and on every click after it, until
         // SetOptions resets the counter.
-        if (increment > 10) {
+        if (_hackGPGClickCount > 10) {
             PlayServicesController.instance.ShowLeaderboardUI();
         }
     }
 
-    int increment = 0;
+    int _hackGPGClickCount = 0;
 }

@@ -82,11 +82,11 @@ public class ShareAppWindowCtrl : ClosableWindowCtrl {
         // Extra taps while a share is pending are dropped, so the reward cannot be credited twice
         // by overlapping coroutines.
         if (!isProcessing) {
-            StartCoroutine(ShareTextInAnroid());
+            StartCoroutine(ShareTextInAndroid());
         }
     }
 
-    public IEnumerator ShareTextInAnroid() {
+    public IEnumerator ShareTextInAndroid() {
         string subject = "Best Military strategy game!";
         string body = "Play this strategic military game for free. Get WarTroops from the link below. \n\nEnjoy! \nhttps://play.google.com/store/apps/details?id=com.dralevia.wartroops&hl=en";
         isProcessing = true;

@@ -33,10 +33,10 @@ public class ShopSetItemCtrl : UIBehaviour {
 
         // Each entry carries only the shop item id; ShopItemCtrl.SetData resolves the rest.
         for(int i = 0; i < shopItems.Length; i++) {
-            UIBehaviourOptions uibehaviourOptions = new UIBehaviourOptions();
-            uibehaviourOptions.id = shopItems[i];
+            UIBehaviourOptions itemOptions = new UIBehaviourOptions();
+            itemOptions.id = shopItems[i];
 
-            items.Add(uibehaviourOptions);
+            items.Add(itemOptions);
         }
 
         DataList.SetData(new DataListComponentOptions() {

@@ -54,10 +54,10 @@ public class ShopWindowCtrl : ClosableWindowCtrl {
 
         List<UIBehaviourOptions> list = new List<UIBehaviourOptions>();
         for(int i = 0; i < listOfItemSets.Length; i++) {
-            UIBehaviourOptions uibehaviourOptions = new UIBehaviourOptions();
-            uibehaviourOptions.id = listOfItemSets[i];
+            UIBehaviourOptions itemOptions = new UIBehaviourOptions();
+            itemOptions.id = listOfItemSets[i];
 
-            list.Add(uibehaviourOptions);
+            list.Add(itemOptions);
         }
 
         DataList.SetData(new DataListComponentOptions() {

@@ -337,8 +337,8 @@ public class UIController : MonoBehaviour
     public void ShowAlertWindow(string title, string message, string button1String, string button2String, System.Action button1Callback, System.Action button2Callback, bool enableCloseButton)
     {
         // Both button labels and both callbacks go to the window unchanged; this method runs
-        // neither callback, and the title travels in the alerttitle field.
-        WindowController.instance.ShowWindow(AlertWindow, new AlertWindowOptions() { noQueue = true, alerttitle = title, message = message, button1String = button1String, button2String = button2String, button1Callback = button1Callback, button2Callback = button2Callback, enableCloseButton = enableCloseButton, isOverAnotherWindow = true});
+        // neither callback, and the title travels in the alertTitle field.
+        WindowController.instance.ShowWindow(AlertWindow, new AlertWindowOptions() { noQueue = true, alertTitle = title, message = message, button1String = button1String, button2String = button2String, button1Callback = button1Callback, button2Callback = button2Callback, enableCloseButton = enableCloseButton, isOverAnotherWindow = true});
     }
 
     public void ShowSettingsWindow()

@@ -45,8 +45,8 @@ public class UISpriteAnimationCtrl : MonoBehaviour {
 			return;
 		}
 		
-		float textureWidth  = 1f / tilesX;
-		float textureHeight = 1f / tilesY;
+		float tileWidth  = 1f / tilesX;
+		float tileHeight = 1f / tilesY;
 		int x = frame % tilesX;
 		int y = frame / tilesX;
 		// Rows are flipped because UV y grows upward. With tilesX 4 and tilesY 2, frame 5 gives
@@ -54,13 +54,13 @@ public class UISpriteAnimationCtrl : MonoBehaviour {
 		y = tilesY - y - 1;
 
 		Vector2[] uv = new Vector2[4]{
-		    new Vector2(x * textureWidth, y * textureHeight), 
-		    new Vector2(x * textureWidth, y * textureHeight) + new Vector2(textureWidth, textureHeight),
-		    new Vector2(x * textureWidth, y * textureHeight) + new Vector2(textureWidth, 0f),
-		    new Vector2(x * textureWidth, y * textureHeight) + new Vector2(0f, textureHeight),
+		    new Vector2(x * tileWidth, y * tileHeight), 
+		    new Vector2(x * tileWidth, y * tileHeight) + new Vector2(tileWidth, tileHeight),
+		    new Vector2(x * tileWidth, y * tileHeight) + new Vector2(tileWidth, 0f),
+		    new Vector2(x * tileWidth, y * tileHeight) + new Vector2(0f, tileHeight),
 		};
 
-		Rect rect = new Rect(x * textureWidth, y * textureHeight, textureWidth, textureHeight);
+		Rect rect = new Rect(x * tileWidth, y * tileHeight, tileWidth, tileHeight);
 		image.uvRect = rect;
 		
 		// Store current frame so that no recalculations take place.

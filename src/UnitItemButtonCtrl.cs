@@ -53,14 +53,14 @@ public class UnitItemButtonCtrl : UIBehaviour {
 
     public void Refresh() {
 
-        SceneItemData sceneItemdata = Items.instance.GetSceneItemById(itemId);
+        SceneItemData sceneItemData = Items.instance.GetSceneItemById(itemId);
 
-        if (sceneItemdata == null) return;
+        if (sceneItemData == null) return;
 
         // Vehicles unlock by campaign wins, and other units unlock by current rank, each compared
         // with the unit's unlockRank.
-        isLocked = sceneItemdata.isVehicle ? LocalStore.instance.campaignWins < sceneItemdata.unlockRank : LocalStore.instance.currentRank < sceneItemdata.unlockRank;
-        Thumb.sprite = UIController.instance.GetSpriteByName(sceneItemdata.renderData.thumbName);
+        isLocked = sceneItemData.isVehicle ? LocalStore.instance.campaignWins < sceneItemData.unlockRank : LocalStore.instance.currentRank < sceneItemData.unlockRank;
+        Thumb.sprite = UIController.instance.GetSpriteByName(sceneItemData.renderData.thumbName);
 
         LockImage.SetActive(isLocked);
 

@@ -305,7 +305,7 @@ public class UnitsStatsComponentCtrl : MonoBehaviour
         MarketItemData marketItem = Items.instance.GetMarketItem(type == Type.TROOP ? (int)MarketIDs.UNIT_LIST : (int)MarketIDs.TRUCK_LIST);
         int[] ids = marketItem.GetItems();
 
-        List<UIBehaviourOptions> UIOptions = new List<UIBehaviourOptions>();
+        List<UIBehaviourOptions> listOptions = new List<UIBehaviourOptions>();
 
         for(int i = 0; i < ids.Length; ++i)
         {
@@ -323,12 +323,12 @@ public class UnitsStatsComponentCtrl : MonoBehaviour
                 selected = (selectedTruck != -1 && selectedTruck == id) || ( selectedTruck == -1 && i == 0);
             }
 
-            UnitItemButtonOptions UIOption = new UnitItemButtonOptions();
-            UIOption.id = id;
-            UIOption.selected = selected;
-            UIOptions.Add(UIOption);
+            UnitItemButtonOptions itemOptions = new UnitItemButtonOptions();
+            itemOptions.id = id;
+            itemOptions.selected = selected;
+            listOptions.Add(itemOptions);
         }
 
-        DataList.SetData(new DataListComponentOptions { prefab = UnitItemButton, list = UIOptions });
+        DataList.SetData(new DataListComponentOptions { prefab = UnitItemButton, list = listOptions });
     }
 }
