@@ -224,10 +224,10 @@ public class Data
         public float npcPrepareTime;
         public int npcItemLimit;
         /// <summary>
-        /// NPC unit id mapped to an upgrade value, read from "NPC" "uu".
+        /// Unit level id mapped to the campaign wins it needs, read from "NPC" "uu".
         /// </summary>
         public Dictionary<int, int> npcUnitUpgrades;
-        public float probablility;
+        public float probability;
         public int npcUnlockRank;
 
         #endregion Attack npc data
@@ -408,10 +408,10 @@ public class Data
             requiredItems = new List<int>();
             numberOfItemsRequired = new List<int>();
             specialItemTime = Utils.GetFloat(data, new List<string>() { "SI", "t" });
-            JSONObject itemData1 = Utils.GetObject(data, new List<string>() { "SI", "ri" });
-            if (itemData1 != null)
+            JSONObject requiredItemsData = Utils.GetObject(data, new List<string>() { "SI", "ri" });
+            if (requiredItemsData != null)
             {
-                foreach (JSONObject item in itemData1.list)
+                foreach (JSONObject item in requiredItemsData.list)
                 {
                     int itemId = int.Parse(item.keys[0]);
                     int count = (int)item[item.keys[0]].n;
@@ -437,21 +437,21 @@ public class Data
             npcPrepareTime = Utils.GetFloat(data, new List<string>() { "NPC", "pt" });
             // npcItemLimit falls back to -1 and npcUnlockRank to 1 when their keys are missing.
             npcItemLimit = Utils.GetInt(data, new List<string>() { "NPC", "l" }, -1);
-            probablility = Utils.GetFloat(data, new List<string>() { "NPC", "prbl" });
+            probability = Utils.GetFloat(data, new List<string>() { "NPC", "prbl" });
             npcUnlockRank = Utils.GetInt(data, new List<string>() { "NPC", "ur" }, 1);
 
             npcUnitUpgrades = new Dictionary<int, int>();
-            // Uses the same one-key-per-entry layout as the affinity list: the key is a unit id
-            // and the number is its upgrade value.
+            // Uses the same one-key-per-entry layout as the affinity list: the key is a unit level id
+            // and the number is the campaign wins it needs.
             JSONObject unitUpgradeData = Utils.GetObject(data, new List<string>() { "NPC", "uu" });
             if (unitUpgradeData != null)
             {
                 foreach (JSONObject unitUpgrade in unitUpgradeData.list)
                 {
-                    int affinityId = int.Parse(unitUpgrade.keys[0]);
-                    int value = (int)unitUpgrade[unitUpgrade.keys[0]].n;
+                    int upgradeId = int.Parse(unitUpgrade.keys[0]);
+                    int requiredWins = (int)unitUpgrade[unitUpgrade.keys[0]].n;
 
-                    npcUnitUpgrades.Add(affinityId, value);
+                    npcUnitUpgrades.Add(upgradeId, requiredWins);
                 }
             }
 
@@ -467,10 +467,10 @@ public class Data
         {
             Dictionary<ResourceItemData, int> gainDict = new Dictionary<ResourceItemData, int>();
 
-            JSONObject gaindata = Utils.GetObject(data, new List<string>() { "C", "gr" });
-            if (gaindata != null)
+            JSONObject gainData = Utils.GetObject(data, new List<string>() { "C", "gr" });
+            if (gainData != null)
             {
-                foreach (JSONObject reward in gaindata.list)
+                foreach (JSONObject reward in gainData.list)
                 {
                     int rewardItemId = int.Parse(reward.keys[0]);
                     int count = (int)reward[reward.keys[0]].n;
@@ -586,8 +586,8 @@ public class Data
         public JSONObject data;
         public string name;
         public DIFFICULTY difficulty;
-        public float waveRepeatationTimeMin;
-        public float waveRepeatationTimeMax;
+        public float waveRepetitionTimeMin;
+        public float waveRepetitionTimeMax;
         public float waitTimeMin;
         public float waitTimeMax;
         public int maximumWavesCount;
@@ -636,8 +636,8 @@ public class Data
             // Text that matches no case leaves difficulty at default(DIFFICULTY). That default is
             // MEDIUM, because EASY is -1. So a missing value and an unknown value both yield
             // MEDIUM.
-            string dfficulty = Utils.GetString(data, new List<string>() { "C", "dff" }, DIFFICULTY.MEDIUM.ToString());
-            switch (dfficulty)
+            string difficultyName = Utils.GetString(data, new List<string>() { "C", "dff" }, DIFFICULTY.MEDIUM.ToString());
+            switch (difficultyName)
             {
                 case "EASY":
                     difficulty = DIFFICULTY.EASY;
@@ -658,11 +658,11 @@ public class Data
 
             // Has the form "min:max", for example "20:40". An empty or missing value leaves both
             // fields at 0. "wt" and "wml" below use the same format.
-            string waveRepeatationTime = Utils.GetString(data, new List<string>() { "C", "wrt" }, "");
-            if (string.IsNullOrEmpty(waveRepeatationTime) == false)
+            string waveRepetitionTime = Utils.GetString(data, new List<string>() { "C", "wrt" }, "");
+            if (string.IsNullOrEmpty(waveRepetitionTime) == false)
             {
-                waveRepeatationTimeMin = float.Parse(waveRepeatationTime.Split(':')[0], CultureInfo.InvariantCulture);
-                waveRepeatationTimeMax = float.Parse(waveRepeatationTime.Split(':')[1], CultureInfo.InvariantCulture);
+                waveRepetitionTimeMin = float.Parse(waveRepetitionTime.Split(':')[0], CultureInfo.InvariantCulture);
+                waveRepetitionTimeMax = float.Parse(waveRepetitionTime.Split(':')[1], CultureInfo.InvariantCulture);
             }
 
             string waitTime = Utils.GetString(data, new List<string>() { "C", "wt" }, "");
@@ -728,7 +728,7 @@ public class Data
                 trenchUnitsDataList.Add(trenchUnit);
             }
 
-            // A comma-separated list of "trench:player" pairs. For example, "1:2,5:1" sets
+            // A comma-separated list of "trench:holdTime" pairs. For example, "1:2,5:1" sets
             // holdingTrenches[0] = 2 and holdingTrenches[4] = 1. Trench numbers are 1-based and
             // must be 1 to 5. Unlisted trenches stay 0.
             string holdingTrenchesData = Utils.GetString(data, new List<string>() { "T", "hot" });
@@ -740,9 +740,9 @@ public class Data
                 foreach (string trenchData in trenchDatas)
                 {
                     int trenchId = int.Parse(trenchData.Split(':')[0]);
-                    int playerId = int.Parse(trenchData.Split(':')[1]);
+                    int holdTime = int.Parse(trenchData.Split(':')[1]);
 
-                    holdingTrenches[trenchId - 1] = playerId;
+                    holdingTrenches[trenchId - 1] = holdTime;
                 }
             }
             #endregion Trench data
@@ -854,7 +854,7 @@ public class Data
         public float duration;
         public int unlockMission;
         public string spriteName;
-        public string analyticsEventdata;
+        public string analyticsEventName;
 
         public void SetData(JSONObject itemData)
         {
@@ -871,7 +871,7 @@ public class Data
             duration = Utils.GetFloat(data, new List<string>() { "C", "d" });
             // Falls back to 99999 when "ul" is missing.
             unlockMission = Utils.GetInt(data, new List<string>() { "C", "ul" }, 99999);
-            analyticsEventdata = Utils.GetString(data, new List<string>() { "AN", "aen" });
+            analyticsEventName = Utils.GetString(data, new List<string>() { "AN", "aen" });
             spriteName = Utils.GetString(data, new List<string>() { "C", "spn" }, "").Replace("%", " ");
         }
     }
@@ -913,7 +913,7 @@ public class Data
         public int itemId;
         public JSONObject data;
 
-        public int targettedMission;
+        public int targetedMission;
         public string eventName;
 
         public void SetData(JSONObject itemData)
@@ -921,7 +921,7 @@ public class Data
             itemId = (int)itemData["id"].n;
             data = itemData["data"];
 
-            targettedMission = Utils.GetInt(data, new List<string>() { "C", "tm" });
+            targetedMission = Utils.GetInt(data, new List<string>() { "C", "tm" });
             eventName = Utils.GetString(data, new List<string>() { "C", "evtn" }, "");
         }
     }
@@ -951,9 +951,9 @@ public class Data
                 foreach (JSONObject item in itemList.list)
                 {
                     int itemId = int.Parse(item.keys[0]);
-                    int count = (int)item[item.keys[0]].n;
+                    int position = (int)item[item.keys[0]].n;
 
-                    items.Add(itemId, count);
+                    items.Add(itemId, position);
                 }
             }
 
@@ -1072,7 +1072,7 @@ public class Data
                 int.TryParse(linkedMissionData.keys[0], out linkedMission);
             }
 
-            // Player rank mapped to the boss level unlocked at that rank. A repeated rank makes
+            // Boss level item id mapped to the player rank it needs. A repeated id makes
             // Add throw.
             levelUnlocks = new Dictionary<int, int>();
             JSONObject unlocks = Utils.GetObject(data, new List<string>() { "C", "lvlu" });
@@ -1080,10 +1080,10 @@ public class Data
             {
                 foreach (JSONObject item in unlocks.list)
                 {
-                    int rank = int.Parse(item.keys[0]);
-                    int lvlUnlocked = (int)item[item.keys[0]].n;
+                    int levelItemId = int.Parse(item.keys[0]);
+                    int requiredRank = (int)item[item.keys[0]].n;
 
-                    levelUnlocks.Add(rank, lvlUnlocked);
+                    levelUnlocks.Add(levelItemId, requiredRank);
                 }
             }
 
@@ -1368,10 +1368,10 @@ public class Data
         {
             int[] allValues = Enum.GetValues(typeof(BoosterPackItemIDs)) as int[];
 
-            foreach (int boostepackId in allValues)
+            foreach (int boosterPackId in allValues)
             {
-                if (!excluded.Contains(boostepackId))
-                    return boostepackId;
+                if (!excluded.Contains(boosterPackId))
+                    return boosterPackId;
             }
 
             return -1;

@@ -228,7 +228,7 @@ public class Items
     public void PopulateAllItems()
     {
         JSONObject group = _config["groups"].list[0];
-        _TraverseReccursivelyThroughGroupForPopulateItems(group, "ROOT");
+        _TraverseRecursivelyThroughGroupForPopulateItems(group, "ROOT");
     }
 
     /// <summary>
@@ -236,7 +236,7 @@ public class Items
     /// one-key wrapper such as {"MISSIONS": {...}} for each subgroup. Adds the group's items to
     /// _items, records its subgroup names, then recurses depth-first.
     /// </summary>
-    private void _TraverseReccursivelyThroughGroupForPopulateItems(JSONObject groups, string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateItems(JSONObject groups, string parentGroup)
     {
         // A missing key returns before the group is registered, so a typed pass later walking that
         // name throws at its dictionary lookup.
@@ -285,7 +285,7 @@ public class Items
 
             subGroupsList.Add(subGroupKey);
 
-            _TraverseReccursivelyThroughGroupForPopulateItems(subGroup, subGroupKey);
+            _TraverseRecursivelyThroughGroupForPopulateItems(subGroup, subGroupKey);
         }
     }
 
@@ -312,7 +312,7 @@ public class Items
 
     public void PopulateAllSceneItems()
     {
-        _TraverseReccursivelyThroughGroupForPopulateSceneItems("SCENE_ITEMS");
+        _TraverseRecursivelyThroughGroupForPopulateSceneItems("SCENE_ITEMS");
     }
 
     /// <summary>
@@ -320,7 +320,7 @@ public class Items
     /// so a parent's entries precede its children's. Every typed pass below follows this same
     /// pattern over its own subtree and list.
     /// </summary>
-    private void _TraverseReccursivelyThroughGroupForPopulateSceneItems(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateSceneItems(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -338,7 +338,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulateSceneItems(group);
+            _TraverseRecursivelyThroughGroupForPopulateSceneItems(group);
         }
     }
 
@@ -424,12 +424,12 @@ public class Items
 
     public void PopulateAllLevelItems()
     {
-        _TraverseReccursivelyThroughGroupForPopulatePlayerLevelItems("PLAYER_LEVEL");
-        _TraverseReccursivelyThroughGroupForPopulateUnitLevelItems("UNIT_LEVEL");
-        _TraverseReccursivelyThroughGroupForPopulateBossLevelItems("BOSS_LEVEL");
+        _TraverseRecursivelyThroughGroupForPopulatePlayerLevelItems("PLAYER_LEVEL");
+        _TraverseRecursivelyThroughGroupForPopulateUnitLevelItems("UNIT_LEVEL");
+        _TraverseRecursivelyThroughGroupForPopulateBossLevelItems("BOSS_LEVEL");
     }
 
-    private void _TraverseReccursivelyThroughGroupForPopulatePlayerLevelItems(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulatePlayerLevelItems(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -447,7 +447,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulatePlayerLevelItems(group);
+            _TraverseRecursivelyThroughGroupForPopulatePlayerLevelItems(group);
         }
     }
 
@@ -481,7 +481,7 @@ public class Items
         return _playerLevelItems.Count;
     }
 
-    private void _TraverseReccursivelyThroughGroupForPopulateUnitLevelItems(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateUnitLevelItems(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -499,7 +499,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulateUnitLevelItems(group);
+            _TraverseRecursivelyThroughGroupForPopulateUnitLevelItems(group);
         }
     }
 
@@ -537,7 +537,7 @@ public class Items
         return _unitLevelItems;
     }
 
-    private void _TraverseReccursivelyThroughGroupForPopulateBossLevelItems(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateBossLevelItems(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -555,7 +555,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulateBossLevelItems(group);
+            _TraverseRecursivelyThroughGroupForPopulateBossLevelItems(group);
         }
     }
 
@@ -595,10 +595,10 @@ public class Items
 
     public void PopulateAllMissionItems()
     {
-        _TraverseReccursivelyThroughGroupForPopulateMissionItems("MISSIONS");
+        _TraverseRecursivelyThroughGroupForPopulateMissionItems("MISSIONS");
     }
 
-    private void _TraverseReccursivelyThroughGroupForPopulateMissionItems(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateMissionItems(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -618,7 +618,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulateMissionItems(group);
+            _TraverseRecursivelyThroughGroupForPopulateMissionItems(group);
         }
     }
 
@@ -635,11 +635,11 @@ public class Items
             missionKey = "CAMPAIGN_0" + mission;
         }
 
-        foreach (MissionItemData mission1 in _missionItems)
+        foreach (MissionItemData missionItem in _missionItems)
         {
-            if (mission1.name == missionKey)
+            if (missionItem.name == missionKey)
             {
-                return mission1;
+                return missionItem;
             }
         }
 
@@ -729,10 +729,10 @@ public class Items
 
     public void PopulateAllBoosterPackItems()
     {
-        _TraverseReccursivelyThroughGroupForPopulateBoosterPackItems("BOOSTER_PACKS");
+        _TraverseRecursivelyThroughGroupForPopulateBoosterPackItems("BOOSTER_PACKS");
     }
 
-    private void _TraverseReccursivelyThroughGroupForPopulateBoosterPackItems(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateBoosterPackItems(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -750,7 +750,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulateBoosterPackItems(group);
+            _TraverseRecursivelyThroughGroupForPopulateBoosterPackItems(group);
         }
     }
 
@@ -777,10 +777,10 @@ public class Items
 
     public void PopulateAllResourceItems()
     {
-        _TraverseReccursivelyThroughGroupForPopulateResourceItems("RESOURCE_ITEMS");
+        _TraverseRecursivelyThroughGroupForPopulateResourceItems("RESOURCE_ITEMS");
     }
 
-    private void _TraverseReccursivelyThroughGroupForPopulateResourceItems(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateResourceItems(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -798,7 +798,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulateResourceItems(group);
+            _TraverseRecursivelyThroughGroupForPopulateResourceItems(group);
         }
     }
 
@@ -820,10 +820,10 @@ public class Items
 
     public void PopulateAllTutorialItems()
     {
-        _TraverseReccursivelyThroughGroupForPopulateTutorialItems("TUTORIALS");
+        _TraverseRecursivelyThroughGroupForPopulateTutorialItems("TUTORIALS");
     }
 
-    private void _TraverseReccursivelyThroughGroupForPopulateTutorialItems(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateTutorialItems(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -841,7 +841,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulateTutorialItems(group);
+            _TraverseRecursivelyThroughGroupForPopulateTutorialItems(group);
         }
     }
 
@@ -853,7 +853,7 @@ public class Items
     {
         foreach (TutorialItemData tutorial in _tutorialItems)
         {
-            if (tutorial.targettedMission == mission)
+            if (tutorial.targetedMission == mission)
             {
                 return tutorial;
             }
@@ -869,10 +869,10 @@ public class Items
 
     public void PopulateAllMarketItems()
     {
-        _TraverseReccursivelyThroughGroupForPopulateMarketItems("MARKET");
+        _TraverseRecursivelyThroughGroupForPopulateMarketItems("MARKET");
     }
 
-    private void _TraverseReccursivelyThroughGroupForPopulateMarketItems(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateMarketItems(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -890,7 +890,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulateMarketItems(group);
+            _TraverseRecursivelyThroughGroupForPopulateMarketItems(group);
         }
     }
 
@@ -937,20 +937,20 @@ public class Items
     /// </summary>
     public List<int> GetUnlockedUnits()
     {
-        int[] unlockedUnitsIds = GetMarketItem((int)MarketIDs.UNIT_LIST).GetItems();
-        var ret = new List<int>();
+        int[] unitIds = GetMarketItem((int)MarketIDs.UNIT_LIST).GetItems();
+        var unlockedUnits = new List<int>();
 
-        for (var i = 0; i < unlockedUnitsIds.Length; i++)
+        for (var i = 0; i < unitIds.Length; i++)
         {
-            var unitId = unlockedUnitsIds[i];
+            var unitId = unitIds[i];
 
             if (GetSceneItemById(unitId).unlockRank <= LocalStore.instance.currentRank)
             {
-                ret.Add(unitId);
+                unlockedUnits.Add(unitId);
             }
         }
 
-        return ret;
+        return unlockedUnits;
     }
 
     /// <summary>
@@ -959,27 +959,27 @@ public class Items
     /// </summary>
     public List<int> GetUnlockedTrucks()
     {
-        int[] unlockedTrucksIds = GetMarketItem((int)MarketIDs.TRUCK_LIST).GetItems();
-        var ret = new List<int>();
+        int[] truckIds = GetMarketItem((int)MarketIDs.TRUCK_LIST).GetItems();
+        var unlockedTrucks = new List<int>();
 
-        for (var i = 0; i < unlockedTrucksIds.Length; i++)
+        for (var i = 0; i < truckIds.Length; i++)
         {
-            var truckId = unlockedTrucksIds[i];
+            var truckId = truckIds[i];
             if (GetSceneItemById(truckId).unlockRank <= LocalStore.instance.campaignWins)
             {
-                ret.Add(truckId);
+                unlockedTrucks.Add(truckId);
             }
         }
 
-        return ret;
+        return unlockedTrucks;
     }
 
     public void PopulateAllShopItems()
     {
-        _TraverseReccursivelyThroughGroupForPopulateShopItems("SHOP");
+        _TraverseRecursivelyThroughGroupForPopulateShopItems("SHOP");
     }
 
-    private void _TraverseReccursivelyThroughGroupForPopulateShopItems(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateShopItems(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -997,7 +997,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulateShopItems(group);
+            _TraverseRecursivelyThroughGroupForPopulateShopItems(group);
         }
     }
 
@@ -1021,10 +1021,10 @@ public class Items
 
     public void PopulateAllCrateItems()
     {
-        _TraverseReccursivelyThroughGroupForPopulateCrateItems("CRATES");
+        _TraverseRecursivelyThroughGroupForPopulateCrateItems("CRATES");
     }
 
-    private void _TraverseReccursivelyThroughGroupForPopulateCrateItems(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateCrateItems(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -1042,7 +1042,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulateCrateItems(group);
+            _TraverseRecursivelyThroughGroupForPopulateCrateItems(group);
         }
     }
 
@@ -1052,11 +1052,11 @@ public class Items
     /// </summary>
     public CrateItemData GetCrateItem(int itemId)
     {
-        foreach (CrateItemData shop in _crateItems)
+        foreach (CrateItemData crate in _crateItems)
         {
-            if (shop.itemId == itemId)
+            if (crate.itemId == itemId)
             {
-                return shop;
+                return crate;
             }
         }
 
@@ -1065,10 +1065,10 @@ public class Items
 
     public void PopulateAllBossItems()
     {
-        _TraverseReccursivelyThroughGroupForPopulateBossItems("BOSSES");
+        _TraverseRecursivelyThroughGroupForPopulateBossItems("BOSSES");
     }
 
-    private void _TraverseReccursivelyThroughGroupForPopulateBossItems(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateBossItems(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -1086,7 +1086,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulateBossItems(group);
+            _TraverseRecursivelyThroughGroupForPopulateBossItems(group);
         }
     }
 
@@ -1108,10 +1108,10 @@ public class Items
 
     public void PopulateAllProjectileItems()
     {
-        _TraverseReccursivelyThroughGroupForPopulateProjectileItems("PROJECTILES");
+        _TraverseRecursivelyThroughGroupForPopulateProjectileItems("PROJECTILES");
     }
 
-    private void _TraverseReccursivelyThroughGroupForPopulateProjectileItems(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateProjectileItems(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -1129,7 +1129,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulateProjectileItems(group);
+            _TraverseRecursivelyThroughGroupForPopulateProjectileItems(group);
         }
     }
 
@@ -1139,11 +1139,11 @@ public class Items
     /// </summary>
     public ProjectileItemData GetProjectileItem(int projectileId)
     {
-        foreach (ProjectileItemData boss in _projectileItems)
+        foreach (ProjectileItemData projectile in _projectileItems)
         {
-            if (boss.itemId == projectileId)
+            if (projectile.itemId == projectileId)
             {
-                return boss;
+                return projectile;
             }
         }
 
@@ -1152,10 +1152,10 @@ public class Items
 
     public void PopulateAllDialogues()
     {
-        _TraverseReccursivelyThroughGroupForPopulateDialogues("DIALOGUES");
+        _TraverseRecursivelyThroughGroupForPopulateDialogues("DIALOGUES");
     }
 
-    private void _TraverseReccursivelyThroughGroupForPopulateDialogues(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateDialogues(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -1173,7 +1173,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulateDialogues(group);
+            _TraverseRecursivelyThroughGroupForPopulateDialogues(group);
         }
     }
 
@@ -1196,10 +1196,10 @@ public class Items
 
     public void PopulateAllDailyRewards()
     {
-        _TraverseReccursivelyThroughGroupForPopulateDailyRewardItems("DAILY_REWARDS");
+        _TraverseRecursivelyThroughGroupForPopulateDailyRewardItems("DAILY_REWARDS");
     }
 
-    private void _TraverseReccursivelyThroughGroupForPopulateDailyRewardItems(string parentGroup)
+    private void _TraverseRecursivelyThroughGroupForPopulateDailyRewardItems(string parentGroup)
     {
         List<ItemData> itemsList = GetItemsByGroup(parentGroup);
 
@@ -1217,7 +1217,7 @@ public class Items
 
         foreach (string group in subGroups)
         {
-            _TraverseReccursivelyThroughGroupForPopulateDailyRewardItems(group);
+            _TraverseRecursivelyThroughGroupForPopulateDailyRewardItems(group);
         }
     }
 
@@ -1253,12 +1253,12 @@ public class Items
     /// </summary>
     public List<int> GetUpgradeAvailableUnits()
     {
-        int[] unlockedUnitsIds = GetMarketItem((int)MarketIDs.UNIT_LIST).GetItems();
+        int[] unitIds = GetMarketItem((int)MarketIDs.UNIT_LIST).GetItems();
         var unitsWithUpgradesAvailable = new List<int>();
 
-        for (var i = 0; i < unlockedUnitsIds.Length; i++)
+        for (var i = 0; i < unitIds.Length; i++)
         {
-            var unitId = unlockedUnitsIds[i];
+            var unitId = unitIds[i];
 
             // The mask has no upgrades.
             if (unitId != (int)SceneItemIDs.MASK)

@@ -268,8 +268,8 @@ public class StageItemBaseCtrl : MonoBehaviour
 
 			// Example: normal mission 36 at difficulty 1 gives ceil(2 + 2) + 1 = 5 units, then a
 			// 15 − 3 − 1 = 11 s pause.
-			float repeatation = GetWaveRepeatationTime ();
-			yield return new WaitForSeconds (repeatation);
+			float repetitionTime = GetWaveRepetitionTime ();
+			yield return new WaitForSeconds (repetitionTime);
 
 			_unitWaveCount++;
 		}
@@ -290,51 +290,51 @@ public class StageItemBaseCtrl : MonoBehaviour
 		while (SceneController.instance.warStarted) {
 			// show an intellectual user unit's idle dialogues
 			int randomIndex = UnityEngine.Random.Range(0, 15);
-			int number = -1;
-			SceneItemBaseCtrl dialogueUser = null;
+			int scannedCount = -1;
+			SceneItemBaseCtrl speaker = null;
 			// The pool is scanned from the end, remembering each eligible unit (runAndHit, not a
-			// vehicle, not drag-and-drop). The scan stops at the first eligible one once number
-			// reaches randomIndex. Otherwise the last eligible unit met, the lowest pool index, is
+			// vehicle, not drag-and-drop). The scan stops at the first eligible one once
+			// scannedCount reaches randomIndex. Otherwise the last eligible unit met, the lowest pool index, is
 			// used.
 			for (int i = SceneController.instance.userUnitsPooler.pooledItems.Length - 1; i >= 0; i--) {
-				number++;
+				scannedCount++;
 				if (SceneController.instance.userUnitsPooler.pooledItems [i].gameObject.activeInHierarchy && !SceneController.instance.userUnitsPooler.pooledItems [i].waitingToUnload) {
 					SceneItemBaseCtrl unit = SceneController.instance.userUnitsPooler.pooledItems [i];
 					if (unit.itemData.runAndHit && !unit.itemData.isVehicle && !unit.itemData.dragAndDrop) {
-						dialogueUser = unit;
+						speaker = unit;
 
-						if (number >= randomIndex) {
+						if (scannedCount >= randomIndex) {
 							break;
 						}
 					}
 				}
 			}
-			if (dialogueUser != null) {
-				GameOverlayWindowCtrl.instance.ShowDialogue (dialogueUser);
+			if (speaker != null) {
+				GameOverlayWindowCtrl.instance.ShowDialogue (speaker);
 			}
 
 			yield return new WaitForSeconds (UnityEngine.Random.Range (5, 8f));
 
 			// show an intellectual enemy unit's idle dialogues
 			randomIndex = UnityEngine.Random.Range(0, 15);
-			dialogueUser = null;
+			speaker = null;
 			for (int i = SceneController.instance.enemyUnitsPooler.pooledItems.Length - 1; i >= 0; i--) {
-				// number is not reset, so this scan continues counting from where the player scan
+				// scannedCount is not reset, so this scan continues counting from where the player scan
 				// left off.
-				number++;
+				scannedCount++;
 				if (SceneController.instance.enemyUnitsPooler.pooledItems [i].gameObject.activeInHierarchy && !SceneController.instance.enemyUnitsPooler.pooledItems [i].waitingToUnload) {
 					SceneItemBaseCtrl unit = SceneController.instance.enemyUnitsPooler.pooledItems [i];
 					if (unit.itemData.runAndHit && !unit.itemData.isVehicle && !unit.itemData.dragAndDrop) {
-						dialogueUser = unit;
+						speaker = unit;
 
-						if (number >= randomIndex) {
+						if (scannedCount >= randomIndex) {
 							break;
 						}
 					}
 				}
 			}
-			if (dialogueUser != null) {
-				GameOverlayWindowCtrl.instance.ShowDialogue (dialogueUser);
+			if (speaker != null) {
+				GameOverlayWindowCtrl.instance.ShowDialogue (speaker);
 			}
 
 			yield return new WaitForSeconds (UnityEngine.Random.Range (30f, 40f));
@@ -343,16 +343,15 @@ public class StageItemBaseCtrl : MonoBehaviour
 
 	Vector3 _GetSpecialItemDropPosition(int forUnit)
 	{
-		// posX holds the best weightage found so far, not a coordinate. Ties keep the unit met
-		// first, at the highest pool index.
+		// Ties keep the unit met first, at the highest pool index.
 		Vector3 position = Vector3.zero;
-		float posX = 0f;
+		float bestWeightage = 0f;
 		for (int i = SceneController.instance.userUnitsPooler.pooledItems.Length - 1; i >= 0; i--) {
 			if (SceneController.instance.userUnitsPooler.pooledItems [i].gameObject.activeInHierarchy && !SceneController.instance.userUnitsPooler.pooledItems [i].waitingToUnload) {
 				SceneItemBaseCtrl unit = SceneController.instance.userUnitsPooler.pooledItems [i];
 				float weightage = _GetEnemyWeightageAtPosition (unit.currentPositionX, forUnit);
-				if (weightage > posX) {
-					posX = weightage;
+				if (weightage > bestWeightage) {
+					bestWeightage = weightage;
 					position = unit.GetPosition ();
 				}
 			}
@@ -380,11 +379,11 @@ public class StageItemBaseCtrl : MonoBehaviour
 	float _GetEnemyWeightageAtPosition(float positionX, int forUnit)
 	{
 		SceneItemBaseCtrl frontUnit = null;
-		SceneItemData sandbagsData = null;
+		SceneItemData grenadeData = null;
 		SceneItemData forItemData = Items.instance.GetSceneItemById (forUnit);
 		if (forItemData.dragRangeFromFrontUnit) {
 			frontUnit = SceneController.instance.GetFrontUnitEnemy ();
-			sandbagsData = Items.instance.GetSceneItemById ((int)SceneItemIDs.GRANADE);
+			grenadeData = Items.instance.GetSceneItemById ((int)SceneItemIDs.GRANADE);
 		}
 
 		float weightage = 0;
@@ -392,7 +391,7 @@ public class StageItemBaseCtrl : MonoBehaviour
 			if (SceneController.instance.userUnitsPooler.pooledItems [i].gameObject.activeInHierarchy && !SceneController.instance.userUnitsPooler.pooledItems [i].waitingToUnload) {
 				SceneItemBaseCtrl unit = SceneController.instance.userUnitsPooler.pooledItems [i];
 				if (!unit.itemData.dragAndDrop && !unit.itemData.isVehicle) {
-					if (forItemData.dragRangeFromFrontUnit && positionX < (frontUnit != null ? frontUnit.currentPositionX : WaypointsHelper.EndPoint.position.x) - sandbagsData.radius) {
+					if (forItemData.dragRangeFromFrontUnit && positionX < (frontUnit != null ? frontUnit.currentPositionX : WaypointsHelper.EndPoint.position.x) - grenadeData.radius) {
 						continue;
 					}
 					if (Mathf.Abs (unit.currentPositionX - positionX) <= 1f) {
@@ -406,62 +405,62 @@ public class StageItemBaseCtrl : MonoBehaviour
 
 	int _GetUsableAttackUnitId(List<int> rejectedIds = null)
 	{
-		// Builds a weighted pool: each NPC unlocked at the current rank appears probablility × 100
+		// Builds a weighted pool: each NPC unlocked at the current rank appears probability × 100
 		// times, truncated, so 0.3 gives 30 entries.
 		int[] units = Items.instance.GetNPCList ();
-		List<int> avaibleList = new List<int>();
+		List<int> availableIds = new List<int>();
 		rejectedIds = rejectedIds ?? new List<int>();
 
 		for (int i = 0; i < units.Length; i++) {
 			int unitId = units [i];
 			SceneItemData data = Items.instance.GetSceneItemById (unitId);
 			if (data.npcUnlockRank <= LocalStore.instance.currentRank && !rejectedIds.Contains (unitId)) {
-				int prob = (int) (data.probablility * 100);
+				int prob = (int) (data.probability * 100);
 				for (int j = 0; j < prob; j++) {
-					avaibleList.Add (unitId);
+					availableIds.Add (unitId);
 				}
 			}
 		}
 
-		int index = -1;
-		if (avaibleList.Count > 0) {
-			index = avaibleList [UnityEngine.Random.Range (0, avaibleList.Count)];
+		int pickedId = -1;
+		if (availableIds.Count > 0) {
+			pickedId = availableIds [UnityEngine.Random.Range (0, availableIds.Count)];
 		} else {
 			return -1;
 		}
 
-		SceneItemData sceneItemData = Items.instance.GetSceneItemById (index);
-		float lastUsedTime = _npcItemLastUsedTimes.ContainsKey(index) ? _npcItemLastUsedTimes[index] : 0;
+		SceneItemData sceneItemData = Items.instance.GetSceneItemById (pickedId);
+		float lastUsedTime = _npcItemLastUsedTimes.ContainsKey(pickedId) ? _npcItemLastUsedTimes[pickedId] : 0;
 		// A special item seen for the first time is back-dated by half its prepare time, so its
 		// first use waits only half. Example: prepare time 20 s, first seen at t = 100, usable
 		// from t = 110. Other items start at 0 and are usable once Time.time reaches the prepare
 		// time.
-		if (lastUsedTime == 0 && _IsSpecialItem(index)) {
+		if (lastUsedTime == 0 && _IsSpecialItem(pickedId)) {
 			lastUsedTime = Time.time - (sceneItemData.npcPrepareTime / 2f);
-			_npcItemLastUsedTimes [index] = lastUsedTime;
+			_npcItemLastUsedTimes [pickedId] = lastUsedTime;
 		}
 		bool canUse = false;
 		if (Time.time - lastUsedTime >= sceneItemData.npcPrepareTime) {
 			// Gas is also withheld while isGasAttackUser is set.
-			if ((index == (int)SceneItemIDs.GAS && !SceneController.instance.isGasAttackUser) || index != (int)SceneItemIDs.GAS) {
+			if ((pickedId == (int)SceneItemIDs.GAS && !SceneController.instance.isGasAttackUser) || pickedId != (int)SceneItemIDs.GAS) {
 				canUse = true;
 			}
 		}
 		// A positive npcItemLimit caps how many of that item may be alive at once.
 		if (canUse && sceneItemData.npcItemLimit > 0) {
-			if (SceneController.instance.GetEnemyUnitCount (index) >= sceneItemData.npcItemLimit) {
+			if (SceneController.instance.GetEnemyUnitCount (pickedId) >= sceneItemData.npcItemLimit) {
 				canUse = false;
 			}
 		}
 		if (canUse) {
-			_npcItemLastUsedTimes [index] = Time.time;
+			_npcItemLastUsedTimes [pickedId] = Time.time;
 		} else {
 			// On rejection it draws again among the others, until some item passes the cooldown and
 			// limits or none is left.
-			rejectedIds.Add (index);
+			rejectedIds.Add (pickedId);
 			return _GetUsableAttackUnitId (rejectedIds);
 		}
-		return index;
+		return pickedId;
 	}
 
 	bool _IsSpecialItem(int itemId)
@@ -698,11 +697,11 @@ public class StageItemBaseCtrl : MonoBehaviour
 			float posY = UnityEngine.Random.Range (0, -0.4f);
 
 			GameObject sceneObject = sceneObjects [UnityEngine.Random.Range (0, sceneObjects.Length)];
-			GameObject sceneData = GameObject.Find ("Content/Art");
+			GameObject artRoot = GameObject.Find ("Content/Art");
 
-			GameObject scene = Utils.CreateInstance (sceneObject, sceneData, true);
-			scene.transform.position = new Vector3 (currentPosX, WaypointsHelper.StartPoint.gameObject.transform.position.y + posY, -0.1f);
-			scene.name = sceneObject.name;
+			GameObject prop = Utils.CreateInstance (sceneObject, artRoot, true);
+			prop.transform.position = new Vector3 (currentPosX, WaypointsHelper.StartPoint.gameObject.transform.position.y + posY, -0.1f);
+			prop.name = sceneObject.name;
 		}
 	}
 
@@ -710,23 +709,23 @@ public class StageItemBaseCtrl : MonoBehaviour
 	{
 		if (SceneController.instance.currentMissionType == MissionType.CAMPAIGN) {
 			for (int index = 0; index < WaypointsHelper.Trenches.Length; index++) {
-				Transform w = WaypointsHelper.Trenches [index];
+				Transform trench = WaypointsHelper.Trenches [index];
 
 				GameObject trenchObject = Utils.CreateInstance (TrenchItemPrefab, Art, true);
-				trenchObject.transform.position = w.position;
+				trenchObject.transform.position = trench.position;
 			}
 		} else if (SceneController.instance.currentMissionType == MissionType.BOSSES) {
 			
-			int customIndex = 1;
+			int nextTrenchIndex = 1;
 			for (int index = 0; index < WaypointsHelper.Trenches.Length; index++) {
-				if (index == customIndex) {
+				if (index == nextTrenchIndex) {
 					
-					Transform w = WaypointsHelper.Trenches [index];
+					Transform trench = WaypointsHelper.Trenches [index];
 
 					GameObject trenchObject = Utils.CreateInstance (TrenchItemPrefab, Art, true);
-					trenchObject.transform.position = w.position;
+					trenchObject.transform.position = trench.position;
 
-					customIndex += 3;
+					nextTrenchIndex += 3;
 				}
 			}
 		}
@@ -793,13 +792,13 @@ public class StageItemBaseCtrl : MonoBehaviour
 		(platform.GetComponent<SpriteRenderer> ()).sortingOrder = 0;
 
 		int i = 1;
-		bool itemExists = false;
+		bool trenchMissing = false;
 		// Trenches are found as Trench1, Trench2 and so on; the first missing number ends the
 		// loop.
-		while (!itemExists) {
+		while (!trenchMissing) {
 			Transform trench = this.transform.FindDeepChild ("Trench" + i);
 			if (trench == null) {
-				itemExists = true;
+				trenchMissing = true;
 			} else {
 				(trench.GetComponent<SpriteRenderer> ()).sortingOrder = 0;
 				Vector3 pos = trench.localPosition;
@@ -815,11 +814,11 @@ public class StageItemBaseCtrl : MonoBehaviour
 			}
 			i++;
 		}
-		Transform tHills = this.transform.FindDeepChild ("TerrainSmallHills");
-		(tHills.GetComponent<SpriteRenderer> ()).sortingOrder = 0;
-		Vector3 hillspos = tHills.localPosition;
-		hillspos.z = -0.1f;
-		tHills.localPosition = hillspos;
+		Transform hills = this.transform.FindDeepChild ("TerrainSmallHills");
+		(hills.GetComponent<SpriteRenderer> ()).sortingOrder = 0;
+		Vector3 hillsPos = hills.localPosition;
+		hillsPos.z = -0.1f;
+		hills.localPosition = hillsPos;
 	}
 
 	public void OnTimeout()
@@ -888,7 +887,7 @@ public class StageItemBaseCtrl : MonoBehaviour
 		return Mathf.CeilToInt (2f + level / 18f) + (int)difficulty;
 	}
 
-	float GetWaveRepeatationTime()
+	float GetWaveRepetitionTime()
 	{
 		int level = 0;
 		float difficulty = 0;
@@ -927,22 +926,22 @@ public class StageItemBaseCtrl : MonoBehaviour
 		if (count > 0) {
 			// Only those of these four ids unlocked at the current rank are used.
 			int[] items = { (int)SceneItemIDs.BUNKER, (int)SceneItemIDs.ARTILLERY, (int)SceneItemIDs.SNIPER_TOWER , (int)SceneItemIDs.MG_TOWER};
-			List<int> avaiableItems = new List<int> ();
+			List<int> availableItems = new List<int> ();
 			for (int i = 0; i < items.Length; i++) {
 				int item = items [i];
 				if (Items.instance.GetSceneItemById (item).npcUnlockRank <= LocalStore.instance.currentRank) {
-					avaiableItems.Add (item);
+					availableItems.Add (item);
 				}
 			}
 
-			if (avaiableItems.Count > 0) {
+			if (availableItems.Count > 0) {
 				// Items are placed 2 units right of the trenches, from the last trench backward,
 				// and the id rotates by (mission + i) % available count. The loop stops on
 				// reaching trench 0, so at most Trenches.Length − 1 items are placed.
 				int trenchIndex = WaypointsHelper.Trenches.Length - 1;
 				for (int i = 0; i < count; i++) {
-					int itemIndex = (SceneController.instance.currentMission + i) % avaiableItems.Count;
-					int itemId = avaiableItems [itemIndex];
+					int itemIndex = (SceneController.instance.currentMission + i) % availableItems.Count;
+					int itemId = availableItems [itemIndex];
 
 					Vector3 pos = WaypointsHelper.Trenches [trenchIndex].position + new Vector3 (2, 0f, 0f);
 					SceneController.instance.AddSceneItem (itemId, null, true, pos);
