@@ -119,16 +119,16 @@ public class CameraController : MonoBehaviour
 
             if(_isDraggingSceneStarted)
             {
-                var v = new CameraEvent { point = raycastPosition };
+                var dragEvent = new CameraEvent { point = raycastPosition };
                 if(dragAndDropSceneItem)
                 {
                     _previousDragPoint = raycastPosition;
-                    OnDragAndDrop(v);
+                    OnDragAndDrop(dragEvent);
                 }
                 else
                 {
                     _isPanningScene = true;
-                    OnScenePan(v);
+                    OnScenePan(dragEvent);
                 }
             }
         }
@@ -140,8 +140,8 @@ public class CameraController : MonoBehaviour
                 _isDraggingSceneStarted = false;
                 if(dragAndDropSceneItem)
                 {
-                    var v = new CameraEvent { point = _previousDragPoint };
-                    OnStopDragAndDrop(v);
+                    var dragEvent = new CameraEvent { point = _previousDragPoint };
+                    OnStopDragAndDrop(dragEvent);
                 }
                 else
                 {
@@ -291,7 +291,7 @@ public class CameraController : MonoBehaviour
             return;
         }
 
-        float worldScreenHeight = (2 * MainCamera.orthographicSize) / Screen.height;
+        float worldUnitsPerPixel = (2 * MainCamera.orthographicSize) / Screen.height;
         Vector3 screenPos = MainCamera.WorldToScreenPoint(CameraClampLeft.position);
         if (screenPos.x > 0f)
         {
@@ -310,7 +310,7 @@ public class CameraController : MonoBehaviour
             }
             else
             {
-                float x = (screenPos.x - _cameraClampPadding) * worldScreenHeight;
+                float x = (screenPos.x - _cameraClampPadding) * worldUnitsPerPixel;
                 Vector3 moveLeft = new Vector3(x, 0f, 0f);
                 moveLeft = MainCamera.transform.TransformVector(moveLeft);
                 moveLeft.y = moveLeft.z = 0;
@@ -340,7 +340,7 @@ public class CameraController : MonoBehaviour
         }
         else if (screenPosRight.x < Screen.width - _cameraClampPadding)
         {
-            float x = (screenPosRight.x - Screen.width + _cameraClampPadding) * worldScreenHeight;
+            float x = (screenPosRight.x - Screen.width + _cameraClampPadding) * worldUnitsPerPixel;
             Vector3 moveRight = new Vector3(x, 0f, 0f);
             moveRight = MainCamera.transform.TransformVector(moveRight);
             moveRight.y = moveRight.z = 0;
@@ -367,11 +367,11 @@ public class CameraController : MonoBehaviour
 
     public void ClampLeft()
     {
-        float worldScreenHeight = (2 * MainCamera.orthographicSize) / Screen.height;
+        float worldUnitsPerPixel = (2 * MainCamera.orthographicSize) / Screen.height;
         Vector3 screenPos = MainCamera.WorldToScreenPoint(CameraClampLeft.position);
         if (screenPos.x < 0f)
         {
-            float x = (screenPos.x - _cameraClampPadding) * worldScreenHeight;
+            float x = (screenPos.x - _cameraClampPadding) * worldUnitsPerPixel;
             Vector3 moveLeft = new Vector3(x, 0f, 0f);
             moveLeft = MainCamera.transform.TransformVector(moveLeft);
             moveLeft.y = moveLeft.z = 0;
@@ -458,18 +458,18 @@ public class CameraController : MonoBehaviour
 
     public void MoveCameraToPoint(Vector3 point, float time)
     {
-        var zOrigi = transform.position;
-        var pos = new Vector3(point.x, point.y, zOrigi.z);
+        var currentPosition = transform.position;
+        var pos = new Vector3(point.x, point.y, currentPosition.z);
         LeanTween.move(gameObject, pos, time).setEase(LeanTweenType.easeInOutQuart);
     }
 
     public void ZoomCamera(float zoomFactor, float time)
     {
-        var ltDesc = LeanTween.value(MainCamera.orthographicSize, zoomFactor, time);
-        ltDesc.setOnUpdate((float val) =>
+        var tween = LeanTween.value(MainCamera.orthographicSize, zoomFactor, time);
+        tween.setOnUpdate((float val) =>
         {
             MainCamera.orthographicSize = val;
         });
-        ltDesc.setEase(LeanTweenType.easeInOutQuart);
+        tween.setEase(LeanTweenType.easeInOutQuart);
     }
 }

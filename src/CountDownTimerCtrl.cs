@@ -47,19 +47,19 @@ public class CountDownTimerCtrl : MonoBehaviour {
 
 		// Real time ignores Time.timeScale, so the countdown keeps running while the time scale is
 		// 0.
-		var tDif = Time.realtimeSinceStartup - _startTime;
+		var elapsedTime = Time.realtimeSinceStartup - _startTime;
 
-		int newTime = _counter - (int)tDif;
+		int remainingTime = _counter - (int)elapsedTime;
 
-		if (newTime < 0) {
-			newTime = 0;
+		if (remainingTime < 0) {
+			remainingTime = 0;
 		}
 
 		// Example: 3725 seconds gives h=1, m=2, s=5, shown as 01:02:05, or as 1h 2m in label
 		// format.
-		var h = newTime / 3600;
-		var m = (newTime % 3600) / 60;
-		var s = (newTime % 3600) % 60;
+		var h = remainingTime / 3600;
+		var m = (remainingTime % 3600) / 60;
+		var s = (remainingTime % 3600) % 60;
 
 		if (labelFormat) {
 			if (h == 0 && m == 0) {
@@ -78,7 +78,7 @@ public class CountDownTimerCtrl : MonoBehaviour {
 		if (enableProgressBar && ProgressBar != null) {
 			// With the one-argument SetTime the total is 0, so this division gives NaN or negative
 			// infinity, and the check below leaves the bar unchanged.
-			float progress = (float)(_totalTime - newTime) / (float)_totalTime;
+			float progress = (float)(_totalTime - remainingTime) / (float)_totalTime;
 
 			if (progress >= 0.0f) {
 				ProgressBar.SetProgress(progress);

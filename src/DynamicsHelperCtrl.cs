@@ -83,12 +83,12 @@ public class DynamicsHelperCtrl : MonoBehaviour {
             callback = () =>
             {
                 // One direction is chosen for the whole flock.
-                bool goRight = Random.value > 0.5f;
+                bool isFromRight = Random.value > 0.5f;
                 int birdsCount = Random.Range(1, 4);
                 for (int i = 0; i < birdsCount; i++)
                 {
                     GameObject birdItem = CreateDynamicItem("BirdItem");
-                    birdItem.GetComponent<BirdItemCtrl>().SetData(goRight);
+                    birdItem.GetComponent<BirdItemCtrl>().SetData(isFromRight);
                 }
                 StartBirdsFlying(false);
             }

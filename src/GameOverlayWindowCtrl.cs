@@ -84,7 +84,7 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
     /// The world point last given to ShowTargetItem, with y already clamped; it is reused on each
     /// camera pan to re-place the marker.
     /// </summary>
-    private Vector3 _targetItemTargettedPosition;
+    private Vector3 _targetItemTargetedPosition;
     #endregion
 
     #region UNITY_CALLBACKS
@@ -504,13 +504,13 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
         }
     }
 
-    public void ShowTargetItem(bool isTrue, Vector3 targettedPosition, bool allowedTargetItemPosition)
+    public void ShowTargetItem(bool isTrue, Vector3 targetedPosition, bool allowedTargetItemPosition)
     {
         // Y is held within half a unit below ground level. With ground at y 1, a target at y 3
         // becomes 1 and one at y 0 becomes 0.5.
-        targettedPosition.y = Mathf.Clamp(targettedPosition.y, SceneController.instance.stage.GroundLevel.position.y - 0.5f, SceneController.instance.stage.GroundLevel.position.y);
+        targetedPosition.y = Mathf.Clamp(targetedPosition.y, SceneController.instance.stage.GroundLevel.position.y - 0.5f, SceneController.instance.stage.GroundLevel.position.y);
 
-        _targetItemTargettedPosition = targettedPosition;
+        _targetItemTargetedPosition = targetedPosition;
         TargetItem.gameObject.SetActive(isTrue);
         // Green marks an allowed target position, red a refused one.
         TargetItemImage.color = allowedTargetItemPosition ? Color.green : Color.red;
@@ -524,7 +524,7 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
         // this, so a new target is placed at once.
         if (!TargetItem.gameObject.activeSelf) return;
 
-        var pos = RectTransformUtility.WorldToScreenPoint(Camera.main, _targetItemTargettedPosition);
+        var pos = RectTransformUtility.WorldToScreenPoint(Camera.main, _targetItemTargetedPosition);
         Vector2 localPos;
 
         RectTransformUtility.ScreenPointToLocalPointInRectangle(MiddleContainer, pos, Camera.main, out localPos);
@@ -596,7 +596,7 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
         Utils.ClearAllChildren(BoosterPacksPanel.transform);
         Utils.ClearAllChildren(ActivedBoosterPacksPanel.transform);
 
-        var state = false;
+        var hasStoredPack = false;
 
         var isAnyActivePack = SceneController.instance.isAttack2XBoosterPackActive || SceneController.instance.isProduction2XBoosterPackActive || SceneController.instance.isShieldBoosterPackActive;
 
@@ -612,11 +612,11 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
 
                 if (count != 0)
                 {
-                    if (!state) state = true;
+                    if (!hasStoredPack) hasStoredPack = true;
 
-                    var obj = Utils.CreateInstance(UIController.instance.BoosterPackItem.gameObject, BoosterPacksPanel, true).GetComponent<BoosterPackItemCtrl>();
+                    var boosterPackItem = Utils.CreateInstance(UIController.instance.BoosterPackItem.gameObject, BoosterPacksPanel, true).GetComponent<BoosterPackItemCtrl>();
 
-                    obj.SetData(new BoosterPackItemOptions()
+                    boosterPackItem.SetData(new BoosterPackItemOptions()
                     {
                         itemId = item.itemId,
                         count = count
@@ -646,11 +646,11 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
 
             var item = Items.instance.GetBoosterPackItem(activeBoosterPackItemId);
 
-            var obj = Utils.CreateInstance(UIController.instance.BoosterPackItem.gameObject, ActivedBoosterPacksPanel, true).GetComponent<BoosterPackItemCtrl>();
+            var boosterPackItem = Utils.CreateInstance(UIController.instance.BoosterPackItem.gameObject, ActivedBoosterPacksPanel, true).GetComponent<BoosterPackItemCtrl>();
 
-            obj.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
+            boosterPackItem.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
 
-            obj.SetData(new BoosterPackItemOptions()
+            boosterPackItem.SetData(new BoosterPackItemOptions()
             {
                 itemId = activeBoosterPackItemId,
                 timer = (int)item.duration
@@ -659,8 +659,8 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
 
         }
 
-        // ActivedBoosterPacksPanel is not toggled here; only the inventory panel follows state.
-        BoosterPacksPanel.SetActive(state);
+        // ActivedBoosterPacksPanel is not toggled here; only the inventory panel is.
+        BoosterPacksPanel.SetActive(hasStoredPack);
     }
 
     /// <summary>

@@ -115,22 +115,22 @@ public class ItemButtonCtrl : MonoBehaviour
 
 	public void RefreshState()
 	{
-        var isAvailbale = true;
+        var isAvailable = true;
 
-        isAvailbale = SceneController.instance.IsCostAvailable(_itemData.cost.costType, _itemData.cost.cost);
+        isAvailable = SceneController.instance.IsCostAvailable(_itemData.cost.costType, _itemData.cost.cost);
 
         // A button is available only if it is affordable, not preparing, and below its max count.
-        isAvailbale = isAvailbale && !_progressStarted;
+        isAvailable = isAvailable && !_progressStarted;
 
         var isMaxCountReached = SceneController.instance.IsMaxCountReached(itemId);
 
-        isAvailbale = isAvailbale && !isMaxCountReached;
+        isAvailable = isAvailable && !isMaxCountReached;
 
         // ChangeState runs only when availability flips. For an active drag-and-drop unit,
         // PressForDragAndDrop then sets the offset, pressed when it is the unit SceneController
         // has ready.
-        if (isAvailbale != this.isActive)
-            ChangeState(isAvailbale);
+        if (isAvailable != this.isActive)
+            ChangeState(isAvailable);
 
         if (_itemData.dragAndDrop && isActive)
         {

@@ -210,62 +210,62 @@ public class MC_NPCHelperCtrl
             SceneController.instance.OpenTrenchEnemy(_lastOpenedTrenchIndex);
             return;
         }
-        Boolean process = true;
+        Boolean isAllowed = true;
         // Aircraft need level 4 or more and are used at most once per game. They also wait until
         // the elapsed time beats a fresh random 20..99 s drawn on each try: at 60 s into the game,
         // a draw of 45 allows it and a draw of 80 does not.
         if (randomItemId == (int)EventIDs.AIRCRAFT)
         {
-            process = !_isAircraftUsed;
+            isAllowed = !_isAircraftUsed;
             if (_difficultyLevel < 4)
             {
-                process = false;
+                isAllowed = false;
             }
-            if (process && Time.time - _startTime > UnityEngine.Random.Range(20, 100))
+            if (isAllowed && Time.time - _startTime > UnityEngine.Random.Range(20, 100))
             {
                 _isAircraftUsed = true;
             }
             else
             {
-                process = false;
+                isAllowed = false;
             }
         }
         else if (randomItemId == (int)EventIDs.GAS)
         {
             // Gas follows the aircraft pattern: level 6 or more, once per game, and only after a
             // random 35..124 s of elapsed time.
-            process = !_isGasUsed;
+            isAllowed = !_isGasUsed;
             if (_difficultyLevel < 6)
             {
-                process = false;
+                isAllowed = false;
             }
-            if (process && Time.time - _startTime > UnityEngine.Random.Range(35, 125))
+            if (isAllowed && Time.time - _startTime > UnityEngine.Random.Range(35, 125))
             {
                 _isGasUsed = true;
             }
             else
             {
-                process = false;
+                isAllowed = false;
             }
         }
         else if (randomItemId == (int)EventIDs.MASK)
         {
             // The mask is bought only from level 3 upward and never while one is already active.
-            process = !_isMaskActivated;
+            isAllowed = !_isMaskActivated;
             if (_difficultyLevel < 3)
             {
-                process = false;
+                isAllowed = false;
             }
         }
         else if (SceneController.instance.IsMaxCountReachedEnemy(randomItemId))
         {
             // Ordinary units are skipped once the enemy side has reached its limit for that item.
-            process = false;
+            isAllowed = false;
         }
 
         // Every path also needs enough money here; a failed check just waits for the next 0.5 s
         // tick.
-        if (process && this._moneyResource >= itemData.cost.cost)
+        if (isAllowed && this._moneyResource >= itemData.cost.cost)
         {
             if (randomItemId == (int)EventIDs.MASK)
             {
@@ -303,10 +303,10 @@ public class MC_NPCHelperCtrl
     Vector3 _GetBestPositionForAircraft()
     {
         Vector3 position = new Vector3(999f, 999f, 999f);
-        List<SceneItemBaseCtrl> aircrafts = SceneController.instance.GetUserUnits((int)EventIDs.SOLDIER);
-        if (aircrafts.Count > 0)
+        List<SceneItemBaseCtrl> soldiers = SceneController.instance.GetUserUnits((int)EventIDs.SOLDIER);
+        if (soldiers.Count > 0)
         {
-            position = aircrafts[UnityEngine.Random.Range(0, aircrafts.Count)].GetPosition();
+            position = soldiers[UnityEngine.Random.Range(0, soldiers.Count)].GetPosition();
         }
         return position;
     }

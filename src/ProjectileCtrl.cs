@@ -103,8 +103,8 @@ public class ProjectileCtrl : MonoBehaviour
         float progressX = Mathf.MoveTowards(this.transform.position.x, endX, this.projectileItem.speed * Time.deltaTime);
         float ratio = (progressX - startX) / distanceX;
         float progressY = Mathf.Lerp(this.startPosition.y, target.y, ratio);
-        float progress = this.projectileItem.height * (progressX - startX) * (progressX - endX) / (-0.25f * distanceX * distanceX);
-        Vector3 newPosition = new Vector3(progressX, progressY + progress, this.transform.position.z);
+        float arcHeight = this.projectileItem.height * (progressX - startX) * (progressX - endX) / (-0.25f * distanceX * distanceX);
+        Vector3 newPosition = new Vector3(progressX, progressY + arcHeight, this.transform.position.z);
 
         // Turns the sprite along this frame's motion.
         this.SpriteRenderer.transform.right = (newPosition - this.transform.position).normalized;

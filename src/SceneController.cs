@@ -1835,9 +1835,9 @@ public class SceneController : MonoBehaviour {
     /// </summary>
     void _GainMoneyFromUnit(int count)
     {
-        bool goesOver = _gainedMoneyFromUnits < Items.instance.moneyBonusThresholdLimit;
+        bool wasBelowLimit = _gainedMoneyFromUnits < Items.instance.moneyBonusThresholdLimit;
         _gainedMoneyFromUnits += count;
-        if (_gainedMoneyFromUnits >= Items.instance.moneyBonusThresholdLimit && goesOver)
+        if (_gainedMoneyFromUnits >= Items.instance.moneyBonusThresholdLimit && wasBelowLimit)
         {
             CreateMoneyBonusItem(_lastGainedUnit.GetPosition() - new Vector3(0.75f, 0, 0), delegate () {
                 instance._gainedMoneyFromUnits = 0;

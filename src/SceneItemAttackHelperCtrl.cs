@@ -89,12 +89,12 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
     /// <summary>
     /// Total horizontal length of a strafing run; it is split into attackCycles equal steps.
     /// </summary>
-    private float _aircraftAttackrange = 4f;
+    private float _aircraftAttackRange = 4f;
     private bool _isAttackStartedForAircraft;
     private IEnumerator _doAttackForAircraftCoroutine;
 
     /// <summary>
-    /// Distance the strafing point moves after each shot, equal to _aircraftAttackrange /
+    /// Distance the strafing point moves after each shot, equal to _aircraftAttackRange /
     /// attackCycles.
     /// </summary>
     private float _aircraftAttackStepDistance = 0;
@@ -238,16 +238,16 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
                     
                     // The effective radius is capped at half the parent's attackRange; with
                     // attackRange 3, growth past 1.5 has no further effect.
-                    float radiusTemp = Mathf.Clamp(_radius, 0, _parent.attackRange / 2);
+                    float clampedRadius = Mathf.Clamp(_radius, 0, _parent.attackRange / 2);
                     // includeAllUnits defaults to true, so units of both sides inside the cloud
                     // are hit.
-                    List<SceneItemBaseCtrl> enemies = _GetOpponentsOnRadius(_parent.transform.position, radiusTemp);
-                    foreach(SceneItemBaseCtrl s in enemies) {
+                    List<SceneItemBaseCtrl> unitsInCloud = _GetOpponentsOnRadius(_parent.transform.position, clampedRadius);
+                    foreach(SceneItemBaseCtrl unit in unitsInCloud) {
                         // Units still under their initial shield, or not attackable by units, are
                         // skipped.
-                        if (s.itemData.isAttackableByUnits && s.initialShieldEnded)
+                        if (unit.itemData.isAttackableByUnits && unit.initialShieldEnded)
                         {
-                            s.OnReceiveHit(_parent);
+                            unit.OnReceiveHit(_parent);
                         }
                     }
                 }
@@ -379,13 +379,13 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
                 // Single-target selection, in order of priority: the lowest value in
                 // attackAffinity; otherwise the first opponent nobody has aimed at for over a
                 // second; otherwise the one with the longest time since it was last aimed at.
-                SceneItemBaseCtrl closestEnemyWhoAttacks = null;
-                SceneItemBaseCtrl targetEnemy = null;
-                SceneItemBaseCtrl enemyUnattackedByMe = null;
-                float longerHitDiff = 0;
+                SceneItemBaseCtrl leastRecentlyAimedTarget = null;
+                SceneItemBaseCtrl affinityTarget = null;
+                SceneItemBaseCtrl unaimedTarget = null;
+                float longestTimeSinceAimed = 0;
                 // The best affinity starts at 100, so only affinity values below 100 can win.
                 // Between values 2 and 5, the opponent with 2 is chosen.
-                int bestAttackLevel = 100;
+                int bestAffinity = 100;
                 for (int i = units.Length-1; i >= 0; i--)
                 {
                     if (units[i].gameObject.activeInHierarchy && !units[i].waitingToUnload && units[i].initialShieldEnded)
@@ -421,10 +421,10 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
                                                 if (_parent.itemData.attackAffinity.ContainsKey(currentUnit.itemData.itemId))
                                                 {
                                                     int affinity = _parent.itemData.attackAffinity[currentUnit.itemData.itemId];
-                                                    if (affinity < bestAttackLevel)
+                                                    if (affinity < bestAffinity)
                                                     {
-                                                        targetEnemy = currentUnit;
-                                                        bestAttackLevel = affinity;
+                                                        affinityTarget = currentUnit;
+                                                        bestAffinity = affinity;
                                                     }
                                                 }
                                                 else
@@ -433,16 +433,16 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
                                                     // by all attackers, so marking it here steers other
                                                     // attackers toward different opponents during the
                                                     // next second.
-                                                    float hitDiff = Time.time - currentUnit.lastAimedTime;
-                                                    if (hitDiff > 1f && enemyUnattackedByMe == null)
+                                                    float timeSinceAimed = Time.time - currentUnit.lastAimedTime;
+                                                    if (timeSinceAimed > 1f && unaimedTarget == null)
                                                     {
-                                                        enemyUnattackedByMe = currentUnit;
+                                                        unaimedTarget = currentUnit;
                                                         currentUnit.lastAimedTime = Time.time;
                                                     }
-                                                    if (hitDiff > longerHitDiff)
+                                                    if (timeSinceAimed > longestTimeSinceAimed)
                                                     {
-                                                        closestEnemyWhoAttacks = currentUnit;
-                                                        longerHitDiff = hitDiff;
+                                                        leastRecentlyAimedTarget = currentUnit;
+                                                        longestTimeSinceAimed = timeSinceAimed;
                                                     }
                                                 }
                                             }
@@ -456,24 +456,24 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
 
                 // Attack is called with exactly one target, chosen by the priority above, and only
                 // if the trench rule allows it.
-                if (targetEnemy != null || enemyUnattackedByMe != null || closestEnemyWhoAttacks != null)
+                if (affinityTarget != null || unaimedTarget != null || leastRecentlyAimedTarget != null)
                 {
                     if (((_parent.itemData.inTrenchAttack && _parent.isInTrench) || !_parent.itemData.inTrenchAttack))
                     {
-                        if (targetEnemy != null)
+                        if (affinityTarget != null)
                         {
-                            attackableOpponents.Add(targetEnemy);
+                            attackableOpponents.Add(affinityTarget);
                         }
                         else
                         {
-                            if (enemyUnattackedByMe != null)
+                            if (unaimedTarget != null)
                             {
-                                attackableOpponents.Add(enemyUnattackedByMe);
+                                attackableOpponents.Add(unaimedTarget);
                             }
                             else
                             {
-                                if(closestEnemyWhoAttacks != null)
-                                    attackableOpponents.Add(closestEnemyWhoAttacks);
+                                if(leastRecentlyAimedTarget != null)
+                                    attackableOpponents.Add(leastRecentlyAimedTarget);
                             }
                         }
                         Attack(attackableOpponents, false);
@@ -531,11 +531,11 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
             if (_parent.itemData.attackTrenchOnly)
             {
                 Vector3 trenchTarget = SceneController.instance.stage.WaypointsHelper.Trenches[0].position;
-                foreach (SceneItemBaseCtrl info in attackableUnits)
+                foreach (SceneItemBaseCtrl unit in attackableUnits)
                 {
-                    if (info.isInTrench)
+                    if (unit.isInTrench)
                     {
-                        trenchTarget = info.transform.position;
+                        trenchTarget = unit.transform.position;
 
                         break;
                     }
@@ -558,9 +558,9 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
                     // Damage falls off linearly with horizontal distance and is scaled by the
                     // attacker's current hitPoints. With splash radius 2, distance 0.5 and 40 hit
                     // points: (1 - 0.25) × 40 = 30.
-                    float total = (1f - (diff / _parent.itemData.splashAttackRadius));
-                    total = Mathf.Clamp(total, 0f, 1f) * _parent.hitPoints;
-                    attackableUnit.OnReceiveHit(total);
+                    float damage = (1f - (diff / _parent.itemData.splashAttackRadius));
+                    damage = Mathf.Clamp(damage, 0f, 1f) * _parent.hitPoints;
+                    attackableUnit.OnReceiveHit(damage);
                 }
                 else
                 {
@@ -599,12 +599,12 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
             {
                 // Other attackers play effects at 0 degrees for user units and 180 for enemies, to
                 // match the side they face.
-                float rand = 0;
+                float angle = 0;
                 if (_parent.isEnemy)
                 {
-                    rand = 180;
+                    angle = 180;
                 }
-                _parent.PlayAttackEffects(rand);
+                _parent.PlayAttackEffects(angle);
             }
         }
         // Each shot restarts the reload, but the attack window starts only if it is not already
@@ -739,9 +739,9 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
             if (opponent.initialShieldEnded)
             {
                 float diff = Mathf.Abs(point.x - opponent.currentPositionX);
-                float percent = (1f - (diff / radius));
-                percent = Mathf.Clamp(percent, 0f, 1f) * _parent.hitPoints;
-                opponent.OnReceiveHit(percent);
+                float damage = (1f - (diff / radius));
+                damage = Mathf.Clamp(damage, 0f, 1f) * _parent.hitPoints;
+                opponent.OnReceiveHit(damage);
             }
         }
     }
@@ -871,8 +871,8 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
             transform.position = point;
             _parent.PlayAttackEffects();
             _lastHitTime = Time.time;
-            float radiusTemp = Mathf.Clamp(_radius, 0, _parent.itemData.splashAttackRadius);
-            DoSplashAttackOnPoint(point, radiusTemp, true);
+            float clampedRadius = Mathf.Clamp(_radius, 0, _parent.itemData.splashAttackRadius);
+            DoSplashAttackOnPoint(point, clampedRadius, true);
             // Each shell counts as one cycle, so attackCycles limits how many times
             // UpdateAttackForUserArtillery may start a new barrage.
             _attackCycle += 1;
@@ -920,11 +920,11 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
                 // While waiting to start, the sweep is recomputed every frame, so the start point
                 // follows the parent until the coroutine begins. With attackCycles 8 the step is
                 // 0.5; a user aircraft at x=10 starts at x=8 and moves +0.5 per shot.
-                _aircraftAttackStepDistance = _aircraftAttackrange / _parent.itemData.attackCycles;
+                _aircraftAttackStepDistance = _aircraftAttackRange / _parent.itemData.attackCycles;
                 _aircraftAttackCurrentPos = _parent.transform.position;
                 // User aircraft start half the sweep behind them in -x and move toward +x; enemies
                 // start ahead in +x and move toward -x.
-                _aircraftAttackCurrentPos.x += (_parent.isEnemy ? 1 : -1) * _aircraftAttackrange / 2;
+                _aircraftAttackCurrentPos.x += (_parent.isEnemy ? 1 : -1) * _aircraftAttackRange / 2;
                 _aircraftAttackInitialPosY = _aircraftAttackCurrentPos.y;
 
                 if (_doAttackForAircraftCoroutine == null)
@@ -953,10 +953,10 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
             Vector3 forward = transform.forward;
             // The trail is rotated by the counterclockwise angle from +x toward the impact point,
             // the same way the cannon angle is measured in Attack.
-            float bulletrotation = Vector3.SignedAngle(aimTarget, Vector3.right, -Vector3.forward);
+            float bulletRotation = Vector3.SignedAngle(aimTarget, Vector3.right, -Vector3.forward);
 
 
-            SceneController.instance.ShowParticle("Trail01", _parent.RenderHelper.prefabInstance.GunPoint.transform.position, bulletrotation, 1);
+            SceneController.instance.ShowParticle("Trail01", _parent.RenderHelper.prefabInstance.GunPoint.transform.position, bulletRotation, 1);
             if (_parent.itemData.attackSound != null)
             {
                 SoundController.instance.PlaySoundEffect(_parent.itemData.attackSound, false, _parent.itemData.attackSoundVolume);

@@ -477,7 +477,7 @@ public class SceneItemBaseCtrl : MonoBehaviour
         OnReceiveHit(damage);
     }
 
-    public void OnReceiveHit(float hitpoints)
+    public void OnReceiveHit(float damage)
     {
         if(isDestroyed)
         {
@@ -499,11 +499,11 @@ public class SceneItemBaseCtrl : MonoBehaviour
 
         if(isEnemy && SceneController.instance.isAttack2XBoosterPackActive)
         {
-            hitpoints *= 2.0f;
+            damage *= 2.0f;
         }
 
         // Damage is truncated to an int, so 2.9 costs 2 health.
-        healthPoints -= (int)hitpoints;
+        healthPoints -= (int)damage;
 
         if(healthPoints <= 0)
         {
@@ -513,7 +513,7 @@ public class SceneItemBaseCtrl : MonoBehaviour
         }
         else
         {
-            UIHelper.ShowRaisingText(((int)hitpoints).ToString(), Color.red, null, 2.0f, false);
+            UIHelper.ShowRaisingText(((int)damage).ToString(), Color.red, null, 2.0f, false);
             UIHelper.RefreshHealthBar();
 
             if(isBoss)

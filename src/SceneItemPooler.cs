@@ -21,13 +21,13 @@ public class SceneItemPooler
         pooledItems = new SceneItemBaseCtrl[amountToPool];
         for (int n = 0; n < amountToPool; n++)
         {
-            SceneItemBaseCtrl go = Utils.CreateInstance(
+            SceneItemBaseCtrl item = Utils.CreateInstance(
                 itemToPool.gameObject, 
                 SceneController.instance.SceneItemContainer.gameObject, 
                 false
             ).GetComponent<SceneItemBaseCtrl>();
-            go.name = itemToPool.name;
-            pooledItems[n] = go;
+            item.name = itemToPool.name;
+            pooledItems[n] = item;
         }
     }
 
@@ -69,26 +69,26 @@ public class SceneItemPooler
     public void RescalePool()
     {
         int newCount = pooledCount + amountToPool;
-        SceneItemBaseCtrl[] arr = new SceneItemBaseCtrl[newCount];
+        SceneItemBaseCtrl[] newPooledItems = new SceneItemBaseCtrl[newCount];
         for (int n = 0; n < newCount; n++)
         {
             if (n < pooledCount)
             {
-                arr[n] = pooledItems[n];
+                newPooledItems[n] = pooledItems[n];
             }
             else
             {
-                SceneItemBaseCtrl go = Utils.CreateInstance(
+                SceneItemBaseCtrl item = Utils.CreateInstance(
                     itemToPool.gameObject,
                     SceneController.instance.SceneItemContainer.gameObject, 
                     false
                 ).GetComponent<SceneItemBaseCtrl>();
-                go.name = itemToPool.name;
-                arr[n] = go;
+                item.name = itemToPool.name;
+                newPooledItems[n] = item;
             }
         }
         
         pooledCount = newCount;
-        pooledItems = arr;
+        pooledItems = newPooledItems;
     }
 }

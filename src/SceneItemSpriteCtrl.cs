@@ -225,23 +225,23 @@ public class SceneItemSpriteCtrl : MonoBehaviour {
 			Gun.SetActive (state != Data.State.DESTROYED && state != Data.State.WALK);
 		}
 
-		string state1 = "";
+		string animationName = "";
 		switch (state) {
 		case Data.State.ENTRY:
-			state1 = "Entry";
-			Play(state1, 0);
+			animationName = "Entry";
+			Play(animationName, 0);
 			break;
 		case Data.State.ATTACK:
-			state1 = "Attack";
-			Play (state1, 1);
+			animationName = "Attack";
+			Play (animationName, 1);
 			break;
 		case Data.State.WALK:
-			state1 = "Run";
-			Play (state1, 0);
+			animationName = "Run";
+			Play (animationName, 0);
 			break;
 		case Data.State.IDLE:
-			state1 = "Idle";
-			Play (state1, 0);
+			animationName = "Idle";
+			Play (animationName, 0);
 			break;
 		case Data.State.DESTROYED:
 			if (Mask != null) {
@@ -249,8 +249,8 @@ public class SceneItemSpriteCtrl : MonoBehaviour {
 			}
 			// Boss missions always use "FallBack"; other missions pick one of the two falls at
 			// random. Play swaps in the other fall when a sprite group lacks the chosen one.
-			state1 = SceneController.instance.currentMissionType == Data.MissionType.BOSSES ? "FallBack" : _fallAnimations[UnityEngine.Random.Range(0, _fallAnimations.Length)];
-			Play (state1, 1);
+			animationName = SceneController.instance.currentMissionType == Data.MissionType.BOSSES ? "FallBack" : _fallAnimations[UnityEngine.Random.Range(0, _fallAnimations.Length)];
+			Play (animationName, 1);
 			break;
 		}
 
@@ -261,7 +261,7 @@ public class SceneItemSpriteCtrl : MonoBehaviour {
 		// The Animator receives the same name as a trigger. A state with no case here sends an
 		// empty trigger name.
 		if (Animator != null)
-			Animator.SetTrigger (state1);
+			Animator.SetTrigger (animationName);
 	}
 
 
@@ -325,9 +325,9 @@ public class SceneItemSpriteCtrl : MonoBehaviour {
 		meshFilter.transform.localScale = new Vector3 (_currentSpriteSet.width, _currentSpriteSet.height, 100f) / 100;
 
 		// Position Plane
-		Vector3 offSet1 = new Vector3 (_currentSpriteSet.posX, _currentSpriteSet.posY, 0f) 
+		Vector3 offset = new Vector3 (_currentSpriteSet.posX, _currentSpriteSet.posY, 0f) 
 			+ (new Vector3 (_currentSpriteSet.width, _currentSpriteSet.height, 0f)) / 2;
-		meshFilter.transform.localPosition = (new Vector3(-_currentSpriteSet.originalWidth, -_currentSpriteSet.originalHeight, 0) / 2 + offSet1 )/ 100;
+		meshFilter.transform.localPosition = (new Vector3(-_currentSpriteSet.originalWidth, -_currentSpriteSet.originalHeight, 0) / 2 + offset )/ 100;
 	}
 
 	private void LateUpdate(){
@@ -471,11 +471,11 @@ public class SceneItemSpriteCtrl : MonoBehaviour {
 	/// </summary>
 	public IEnumerator _FadeOut(float time){
 		float frames = 20;
-		float factor = time / frames;
+		float stepTime = time / frames;
 		Color color = new Color (1, 1, 1, 1);
 		float alpha = 1;
 		while (alpha > 0) {
-			yield return new WaitForSeconds (factor);
+			yield return new WaitForSeconds (stepTime);
 			alpha -= 1f / frames; 
 			color.a = alpha;
 			SetColor (color);

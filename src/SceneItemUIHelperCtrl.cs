@@ -49,11 +49,11 @@ public class SceneItemUIHelperCtrl : MonoBehaviour {
         raisingText.transform.localPosition = new Vector3(0, 0.25f, 0);
         raisingText.transform.localScale = Vector3.one;
 
-        RaisingTextPrefabCtrl script = raisingText.GetComponent<RaisingTextPrefabCtrl>();
-        script.SetData(text, color, iconName, time);
+        RaisingTextPrefabCtrl raisingTextCtrl = raisingText.GetComponent<RaisingTextPrefabCtrl>();
+        raisingTextCtrl.SetData(text, color, iconName, time);
         if (isBig)
         {
-            script.SetAsBigger();
+            raisingTextCtrl.SetAsBigger();
         }
     }
 

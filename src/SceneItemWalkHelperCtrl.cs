@@ -135,8 +135,8 @@ public class SceneItemWalkHelperCtrl : MonoBehaviour {
         // The step fraction is speed × deltaTime divided by the remaining distance, so movement is
         // constant speed. For example, 2 units away at speed 1 and dt 0.02, t = 0.01 moves 0.02.
         // When t reaches 1, Lerp lands exactly on the target.
-        float time = Time.deltaTime * _speed / (_targetPosition - transform.position).magnitude;
-        _parent.SetPosition(Vector3.Lerp(transform.position, _targetPosition, time));
+        float stepFraction = Time.deltaTime * _speed / (_targetPosition - transform.position).magnitude;
+        _parent.SetPosition(Vector3.Lerp(transform.position, _targetPosition, stepFraction));
         
         // Vector3 == compares approximately, so the arrival snapped to by Lerp passes this test.
         if (transform.position == _targetPosition)
@@ -145,30 +145,30 @@ public class SceneItemWalkHelperCtrl : MonoBehaviour {
 
             // The starting value comes from the stage's trench check for this side. The rules
             // below can only turn it to true.
-            bool blockThePath = !_parent.isEnemy ? SceneController.instance.stage.IsTrenchOpen(reachedTrenchIndex) : SceneController.instance.stage.IsTrenchOpenEnemy(reachedTrenchIndex);
-			// Units without runAndHit are also blocked by trench position. Player units are
-			// blocked at trenches below occuppiedTrench. Enemies in NPC multiplayer are blocked at
+            bool passesTrench = !_parent.isEnemy ? SceneController.instance.stage.IsTrenchOpen(reachedTrenchIndex) : SceneController.instance.stage.IsTrenchOpenEnemy(reachedTrenchIndex);
+			// Units without runAndHit also pass trenches by position. Player units
+			// pass trenches below occuppiedTrench. Enemies in NPC multiplayer pass
 			// trenches beyond occuppiedTrenchEnemy.
-			if (!blockThePath && !_parent.itemData.runAndHit) {
+			if (!passesTrench && !_parent.itemData.runAndHit) {
 				if (!_parent.isEnemy) {
 					if (reachedTrenchIndex < SceneController.instance.stage.occuppiedTrench)
-						blockThePath = true;
+						passesTrench = true;
 				} else if (_parent.isEnemy && SceneController.instance.isOnMultiplayerMode && MultiplayerController.instance.mode == Data.MultiplayerMode.NPC && reachedTrenchIndex > SceneController.instance.stage.occuppiedTrenchEnemy) {
-                    blockThePath = true;
+                    passesTrench = true;
                 }
             }
 
 			// In boss missions, player units can stop only at trench indices divisible by 3, and
-			// enemies only where index % 3 is 2. For example, trench 5 blocks a player unit but
-			// not an enemy.
-			if (!blockThePath && SceneController.instance.currentMissionType == Data.MissionType.BOSSES) {
+			// enemies only where index % 3 is 2. For example, a player unit passes trench 5 but
+			// an enemy stops there.
+			if (!passesTrench && SceneController.instance.currentMissionType == Data.MissionType.BOSSES) {
 				if (!_parent.isEnemy)
-					blockThePath = reachedTrenchIndex % 3 != 0;
+					passesTrench = reachedTrenchIndex % 3 != 0;
 				else
-					blockThePath = reachedTrenchIndex % 3 - 2 != 0;
+					passesTrench = reachedTrenchIndex % 3 - 2 != 0;
 			}
 
-            if (reachedTrenchIndex != -1 && !blockThePath && !_parent.itemData.avoidTrench)
+            if (reachedTrenchIndex != -1 && !passesTrench && !_parent.itemData.avoidTrench)
             {
                 // Reached trench.
                 if (OnReachedTrench != null)

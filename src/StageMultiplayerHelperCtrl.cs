@@ -154,12 +154,12 @@ public class StageMultiplayerHelperCtrl
     /// </summary>
     public void EmitRoomActionForOpenTrenchStage(int trenchIndex, List<SceneItemBaseCtrl> units) 
     {
-        JSONObject arrUnitIns = new JSONObject (JSONObject.Type.ARRAY);
+        JSONObject instanceIds = new JSONObject (JSONObject.Type.ARRAY);
         foreach (SceneItemBaseCtrl unit in units) {
-            arrUnitIns.Add (unit.instanceId);
+            instanceIds.Add (unit.instanceId);
         }
         JSONObject emitData = new JSONObject ();
-        emitData.AddField ("units", arrUnitIns);
+        emitData.AddField ("units", instanceIds);
         emitData.AddField ("trenchIndex", trenchIndex);
         EmitRoomAction ("openTrenchStage", emitData);
     }

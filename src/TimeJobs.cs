@@ -36,11 +36,11 @@ public class TimeJobs
 
 			if(Time.realtimeSinceStartup >= job.startTime)
 			{
-				float endTime = Time.realtimeSinceStartup - job.startTime;
+				float elapsedTime = Time.realtimeSinceStartup - job.startTime;
 
 				// Example: a job with start time 10 and time 3 counts as finished once real time
 				// since startup reaches 13.
-				if(endTime >= job.time)
+				if(elapsedTime >= job.time)
 				{
 					finishedJob = job;
 				}

@@ -4,7 +4,7 @@
  * It fills Points, Trenches, StartPoint and EndPoint, then moves the right camera clamp past the
  * last one. The index and position lookups assume that left-to-right order and match trenches to
  * points either by the same Transform or by equal x. Gap sizes depend on the current mission
- * number and type, and on the consecutive flag, which flips each time a gap is computed.
+ * number and type, and on the isWideGapNext flag, which flips each time a gap is computed.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -21,7 +21,7 @@ public class WaypointsHelperCtrl : MonoBehaviour
     /// Set from mission parity in CreateWaypointsAndTrenches and flipped by each
     /// GetInBetweenTrenchDistance call, so successive gaps alternate between the two base widths.
     /// </summary>
-    bool consecutive;
+    bool isWideGapNext;
 
     // Use this for initialization
     void Start()
@@ -58,10 +58,10 @@ public class WaypointsHelperCtrl : MonoBehaviour
     /// <summary>
     /// Returns 0, the start point, when the trench Transform is not found in Points.
     /// </summary>
-    public int TrenchToPointIndex(int trenchindex)
+    public int TrenchToPointIndex(int trenchIndex)
     {
         int result = 0;
-        Transform trench = Trenches[trenchindex];
+        Transform trench = Trenches[trenchIndex];
 
         for (int i = 0; i < Points.Length; ++i)
         {
@@ -143,14 +143,14 @@ public class WaypointsHelperCtrl : MonoBehaviour
     {
         int trenchCount = GetTrenchCount();
 
-        var cameraPos = GetComponentInParent<StageItemBaseCtrl>().CameraClampLeft.transform.position;
+        var pointPos = GetComponentInParent<StageItemBaseCtrl>().CameraClampLeft.transform.position;
 
-        var pts = new List<Transform>();
-        var trn = new List<Transform>();
+        var points = new List<Transform>();
+        var trenches = new List<Transform>();
 
-        // Odd missions start with consecutive true, so the first gap gets the wider base width
+        // Odd missions start with isWideGapNext true, so the first gap gets the wider base width
         // when there are more than three trenches.
-        consecutive = (SceneController.instance.currentMission % 2) == 1;
+        isWideGapNext = (SceneController.instance.currentMission % 2) == 1;
         var distanceIndex = 0;
 
         for (int i = 0; i < (3 * trenchCount + 2); i++)
@@ -160,21 +160,21 @@ public class WaypointsHelperCtrl : MonoBehaviour
 
             if (i == 0) // first one is start position
             {
-                cameraPos.x += 0.2f;
+                pointPos.x += 0.2f;
             }
             else if (i == 1 || i == 3 * trenchCount + 1) // position in front of enemy camera
             {
                 // The first step after the start and the last step to the end are fixed at 4
                 // units; only the i%3==1 steps in between use the computed gap.
-                cameraPos.x += 4;
+                pointPos.x += 4;
             }
             else if (i % 3 == 1)
             {
-                cameraPos.x += GetInBetweenTrenchDistance(distanceIndex);
+                pointPos.x += GetInBetweenTrenchDistance(distanceIndex);
             }
             else // position closer to trench
             {
-                cameraPos.x += 0.2f;
+                pointPos.x += 0.2f;
             }
 
 
@@ -182,18 +182,18 @@ public class WaypointsHelperCtrl : MonoBehaviour
             {
                 // Trench points sit 0.3 lower, and y is restored right after so the following
                 // points keep the base height.
-                cameraPos.y -= 0.3f;
+                pointPos.y -= 0.3f;
             }
 
-            var go = CreateWP(cameraPos);
+            var go = CreateWP(pointPos);
 
             if (isTrench)
             {
-                cameraPos.y += 0.3f;
-                trn.Add(go.transform);
+                pointPos.y += 0.3f;
+                trenches.Add(go.transform);
             }
 
-            pts.Add(go.transform);
+            points.Add(go.transform);
 
             if (i == 0) // first waypoint
             {
@@ -214,12 +214,12 @@ public class WaypointsHelperCtrl : MonoBehaviour
 
         }
 
-        Points = pts.ToArray();
-        Trenches = trn.ToArray();
+        Points = points.ToArray();
+        Trenches = trenches.ToArray();
 
         // The right camera clamp goes 0.2 beyond the end waypoint.
-        cameraPos.x += 0.2f;
-        GetComponentInParent<StageItemBaseCtrl>().CameraClampRight.transform.position = cameraPos;
+        pointPos.x += 0.2f;
+        GetComponentInParent<StageItemBaseCtrl>().CameraClampRight.transform.position = pointPos;
 
     }
 
@@ -228,20 +228,20 @@ public class WaypointsHelperCtrl : MonoBehaviour
 
         int trenchCount = GetTrenchCount();
 
-        int currentMission = 0;
-        float TRENCH_GAP = 4.5f;
+        int level = 0;
+        float trenchGap = 4.5f;
 
         // With more than three trenches, the base gap alternates between 4.5 and 8 as the
-        // consecutive flag flips.
-        if (consecutive && trenchCount > 3)
+        // isWideGapNext flag flips.
+        if (isWideGapNext && trenchCount > 3)
         {
-            TRENCH_GAP = 8f;
+            trenchGap = 8f;
         }
 
         if (SceneController.instance.currentMissionType == Data.MissionType.CAMPAIGN)
         {
             var data = Items.instance.GetMissionItem(SceneController.instance.currentMission);
-            currentMission = SceneController.instance.currentMission;
+            level = SceneController.instance.currentMission;
 
             // Campaign overrides: on easy or hard missions with more than three trenches the gap
             // with index 1 narrows to 3.5. On hard missions the gap with the last index,
@@ -250,25 +250,25 @@ public class WaypointsHelperCtrl : MonoBehaviour
             {
                 if (trenchIndex == 1 && trenchCount > 3)
                 {
-                    TRENCH_GAP = 3.5f;
+                    trenchGap = 3.5f;
                 }
             }
 
             if (data.difficulty == Data.DIFFICULTY.HARD && trenchIndex == trenchCount - 1)
             {
-                TRENCH_GAP = 3.5f;
+                trenchGap = 3.5f;
             }
 
         }
         else if (SceneController.instance.currentMissionType == Data.MissionType.BOSSES)
         {
-            currentMission = LocalStore.instance.GetBossLevel(SceneController.instance.currentMission);
-            TRENCH_GAP = 3f + currentMission / 35f;
+            level = LocalStore.instance.GetBossLevel(SceneController.instance.currentMission);
+            trenchGap = 3f + level / 35f;
         }
 
-        consecutive = !consecutive;
+        isWideGapNext = !isWideGapNext;
 
-        return TRENCH_GAP;
+        return trenchGap;
     }
 
     GameObject CreateWP(Vector3 pos)
