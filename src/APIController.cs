@@ -67,7 +67,7 @@ public class APIController : MonoBehaviour {
     {
         if (!__Config.inHouseServerEnabled) return;
 
-        bool pingService = url == "/ping";
+        bool isPing = url == "/ping";
 
         url = __Config.apiPath + url;
 
@@ -149,7 +149,7 @@ public class APIController : MonoBehaviour {
         
         // Pings use short timeouts of 10 s to connect and 12 s overall so a lost connection shows
         // quickly; other requests only get the 60 s connect timeout.
-        if (pingService) {
+        if (isPing) {
             request.ConnectTimeout = TimeSpan.FromSeconds(10);
             request.Timeout = TimeSpan.FromSeconds(12);
         }

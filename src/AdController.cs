@@ -22,8 +22,8 @@ public class AdController : MonoBehaviour {
 		InitializeUnityAds ();
 
 		if (Application.platform == RuntimePlatform.Android) {
-			AndroidJavaClass up = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
-			AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject> ("currentActivity");
+			AndroidJavaClass unityPlayer = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
+			AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject> ("currentActivity");
 			AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject> ("getContentResolver");
 			AndroidJavaClass secure = new AndroidJavaClass ("android.provider.Settings$Secure");
 			_androidID = secure.CallStatic <string> ("getString", contentResolver, "android_id");

@@ -445,9 +445,9 @@ public class LocalStore
     public void ResetAllBossData()
     {
         MarketItemData market = Items.instance.GetMarketItem((int)MarketIDs.BOSS_LIST);
-        foreach (KeyValuePair<int, int> items in market.items)
+        foreach (KeyValuePair<int, int> boss in market.items)
         {
-            int itemId = items.Key;
+            int itemId = boss.Key;
             SetBossLevel(itemId, 1);
         }
     }
@@ -456,10 +456,10 @@ public class LocalStore
         JSONObject json = new JSONObject();
 
         MarketItemData market = Items.instance.GetMarketItem((int)MarketIDs.BOSS_LIST);
-        foreach (KeyValuePair<int, int> items in market.items)
+        foreach (KeyValuePair<int, int> boss in market.items)
         {
             //{"boss_level_1": 1}
-            int itemId = items.Key;
+            int itemId = boss.Key;
             int level = GetBossLevel(itemId);
             string levelKey = "boss_level_" + itemId.ToString();
             json.AddField(levelKey, level);
@@ -577,9 +577,9 @@ public class LocalStore
     {
         if (data == null)
         {
-            foreach (DailyRewardItemData dr in Items.instance.GetAllDailyRewards())
+            foreach (DailyRewardItemData reward in Items.instance.GetAllDailyRewards())
             {
-                SetRewardCollected(dr.itemId, DateTime.MinValue);
+                SetRewardCollected(reward.itemId, DateTime.MinValue);
             }
             return;
         }
@@ -606,8 +606,8 @@ public class LocalStore
     public void AddBoosterGift(int itemId, int count)
     {
         string key = "booster_" + itemId.ToString();
-        int c = GetBoosterGiftCount(itemId) + count;
-        SetData(key, c);
+        int giftCount = GetBoosterGiftCount(itemId) + count;
+        SetData(key, giftCount);
 
         if (!isLoadingUser)
             OnChangedUserData();
@@ -618,10 +618,10 @@ public class LocalStore
     public void UseBoosterGift(int itemId)
     {
         string key = "booster_" + itemId.ToString();
-        int c = GetBoosterGiftCount(itemId);
-        c--;
-        if (c < 0) c = 0;
-        SetData(key, c);
+        int giftCount = GetBoosterGiftCount(itemId);
+        giftCount--;
+        if (giftCount < 0) giftCount = 0;
+        SetData(key, giftCount);
 
         if (!isLoadingUser)
             OnChangedUserData();
@@ -655,9 +655,9 @@ public class LocalStore
     {
         if (data == null)
         {
-            foreach (BoosterPackItemData b in Items.instance.GetAllBoosterPackItems())
+            foreach (BoosterPackItemData boosterPack in Items.instance.GetAllBoosterPackItems())
             {
-                SetBoosterGift(b.itemId, 0);
+                SetBoosterGift(boosterPack.itemId, 0);
             }
             return;
         }

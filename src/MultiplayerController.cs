@@ -289,16 +289,16 @@ public class MultiplayerController : MonoBehaviour
         evtData.AddField("units", units);
 
         JSONObject killedUnits = new JSONObject(JSONObject.Type.ARRAY);
-        foreach (String s in SceneController.instance.killedUnits)
+        foreach (String instanceId in SceneController.instance.killedUnits)
         {
-            killedUnits.Add(s);
+            killedUnits.Add(instanceId);
         }
         evtData.AddField("killedUnits", killedUnits);
 
         JSONObject diedUnits = new JSONObject(JSONObject.Type.ARRAY);
-        foreach (String s in SceneController.instance.diedUnits)
+        foreach (String instanceId in SceneController.instance.diedUnits)
         {
-            diedUnits.Add(s);
+            diedUnits.Add(instanceId);
         }
         evtData.AddField("diedUnits", diedUnits);
 

@@ -58,7 +58,7 @@ public class PlayServicesController : MonoBehaviour
     public string loadedData;
     /// <summary>
     /// Set while a save or load request is outstanding and cleared by the plugin callbacks;
-    /// LoadDataFromCloudRoutin polls it.
+    /// LoadDataFromCloudRoutine polls it.
     /// </summary>
     public bool isProcessing;
     /// <summary>
@@ -282,14 +282,14 @@ public class PlayServicesController : MonoBehaviour
 
     public void LoadDataFromCloud(Action<string> callback)
     {
-        StartCoroutine(LoadDataFromCloudRoutin(callback));
+        StartCoroutine(LoadDataFromCloudRoutine(callback));
     }
 
     /// <summary>
     /// Waits frame by frame until OnFileOpenToLoad or OnGameLoad clears isProcessing, then passes
     /// loadedData to the callback.
     /// </summary>
-    private IEnumerator LoadDataFromCloudRoutin(Action<string> callback)
+    private IEnumerator LoadDataFromCloudRoutine(Action<string> callback)
     {
         // A pending save still uses isProcessing and loadedData, so it finishes first.
         while (isProcessing) yield return null;

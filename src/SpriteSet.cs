@@ -141,19 +141,19 @@ public class SpriteSet {
 		}
 
 		Rect rect = _CalculateContainingRect ();
-		int originalWidth = (int)rect.width;
-		int originalHeight = (int)rect.height;
+		int cropWidth = (int)rect.width;
+		int cropHeight = (int)rect.height;
 		// The width holds rows cells and the height holds columns cells, each padded by spacing on
 		// both sides: a 100×120 crop with 5 rows, 4 columns and spacing 5 gives 550×520.
-		packedTexture = new Texture2D ((int)(originalWidth * rows + (2 * rows) * spacing), (int)(originalHeight * columns + (2 * columns) * spacing));
+		packedTexture = new Texture2D ((int)(cropWidth * rows + (2 * rows) * spacing), (int)(cropHeight * columns + (2 * columns) * spacing));
 		// The locals above hold the crop size; these fields take the full size of the first frame
 		// instead, with posX and posY set to the crop origin.
 		this.originalWidth = this.textures [0].width;
 		this.originalHeight = this.textures [0].height;
 		this.posX = (int)rect.x;
 		this.posY = (int)rect.y;
-		this.width = originalWidth;
-		this.height = originalHeight;
+		this.width = cropWidth;
+		this.height = cropHeight;
 		_InitPositions ();
 		// Clears every pixel to transparent so padding and unused cells carry nothing from the new
 		// texture.
@@ -166,21 +166,21 @@ public class SpriteSet {
 		int posX = (int)(spacing);
 		// Filling starts at the top-left cell; continuing the example, the first cell sits at (5,
 		// 395), and each step moves 110 pixels right, wrapping 130 pixels down after five cells.
-		int posY = packedTexture.height - (originalHeight + spacing);
-		int startX = 0;
-		for (int row = 0; row < textures.Length; row++) {
-			if (startX == rows) {
-				startX = 0;
+		int posY = packedTexture.height - (cropHeight + spacing);
+		int cellsInLine = 0;
+		for (int frame = 0; frame < textures.Length; frame++) {
+			if (cellsInLine == rows) {
+				cellsInLine = 0;
 				posX = (int)(spacing);
-				posY -= (int)(originalHeight + (2 * spacing));
+				posY -= (int)(cropHeight + (2 * spacing));
 			}
 
-			Texture2D texture = textures [row];
+			Texture2D texture = textures [frame];
 			// A null frame takes no cell, so later frames shift into its place.
 			if (texture != null) {
-				packedTexture.SetPixels (posX, posY, originalWidth, originalHeight, texture.GetPixels ((int)rect.x, (int)rect.y, (int)rect.width, (int)rect.height));
-				posX += (int)(originalWidth + (2 * spacing));
-				startX++;
+				packedTexture.SetPixels (posX, posY, cropWidth, cropHeight, texture.GetPixels ((int)rect.x, (int)rect.y, (int)rect.width, (int)rect.height));
+				posX += (int)(cropWidth + (2 * spacing));
+				cellsInLine++;
 			}
 		}
 		packedTexture.Apply ();

@@ -185,10 +185,10 @@ public class Utils
 
 		// Boss levels count from 1 and unit levels from 0. Example: health from 100 to 200 with 5
 		// unit levels at level 2 gives 100 + 2 * (100 / 5) = 140.
-		int levelTemp = isBossItem ? level - 1 : level;
+		int levelIndex = isBossItem ? level - 1 : level;
 		int levelsCount = isBossItem ? Items.instance.GetBossLevels().Count : Items.instance.GetUnitLevels().Count;
 
-		return minValue + (levelTemp * ((maxValue - minValue) / levelsCount));
+		return minValue + (levelIndex * ((maxValue - minValue) / levelsCount));
 	}
 
 	/// <summary>
@@ -219,9 +219,9 @@ public class Utils
 
 	public static int GetEpochTime()
 	{
-		System.DateTime origenPC = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+		System.DateTime epochStart = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 		// Whole seconds since the Unix epoch in UTC, truncated and cast to int.
-		return (int)(System.DateTime.UtcNow - origenPC).TotalSeconds;
+		return (int)(System.DateTime.UtcNow - epochStart).TotalSeconds;
 	}
 
 	public static string GetDeviceUniqueID()
