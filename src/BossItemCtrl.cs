@@ -57,7 +57,7 @@ public class BossItemCtrl : UIBehaviour
     LevelProgressBar.SetText($"LEVEL {Mathf.Min(currentLevel, levelMax)}");
     // Progress is the current level over the number of levels; for example, level 3 of 10 gives
     // 0.3.
-    LevelProgressBar.SetProgress( (float) currentLevel / (float) levelMax);
+    LevelProgressBar.SetProgress((float)currentLevel / levelMax);
     Data.UnitLevelItemData rewardLevelData = Items.instance.GetBossLevelItem(currentLevel);
     // Null level data means every level is done, so the four panels switch on it. The fight and
     // rank panels are then refined by rank below.

@@ -41,7 +41,7 @@ public class CampaignItemCtrl : UIBehaviour
     // The orange highlight applies only to unlocked nodes, so locked ones keep the grey set by
     // SetActive. Selection also scales the panel by 1.5.
     if (mission <= LocalStore.instance.campaignWins + 1 || (mission == 1) && LocalStore.instance.campaignWins == 0) {
-      TopPanelImage.color = VerticalLineImage.color = isTrue ? new Color(255f/255f,0.61f,0f/255f,1) : Color.white;
+      TopPanelImage.color = VerticalLineImage.color = isTrue ? new Color(1f,0.61f,0f,1) : Color.white;
     }
     IndicatorArrow.SetActive(isTrue);
   }

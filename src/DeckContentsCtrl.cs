@@ -52,7 +52,7 @@ public class DeckContentsCtrl : MonoBehaviour {
             itemOptions.type = DeckContentItemCtrl.Type.UNIT_ITEM;
             // Interactability here depends on rank. A unit still below its unlock rank is drawn at
             // half opacity.
-            itemOptions.interactable = !deck.Contains(unitItemId) && !(LocalStore.instance.currentRank < sceneItemData.unlockRank);
+            itemOptions.interactable = !deck.Contains(unitItemId) && LocalStore.instance.currentRank >= sceneItemData.unlockRank;
             list.Add(itemOptions);
         }
 
@@ -107,7 +107,7 @@ public class DeckContentsCtrl : MonoBehaviour {
             for (int i = 0; i < Items.instance.troopsSlots - deck.Count; i++) {
 
                 DeckContentItemOptions itemOptions = new DeckContentItemOptions();
-                itemOptions.id = -1 * (i);
+                itemOptions.id = -i;
                 itemOptions.type = DeckContentItemCtrl.Type.EMPTY;
                 list.Add(itemOptions);
             }

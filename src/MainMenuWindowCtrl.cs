@@ -61,16 +61,15 @@ public class MainMenuWindowCtrl : ClosableWindowCtrl
     TroopsButton.ShowNotificationComponent(unitsCount > 0,unitsCount.ToString());
     TruckButton.ShowNotificationComponent(false,"");
     bool isAlreadyRated = LocalStore.instance.GetDataBool("rated_app",false);
-    // !(wins < 10) means at least 10 wins. The button also stays hidden once the stored flag
-    // "rated_app" is true.
-    RateButton.SetActive(!isAlreadyRated && !(LocalStore.instance.campaignWins < 10));
+    // The button stays hidden once the stored flag "rated_app" is true.
+    RateButton.SetActive(!isAlreadyRated && LocalStore.instance.campaignWins >= 10);
     bool isAlreadyShared = LocalStore.instance.GetDataBool("shared_app",false);
-    ShareButton.SetActive(!isAlreadyShared && !(LocalStore.instance.campaignWins < 15));
+    ShareButton.SetActive(!isAlreadyShared && LocalStore.instance.campaignWins >= 15);
     // The fuel ad offer appears only while fuel is 0 or 1.
     FuelRewardAdButton.gameObject.SetActive(LocalStore.instance.fuelCount < 2);
     // The sign-in button needs NOT_CONNECTED and at least 5 wins. The leaderboard needs CONNECTED,
     // so any other status hides both.
-    GPGLoginButton.SetActive(PlayServicesController.instance.connectionStatus == PlayServicesController.ConnectionStatus.NOT_CONNECTED && ! (LocalStore.instance.campaignWins < 5));
+    GPGLoginButton.SetActive(PlayServicesController.instance.connectionStatus == PlayServicesController.ConnectionStatus.NOT_CONNECTED && LocalStore.instance.campaignWins >= 5);
     LeaderboardButton.SetActive(PlayServicesController.instance.connectionStatus == PlayServicesController.ConnectionStatus.CONNECTED);
   }
 

@@ -202,7 +202,7 @@ public class MissionsWindowCtrl : ClosableWindowCtrl
     MissionItemData missionItem = Items.instance.GetMissionItem(selectedItem.mission);
     if (missionItem != null)
     {
-      MissionText.text = "MISSION " + (selectedItem.mission).ToString();
+      MissionText.text = "MISSION " + selectedItem.mission.ToString();
       Utils.ClearAllChildren(RewardsPanel.transform);
       // A mission that is already won shows its subRewards table, and any other mission shows its
       // full rewards. With campaignWins 4, mission 4 shows subRewards while mission 5 shows

@@ -29,10 +29,10 @@ public class PauseWindowCtrl : ClosableWindowCtrl
   public override void SetOptions(ClosableWindowOptions options)
   {
     base.SetOptions(options);
-    _SetOptions(options as ResultWindowOptions);
+    _SetOptions(options as PauseWindowOptions);
   }
 
-  private void _SetOptions(ResultWindowOptions options)
+  private void _SetOptions(PauseWindowOptions options)
   {
     // Pausing happens as soon as the window is filled in, and the resume, menu and retry paths
     // each undo it.

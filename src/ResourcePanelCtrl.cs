@@ -97,7 +97,7 @@ public class ResourcePanelCtrl : MonoBehaviour {
 			case (int)ResourceItemIDs.FUEL:
 				var fuelItem = Items.instance.GetResourceItem((int)ResourceItemIDs.FUEL);
 
-				progress = (float)LocalStore.instance.fuelCount / (float)fuelItem.max;
+				progress = (float)LocalStore.instance.fuelCount / fuelItem.max;
 
 				CountText.text = LocalStore.instance.fuelCount + "/" + fuelItem.max;
 
@@ -122,7 +122,7 @@ public class ResourcePanelCtrl : MonoBehaviour {
 			case (int)ResourceItemIDs.COURAGE_POINTS:
 				var couragePointsItem = Items.instance.GetResourceItem((int)ResourceItemIDs.COURAGE_POINTS);
 
-				progress = (float)SceneController.instance.currentCouragePoints / (float)couragePointsItem.max;
+				progress = (float)SceneController.instance.currentCouragePoints / couragePointsItem.max;
 
 				_SetCount(SceneController.instance.currentCouragePoints);
 				break;
@@ -135,12 +135,12 @@ public class ResourcePanelCtrl : MonoBehaviour {
 
 				// Progress within the current rank: with required XP of 100 and 250 and 160 XP,
 				// this gives 60 / 150 = 0.4, while the text reads 160/250.
-				progress = (float)(LocalStore.instance.xp - currentLevelItem.requiredXP) / (float)(nextLevelItem.requiredXP - currentLevelItem.requiredXP);
+				progress = (float)(LocalStore.instance.xp - currentLevelItem.requiredXP) / (nextLevelItem.requiredXP - currentLevelItem.requiredXP);
 				break;
 			case (int)ResourceItemIDs.RAGE_POINTS:
 				var ragePointsItem = Items.instance.GetResourceItem((int)ResourceItemIDs.RAGE_POINTS);
 
-				progress = (float)SceneController.instance.currentRagePoints / (float)ragePointsItem.max;
+				progress = (float)SceneController.instance.currentRagePoints / ragePointsItem.max;
 
 				_SetCount(SceneController.instance.currentRagePoints);
 				break;

@@ -47,10 +47,10 @@ public class ShareAppWindowCtrl : ClosableWindowCtrl {
     public override void SetOptions(ClosableWindowOptions options) {
         base.SetOptions(options);
 
-        _SetOptions(options as RateAppWindowOptions);
+        _SetOptions(options as ShareAppWindowOptions);
     }
 
-    void _SetOptions(RateAppWindowOptions options) {
+    void _SetOptions(ShareAppWindowOptions options) {
 
         ItemData itemData = Items.instance.GetItemByName("GAME_CONFIGS", "SHARE_APP_REWARD");
 

@@ -188,7 +188,7 @@ public class TutorialController : MonoBehaviour
 		// unit's cost, so the player can afford one soldier.
 		_soldier.WalkHelper.StartWalk();
 		// Integer halving truncates: 7 HP becomes 3.
-		_soldier.healthPoints = (int)((float)_soldier.healthPoints / 2f);
+		_soldier.healthPoints = (int)(_soldier.healthPoints / 2f);
 
 		GameOverlayWindowCtrl.instance.ShowAll(false);
 		GameOverlayWindowCtrl.instance.ShowTutorialScope(true);
@@ -284,7 +284,7 @@ public class TutorialController : MonoBehaviour
 				// Enemy's soldier drop to the battlefield
 				_soldier = SceneController.instance.DropEnemy((int)SceneItemIDs.SOLDIER);
 				_soldier.WalkHelper.StartWalk();
-				_soldier.healthPoints = (int)((float)_soldier.healthPoints / 2f);
+				_soldier.healthPoints = (int)(_soldier.healthPoints / 2f);
 			}
 
 			LocalStore.instance.MarkTutorialAsPlayed((int)TutorialIDs.TUTORIAL_INTRO);
@@ -313,7 +313,7 @@ public class TutorialController : MonoBehaviour
 			// Enemy's soldier drop to the battlefield
 			_soldier = SceneController.instance.DropEnemy((int)SceneItemIDs.SOLDIER);
 			_soldier.WalkHelper.StartWalk();
-			_soldier.healthPoints = (int)((float)_soldier.healthPoints / 2f);
+			_soldier.healthPoints = (int)(_soldier.healthPoints / 2f);
 		}
 
 		GameOverlayWindowCtrl.instance.ShowAll(false);

@@ -352,7 +352,7 @@ public class UIController : MonoBehaviour
     }
     public void ShowProfileWindow()
     {
-        WindowController.instance.ShowWindow(ProfileWindow, new FeedbackWindowOptions() { noQueue = true, singleton = "profile_window", title = "PROFILE", showBG = true, showBackButton = true, showHomeButton = true });
+        WindowController.instance.ShowWindow(ProfileWindow, new ClosableWindowOptions() { noQueue = true, singleton = "profile_window", title = "PROFILE", showBG = true, showBackButton = true, showHomeButton = true });
     }
 
     public void ShowMissionLoadingWindow(int mission)
@@ -409,7 +409,7 @@ public class UIController : MonoBehaviour
     }
     public void ShowFuelRewardAdWindow()
     {
-        WindowController.instance.ShowWindow(FuelRewardAdWindow, new RateAppWindowOptions() { noQueue = true, showBG = false, showBackButton = false, showHomeButton = false, showCashResourcePanel = true, showCoinResourcePanel = true, showFuelResourcePanel = true, isOverAnotherWindow = true });
+        WindowController.instance.ShowWindow(FuelRewardAdWindow, new FuelRewardAdWindowOptions() { noQueue = true, showBG = false, showBackButton = false, showHomeButton = false, showCashResourcePanel = true, showCoinResourcePanel = true, showFuelResourcePanel = true, isOverAnotherWindow = true });
     }
     public void ShowAdWindow(System.Action callback)
     {

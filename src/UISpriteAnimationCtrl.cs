@@ -53,13 +53,6 @@ public class UISpriteAnimationCtrl : MonoBehaviour {
 		// column 1 and row 1, which flips to 0, so uvRect is (0.25, 0, 0.25, 0.5).
 		y = tilesY - y - 1;
 
-		Vector2[] uv = new Vector2[4]{
-		    new Vector2(x * tileWidth, y * tileHeight), 
-		    new Vector2(x * tileWidth, y * tileHeight) + new Vector2(tileWidth, tileHeight),
-		    new Vector2(x * tileWidth, y * tileHeight) + new Vector2(tileWidth, 0f),
-		    new Vector2(x * tileWidth, y * tileHeight) + new Vector2(0f, tileHeight),
-		};
-
 		Rect rect = new Rect(x * tileWidth, y * tileHeight, tileWidth, tileHeight);
 		image.uvRect = rect;
 		
