@@ -6,7 +6,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using System_Action = System.Action;
 
 public class BoosterPackItemButtonCtrl: MonoBehaviour {
 	public GameObject Glow;

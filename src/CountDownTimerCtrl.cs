@@ -78,7 +78,7 @@ public class CountDownTimerCtrl : MonoBehaviour {
 		if (enableProgressBar && ProgressBar != null) {
 			// With the one-argument SetTime the total is 0, so this division gives NaN or negative
 			// infinity, and the check below leaves the bar unchanged.
-			float progress = (float)(_totalTime - remainingTime) / (float)_totalTime;
+			float progress = (float)(_totalTime - remainingTime) / _totalTime;
 
 			if (progress >= 0.0f) {
 				ProgressBar.SetProgress(progress);

@@ -5,7 +5,6 @@
  */
 using System;
 using UnityEngine;
-using System_Random = System.Random;
 using UnityEngine.UI;
 using TMPro;
 

@@ -323,8 +323,6 @@ public class GameOverlayWindowCtrl : ClosableWindowCtrl
         // A repeated request for a trench that is already shown is ignored.
         if (_trenchActionButtons.ContainsKey(trenchIndex)) return;
 
-        var trench = SceneController.instance.stage.WaypointsHelper.Trenches[trenchIndex];
-
         var button = Utils.CreateInstance(TrenchActionButton, TrenchActionButtonsContainer.gameObject, true).GetComponent<TrenchActionButtonCtrl>();
 
         _trenchActionButtons.Add(trenchIndex, button);

@@ -115,9 +115,7 @@ public class ItemButtonCtrl : MonoBehaviour
 
 	public void RefreshState()
 	{
-        var isAvailable = true;
-
-        isAvailable = SceneController.instance.IsCostAvailable(_itemData.cost.costType, _itemData.cost.cost);
+        var isAvailable = SceneController.instance.IsCostAvailable(_itemData.cost.costType, _itemData.cost.cost);
 
         // A button is available only if it is affordable, not preparing, and below its max count.
         isAvailable = isAvailable && !_progressStarted;
@@ -174,8 +172,7 @@ public class ItemButtonCtrl : MonoBehaviour
     {
         // Records the start time; Update then calls UpdateProgress each frame until the prepare
         // time elapses.
-        var total = _itemData.prepareTime;
-        _progressDuration = total;
+        _progressDuration = _itemData.prepareTime;
         _progressStartTime = Time.time;
         _progressStarted = true;
 

@@ -110,7 +110,7 @@ public class MC_NPCHelperCtrl
     IEnumerator _CreateQuickGame()
     {
         // Random.Range with ints excludes the upper bound, so the delay is 3 or 4 whole seconds.
-        yield return new WaitForSeconds((float)UnityEngine.Random.Range(3, 5));
+        yield return new WaitForSeconds(UnityEngine.Random.Range(3, 5));
         this._createQuickGameCoroutine = null;
         StartGame();
     }

@@ -584,7 +584,6 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
                     gunPoint = _parent.RenderHelper.prefabInstance.GunPoint.transform.position;
                 }
                 Vector3 aimTarget = attackableUnits[0].RenderHelper.RenderContainer.transform.position - gunPoint;
-                Vector3 forward = transform.forward;
                 // Gives the aim direction as a counterclockwise angle from +x in the screen plane;
                 // a target straight above the gun gives 90 degrees and one straight to the right
                 // gives 0.
@@ -863,7 +862,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
             _radius += Time.deltaTime * _parent.itemData.splashAttackRadiusSpeed;
         }
         // A shell lands only once every hitSpeed seconds.
-        if (Time.time - _lastHitTime >= ((float)_parent.itemData.hitSpeed))
+        if (Time.time - _lastHitTime >= _parent.itemData.hitSpeed)
         {
             // Impacts scatter randomly from 0 to half of attackRange toward +x for both sides;
             // with attackRange 6, shells land 0 to 3 units right of the given point.
@@ -940,7 +939,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
     {
         // Each shot jitters vertically by up to 0.1 around the Y recorded when the run was set up.
         point.y = _aircraftAttackInitialPosY + Random.Range(-0.1f, 0.1f);
-        if (Time.time - _lastHitTime >= ((float)_parent.itemData.hitSpeed))
+        if (Time.time - _lastHitTime >= _parent.itemData.hitSpeed)
         {
             for (int i = 0; i < _parent.itemData.attackFXs.Length; i++)
             {
@@ -950,7 +949,6 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
             // The gun point comes from prefabInstance, which must exist for the trail rotation and
             // origin.
             Vector3 aimTarget = point - _parent.RenderHelper.prefabInstance.GunPoint.transform.position;
-            Vector3 forward = transform.forward;
             // The trail is rotated by the counterclockwise angle from +x toward the impact point,
             // the same way the cannon angle is measured in Attack.
             float bulletRotation = Vector3.SignedAngle(aimTarget, Vector3.right, -Vector3.forward);

@@ -65,7 +65,7 @@ public class SceneItemPrefabCtrl : MonoBehaviour
 
         foreach(GameObject curExtraObject in ExtraObjects)
         {
-            curExtraObject.SetActive(!(state == Data.State.DESTROYED));
+            curExtraObject.SetActive(state != Data.State.DESTROYED);
         }
 
         if(Armature != null) // Mission item (building)
@@ -167,7 +167,7 @@ public class SceneItemPrefabCtrl : MonoBehaviour
     {
         Vector3 localPos = transform.localPosition;
         // A higher sorting order moves the visual toward the camera: 620 gives z -0.62.
-        localPos.z = (float)(-sortingOrder / 1000.0f);
+        localPos.z = -sortingOrder / 1000.0f;
         transform.localPosition = localPos;
     }
 

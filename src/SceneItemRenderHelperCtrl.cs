@@ -69,7 +69,7 @@ public class SceneItemRenderHelperCtrl : MonoBehaviour
             prefabInstance.transform.localScale = Vector3.one;
             prefabInstance.Init();
             // Sprite set 0 is used for user units and 1 for enemies.
-            prefabInstance.ChangeSprites((_parent.isEnemy == false) ? 0 : 1);
+            prefabInstance.ChangeSprites(_parent.isEnemy ? 1 : 0);
         }
 
         // Runs after the instance exists so the depth can be applied to it.
@@ -154,7 +154,7 @@ public class SceneItemRenderHelperCtrl : MonoBehaviour
     public void Flip(bool isTrue)
     {
         // Enemies mirror the whole item, helpers included, by flipping its x scale.
-        _parent.transform.localScale = new Vector3(isTrue == true ? -1.0f : 1.0f, 1.0f, 1.0f);
+        _parent.transform.localScale = new Vector3(isTrue ? -1.0f : 1.0f, 1.0f, 1.0f);
     }
 
     public void WearMask(bool isTrue)

@@ -76,7 +76,7 @@ public class SceneItemSpecialHelperCtrl : MonoBehaviour
         }
 
         // Update state
-        Data.State nextState = (bonusMoneyIsReady == true) ? Data.State.SPECIAL : Data.State.IDLE;
+        Data.State nextState = bonusMoneyIsReady ? Data.State.SPECIAL : Data.State.IDLE;
 
         // Set only on change, so the state is not re-applied every frame.
         if(nextState != _parent.RenderHelper.GetCurrentState())

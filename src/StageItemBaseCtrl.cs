@@ -789,7 +789,7 @@ public class StageItemBaseCtrl : MonoBehaviour
 		// Sorting orders are zeroed and layering is done by z instead. This needs a Platform, a
 		// TerrainSmallHills and, in each trench, a SandBags child holding another SandBags child.
 		Transform platform = this.transform.FindDeepChild ("Platform");
-		(platform.GetComponent<SpriteRenderer> ()).sortingOrder = 0;
+		platform.GetComponent<SpriteRenderer> ().sortingOrder = 0;
 
 		int i = 1;
 		bool trenchMissing = false;
@@ -800,22 +800,22 @@ public class StageItemBaseCtrl : MonoBehaviour
 			if (trench == null) {
 				trenchMissing = true;
 			} else {
-				(trench.GetComponent<SpriteRenderer> ()).sortingOrder = 0;
+				trench.GetComponent<SpriteRenderer> ().sortingOrder = 0;
 				Vector3 pos = trench.localPosition;
 				pos.z = -0.2f;
 				trench.localPosition = pos;
 				Transform sandbags = trench.Find ("SandBags");
-				(sandbags.GetComponent<SpriteRenderer> ()).sortingOrder = 0;
+				sandbags.GetComponent<SpriteRenderer> ().sortingOrder = 0;
 				pos = sandbags.localPosition;
 				pos.z = -0.1f;
 				sandbags.localPosition = pos;
-				(sandbags.Find ("SandBags").GetComponent<SpriteRenderer> ()).sortingOrder = 0;
+				sandbags.Find ("SandBags").GetComponent<SpriteRenderer> ().sortingOrder = 0;
 
 			}
 			i++;
 		}
 		Transform hills = this.transform.FindDeepChild ("TerrainSmallHills");
-		(hills.GetComponent<SpriteRenderer> ()).sortingOrder = 0;
+		hills.GetComponent<SpriteRenderer> ().sortingOrder = 0;
 		Vector3 hillsPos = hills.localPosition;
 		hillsPos.z = -0.1f;
 		hills.localPosition = hillsPos;
