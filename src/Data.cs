@@ -1031,7 +1031,7 @@ public class Data
 
             // The column count is derived rather than read. For example, 10 frames over 3 rows
             // gives ceil(3.33) = 4 columns.
-            numberOfColumns = Mathf.CeilToInt((float)framesCount / (float)numberOfRows);
+            numberOfColumns = Mathf.CeilToInt((float)framesCount / numberOfRows);
         }
     }
 

@@ -27,7 +27,7 @@ public class FPSCounter : MonoBehaviour {
             // rounds to 60.
             float timeSpan = Time.realtimeSinceStartup - lastTime;
             int frameCount = Time.frameCount - lastFrameCount;
-            framesPerSec = Mathf.RoundToInt((float)frameCount / timeSpan);
+            framesPerSec = Mathf.RoundToInt(frameCount / timeSpan);
             FPS.text = framesPerSec.ToString();
         }
     }

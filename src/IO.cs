@@ -102,7 +102,7 @@ public class IO {
 
     public static void RequestGetTexture(string url, Action<Texture2D> callback) {
         
-        var request = new HTTPRequest(new Uri(url), (req, resp) => {
+        new HTTPRequest(new Uri(url), (req, resp) => {
             
             // LoadImage replaces this size and format with those of the decoded image.
             Texture2D texture = new Texture2D(0, 0, TextureFormat.ETC2_RGBA8, false);

@@ -140,7 +140,7 @@ public class Items
             if (File.Exists(appConfigPath))
             {
                 string configContent = File.ReadAllText(appConfigPath);
-                _config = new JSONObject(configContent, -2, false, false);
+                _config = new JSONObject(configContent);
             }
         }
         else
@@ -153,7 +153,7 @@ public class Items
             // On a failed request _config stays null, which skips every populate pass below.
             if (string.IsNullOrEmpty(data.error))
             {
-                _config = new JSONObject(data.text, -2, false, false);
+                _config = new JSONObject(data.text);
             }
 
             data.Dispose();
@@ -921,9 +921,7 @@ public class Items
 
         foreach (KeyValuePair<int, int> unitsDataItem in unitsData.items)
         {
-            int key = unitsDataItem.Key;
-
-            items[position] = key;
+            items[position] = unitsDataItem.Key;
             position++;
         }
 

@@ -476,7 +476,6 @@ public class LocalStore
     {
         if (data == null)
             return;
-        MarketItemData market = Items.instance.GetMarketItem((int)MarketIDs.BOSS_LIST);
         foreach (string key in data.keys)
         {
             SetData(key, (int)data[key].i);

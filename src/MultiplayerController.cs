@@ -343,7 +343,6 @@ public class MultiplayerController : MonoBehaviour
         float posY = Utils.GetFloat(data, new List<string>() { "posY" }, -999f);
         bool isInTrench = data["isInTrench"].b;
         bool isWalking = data["isWalking"].b;
-        int state = Utils.GetInt(data, new List<string>() { "state" }, -1);
         if (instanceId != null)
         {
             SceneItemBaseCtrl targetUnit = SceneController.instance.GetSceneItemEnemyByInstanceId(instanceId);

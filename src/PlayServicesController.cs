@@ -192,7 +192,7 @@ public class PlayServicesController : MonoBehaviour
     public void SyncAllLeaderBoards()
     {
         if (connectionStatus != ConnectionStatus.CONNECTED) return;
-        PostToLeaderboard((LocalStore.instance.xp));
+        PostToLeaderboard(LocalStore.instance.xp);
     }
 
     /// <summary>
@@ -339,8 +339,7 @@ public class PlayServicesController : MonoBehaviour
             Debug.Log("No Data saved to the cloud");
             return;
         }
-        string stringData = BytesToString(cloudData);
-        loadedData = stringData;
+        loadedData = BytesToString(cloudData);
     }
 
     /// <summary>
@@ -409,7 +408,7 @@ public class PlayServicesController : MonoBehaviour
 
     private int GetXPFromData(string data)
     {        
-        return Utils.GetInt(new JSONObject(data, -2, false, false), new List<string>() { "xp" },-1);
+        return Utils.GetInt(new JSONObject(data), new List<string>() { "xp" },-1);
     }
 
     public void SyncLoad(string data, Action callback, bool restartNeeded)
@@ -417,7 +416,7 @@ public class PlayServicesController : MonoBehaviour
         Debug.Log("SyncLoad");
         if (OverlayMessageWindowCtrl.instance != null) OverlayMessageWindowCtrl.instance.Close();
         // The cloud JSON replaces the local user data before the state is marked as synced.
-        LocalStore.instance.SetUserData(new JSONObject(data, -2, false, false));
+        LocalStore.instance.SetUserData(new JSONObject(data));
         synced = true;
         // A restart happens only after an account switch; the callback still runs afterwards.
         if (restartNeeded) Main.instance.Restart(false);

@@ -145,7 +145,7 @@ public class SpriteSet {
 		int cropHeight = (int)rect.height;
 		// The width holds rows cells and the height holds columns cells, each padded by spacing on
 		// both sides: a 100×120 crop with 5 rows, 4 columns and spacing 5 gives 550×520.
-		packedTexture = new Texture2D ((int)(cropWidth * rows + (2 * rows) * spacing), (int)(cropHeight * columns + (2 * columns) * spacing));
+		packedTexture = new Texture2D (cropWidth * rows + (2 * rows) * spacing, cropHeight * columns + (2 * columns) * spacing);
 		// The locals above hold the crop size; these fields take the full size of the first frame
 		// instead, with posX and posY set to the crop origin.
 		this.originalWidth = this.textures [0].width;
@@ -163,7 +163,7 @@ public class SpriteSet {
 			}
 		}
 
-		int posX = (int)(spacing);
+		int posX = spacing;
 		// Filling starts at the top-left cell; continuing the example, the first cell sits at (5,
 		// 395), and each step moves 110 pixels right, wrapping 130 pixels down after five cells.
 		int posY = packedTexture.height - (cropHeight + spacing);
@@ -171,15 +171,15 @@ public class SpriteSet {
 		for (int frame = 0; frame < textures.Length; frame++) {
 			if (cellsInLine == rows) {
 				cellsInLine = 0;
-				posX = (int)(spacing);
-				posY -= (int)(cropHeight + (2 * spacing));
+				posX = spacing;
+				posY -= cropHeight + (2 * spacing);
 			}
 
 			Texture2D texture = textures [frame];
 			// A null frame takes no cell, so later frames shift into its place.
 			if (texture != null) {
 				packedTexture.SetPixels (posX, posY, cropWidth, cropHeight, texture.GetPixels ((int)rect.x, (int)rect.y, (int)rect.width, (int)rect.height));
-				posX += (int)(cropWidth + (2 * spacing));
+				posX += cropWidth + (2 * spacing);
 				cellsInLine++;
 			}
 		}

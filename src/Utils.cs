@@ -71,7 +71,7 @@ public class Utils
 
 		// Only a number whose integer part is 1 reads as true: 1.9 truncates to 1 and gives true,
 		// while 2 gives false.
-		return (int)data.n == 1 ? true : false;
+		return (int)data.n == 1;
 	}
 
 	public static int GetInt(JSONObject data, List<string> path, int def = 0)
@@ -250,6 +250,6 @@ public class Utils
 
 	public static bool IsNetworkConnected()
 	{
-		return !(Application.internetReachability == NetworkReachability.NotReachable);
+		return Application.internetReachability != NetworkReachability.NotReachable;
 	}
 }

@@ -31,9 +31,7 @@ public class JSONObject
         if (t == Type.OBJECT) keys = new List<string>();
     }
 
-    public JSONObject(string json) : this(json, -2, false, false) { }
-
-    public JSONObject(string json, int maxDepth, bool storeExcessLevels, bool strict)
+    public JSONObject(string json)
     {
         JToken token;
         try { token = JToken.Parse(json); }
