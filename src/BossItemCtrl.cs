@@ -12,7 +12,6 @@ using TMPro;
 
 public class BossItemCtrl : UIBehaviour
 {
-  //==CONSTS==
   //==PUBLIC FIELDS==
   public Image Thumb;
   public TextMeshProUGUI NameText;
@@ -25,8 +24,6 @@ public class BossItemCtrl : UIBehaviour
   public TextMeshProUGUI NeedPlayerRankInfoText;
   public ResourceItemCtrl FightButtonResourceItem;
   public int bossId;
-  //==PROTECTED FIELDS==
-  //==PRIVATE FIELDS==
   //==PUBLIC MEMBERS==
   //Events
   public override void SetData (UIBehaviourOptions data)	{

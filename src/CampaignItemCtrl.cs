@@ -12,7 +12,6 @@ using TMPro;
 
 public class CampaignItemCtrl : UIBehaviour
 {
-  //==CONSTS==
   //==PUBLIC FIELDS==
   public GameObject IndicatorArrow;
   public Image TopPanelImage;
@@ -21,8 +20,6 @@ public class CampaignItemCtrl : UIBehaviour
   public GameObject HorizontalLineLeft;
   public TextMeshProUGUI MissionText;
   public int mission;
-  //==PROTECTED FIELDS==
-  //==PRIVATE FIELDS==
   //==PUBLIC MEMBERS==
   //Events
   public override void SetData (UIBehaviourOptions data)	{

@@ -12,17 +12,13 @@ using TMPro;
 
 public class CampaignSetItemCtrl : UIBehaviour
 {
-  //==CONSTS==
   //==PUBLIC FIELDS==
   public CampaignItemCtrl CampaignItem;
   public DataListComponentCtrl DataList;
   public Image BG;
   public Sprite[] bgThumbnails;
 
-  //==PROTECTED FIELDS==
-  //==PRIVATE FIELDS==
   //==PUBLIC MEMBERS==
-  //Properties
   //Events
   public override void SetData (UIBehaviourOptions data)	{
     base.SetData (data);

@@ -8,12 +8,9 @@ using TMPro;
 
 public class LoginWindowCtrl : ClosableWindowCtrl
 {
-  //==CONSTS==
   //==PUBLIC FIELDS==
   public static LoginWindowCtrl instance;
   public TMP_InputField UserNameInputField;
-  //==PROTECTED FIELDS==
-  //==PRIVATE FIELDS==
   //==PUBLIC MEMBERS==
   public override void SetOptions (ClosableWindowOptions options) {
     instance = this;

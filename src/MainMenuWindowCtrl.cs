@@ -14,7 +14,6 @@ using TMPro;
 
 public class MainMenuWindowCtrl : ClosableWindowCtrl
 {
-  //==CONSTS==
   //==PUBLIC FIELDS==
   public static MainMenuWindowCtrl instance;
   public StateChangerCtrl SoundButtonStateChanger;
@@ -32,8 +31,6 @@ public class MainMenuWindowCtrl : ClosableWindowCtrl
   public TextMeshProUGUI RankText;
   public GameObject NewCampaignButton;
 
-  //==PROTECTED FIELDS==
-  //==PRIVATE FIELDS==
   //==PUBLIC MEMBERS==
   void Awake () {
     instance = this;

@@ -10,12 +10,6 @@ public class MessageLogItemCtrl : MonoBehaviour
     public TextMeshProUGUI Text;
     #endregion
 
-    #region PRIVATE_VARIABLES
-    #endregion
-
-    #region UNITY_CALLBACKS
-    #endregion
-
     #region PUBLIC_METHODS
 
     public void SetMessage(string message, Color color)

@@ -16,7 +16,6 @@ public class MissionLoadingWindowOptions : ClosableWindowOptions
 
 public class MissionLoadingWindowCtrl : ClosableWindowCtrl
 {
-  //==CONSTS==
   //==PUBLIC FIELDS==
   public static MissionLoadingWindowCtrl instance;
   public GameObject BossContainer;
@@ -25,7 +24,6 @@ public class MissionLoadingWindowCtrl : ClosableWindowCtrl
   public TextMeshProUGUI MissionText;
   public GameObject BorderPanel;
   public GameObject ArmatureUIPrefabPlaceHolder;
-  //==PROTECTED FIELDS==
   //==PRIVATE FIELDS==
   private MissionLoadingWindowOptions _options;
   //==PUBLIC MEMBERS==

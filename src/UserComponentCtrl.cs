@@ -9,14 +9,12 @@ using TMPro;
 
 public class UserComponentCtrl : MonoBehaviour
 {
-  //==CONSTS==
   //==PUBLIC FIELDS==
   public TextMeshProUGUI NameText;
   public Image ProfilepicComponentImage;
   public GameObject WinnerElements;
   public Animator Animator;
   public Animator NameTextAnimator;
-  //==PROTECTED FIELDS==
   //==PRIVATE FIELDS==
   private Data.UserData _user;
   //==PUBLIC MEMBERS==
