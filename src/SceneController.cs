@@ -193,7 +193,7 @@ public class SceneController : MonoBehaviour {
     #region sceneItem UI pooler
     public GameObjectPooler[] sceneItemUIPooler;
     #endregion
-    #region particel pooler
+    #region particle pooler
     public GameObjectPooler[] particlesPooler;
 	#endregion
 	#region projectiles pooler
@@ -810,7 +810,7 @@ public class SceneController : MonoBehaviour {
     }
     #endregion
 
-    #region New logics to change unit
+    #region user units
     /// <summary>
     /// Builds a new list of the live user units with the given id on each call.
     /// </summary>
@@ -1149,7 +1149,7 @@ public class SceneController : MonoBehaviour {
 			UIController.instance.ShowResultWindow(false);
 		}
 	}
-	#region particels pooler
+	#region particles pooler
 	public void ResetParticlesPooler(){
 		for (int i = 0; i < particlesPooler.Length; i++) {
 			particlesPooler [i].Init ();

@@ -113,7 +113,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
     }
 
     /// <summary>
-    /// Inicializa las propiedades de la unidad
+    /// Initialises the unit's attack state.
     /// </summary>
     public void Init()
     {
@@ -142,7 +142,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
     }
 
     /// <summary>
-    /// Se ejecuta cuando la unidad es descargada del mapa, ya sea porque murió o se salió de la pantalla
+    /// Clears the grenade and gas state left from an earlier use of the item.
     /// </summary>
     public void Unload()
     {
@@ -151,7 +151,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
     }
 
     /// <summary>
-    /// Se ejecuta en cada entrada del frame
+    /// Runs once per frame.
     /// </summary>
     public void Update()
     {
@@ -301,7 +301,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
     }
 
     /// <summary>
-    /// Controla el progreso al ataque de la unidad
+    /// Advances the unit's attack.
     /// </summary>
     public void UpdateAttackForUnit()
     {
@@ -312,7 +312,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
         {
 
             // Walkable units without runAndHit hold fire until they reach their guard position.
-            if (_parent.itemData.isWalkable && !_parent.itemData.runAndHit && !_parent.guardPositionReached) ///Si solo puede atacar cuando llega a a posicion guardar, no tiene que caminar y atacar a la vez
+            if (_parent.itemData.isWalkable && !_parent.itemData.runAndHit && !_parent.guardPositionReached)
             {
                 return;
             }
@@ -569,7 +569,7 @@ public class SceneItemAttackHelperCtrl : MonoBehaviour
                     attackableUnit.OnReceiveHit(_parent);
                 }
             }
-            //Parcheando cañon :c
+            // An attack building aims its gun at its single target.
             if(_parent.itemData.isAttackBuilding && attackableUnits.Count == 1)
             {
                 // If neither render instance exists, the aim is measured from this fixed point

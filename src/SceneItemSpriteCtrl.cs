@@ -119,7 +119,7 @@ public class SceneItemSpriteCtrl : MonoBehaviour {
 
 
 	/// <summary>
-	/// 创建渲染平面
+	/// Creates the render plane.
 	/// </summary>
 
 	private void _CreateRenderPlane(){

@@ -27,13 +27,6 @@ public class TrenchActionButtonCtrl : MonoBehaviour
     public bool isHolding;
     #endregion
 
-    #region PRIVATE_VARIABLES
-    #endregion
-
-    #region UNITY_CALLBACKS
-
-    #endregion
-
     #region PUBLIC_METHODS
 
     public void Init()
