@@ -529,14 +529,14 @@ public class Data
         public int itemId;
         public JSONObject data;
 
-        #region Player Level item data
+        #region Unit Level item data
 
         public int level;
         public CostData cost;
         public Dictionary<int, int> rewards;
         public int unlockRank;
 
-        #endregion Player Level item data
+        #endregion Unit Level item data
 
         public void SetData(JSONObject itemData)
         {

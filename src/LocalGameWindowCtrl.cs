@@ -12,7 +12,6 @@ using TMPro;
 
 public class LocalGameWindowCtrl : ClosableWindowCtrl
 {
-  //==CONSTS==
   //==PUBLIC FIELDS==
   public static LocalGameWindowCtrl instance;
   public GameObject JoinedUserComponent;
@@ -26,7 +25,6 @@ public class LocalGameWindowCtrl : ClosableWindowCtrl
   public ServerDiscovery ServerDiscovery;
   public UserComponentCtrl UserComponent;
   public UserComponentCtrl OpponentComponent;
-  //==PROTECTED FIELDS==
   //==PRIVATE FIELDS==
   private int _selectedConnectionIndex;//For list items from ServerDiscovery
   private string _selectedIPAddress;//Of the host that RefreshUI showed last
