@@ -52,7 +52,7 @@ public static class LanPlayer
             return true;
         }
         if (GameOverlayWindowCtrl.instance == null || scene.warEnded) return false;
-        ItemButtonCtrl soldier = GameOverlayWindowCtrl.instance.GetItemButton(56);
+        ItemButtonCtrl soldier = GameOverlayWindowCtrl.instance.GetItemButton((int)Data.SceneItemIDs.SOLDIER);
         if (soldier != null && scene.currentCouragePoints >= 5)
         {
             soldier.OnClickThis();

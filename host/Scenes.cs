@@ -58,7 +58,8 @@ public static class Scenes
 
     // The resource that a resource panel shows, as the scene sets it by the panel's name.
     static readonly Dictionary<string, int> PanelResources = new Dictionary<string, int> {
-        { "Coin", 148 }, { "Fuel", 257 }, { "Cash", 272 }, { "Courage", 151 }, { "RagePoints", 152 },
+        { "Coin", (int)Data.ResourceItemIDs.COIN }, { "Fuel", (int)Data.ResourceItemIDs.FUEL }, { "Cash", (int)Data.ResourceItemIDs.CASH },
+        { "Courage", (int)Data.ResourceItemIDs.COURAGE_POINTS }, { "RagePoints", (int)Data.ResourceItemIDs.RAGE_POINTS },
     };
 
     // Arrays that the scripts index by a fixed count.
@@ -120,7 +121,7 @@ public static class Scenes
         if (c is ScrollRect scroll && scroll.content == null) scroll.content = (RectTransform)Child("content", go.transform, typeof(HorizontalLayoutGroup)).transform;
         if (c is ResourcePanelCtrl panel) panel.resourceItemId = PanelResources.First(r => go.name.StartsWith(r.Key)).Value;
         // The booster buttons hold the packs 106, 107 and 108 in their order.
-        if (c is BoosterPackItemButtonCtrl booster) booster.id = 106 + int.Parse(go.name.Substring(go.name.Length - 1));
+        if (c is BoosterPackItemButtonCtrl booster) booster.id = (int)Data.BoosterPackItemIDs.PRODUCTION_2X + int.Parse(go.name.Substring(go.name.Length - 1));
         if (c is MissionsWindowCtrl) Add(Child("MissionTypeTabs", go.transform), typeof(MissionTypeTabComponentCtrl));
         return c;
     }

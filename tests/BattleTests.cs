@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Data;
 
 public class BattleTests
 {
@@ -11,7 +12,7 @@ public class BattleTests
         Game.Start(Game.NewSave(save));
         Game.OpenMissions().OnClickPlayButton();
         SceneController scene = SceneController.instance;
-        Game.Until(() => scene.stage.truck != null && GameOverlayWindowCtrl.instance != null && GameOverlayWindowCtrl.instance.GetItemButton(56) != null);
+        Game.Until(() => scene.stage.truck != null && GameOverlayWindowCtrl.instance != null && GameOverlayWindowCtrl.instance.GetItemButton((int)SceneItemIDs.SOLDIER) != null);
         return scene;
     }
 
@@ -21,7 +22,7 @@ public class BattleTests
     {
         Game.Until(() =>
         {
-            if (scene.currentCouragePoints >= 5) GameOverlayWindowCtrl.instance.GetItemButton(56).OnClickThis();
+            if (scene.currentCouragePoints >= 5) GameOverlayWindowCtrl.instance.GetItemButton((int)SceneItemIDs.SOLDIER).OnClickThis();
             for (int i = 0; i < scene.stage.WaypointsHelper.Trenches.Length; i++) GameOverlayWindowCtrl.instance.GetTrenchActionButton(i)?.OnClickThis();
             return scene.warEnded;
         }, maxFrames);
@@ -39,8 +40,8 @@ public class BattleTests
     {
         SceneController scene = PlayMission("{\"campaign_wins\":2,\"xp\":100,\"item_level_56\":2}");
         Assert.Equal("CAMPAIGN_03", scene.stage.missionData.name);
-        Game.Until(() => Enemies(74).Any(), 200);
-        Assert.Single(Enemies(75));
+        Game.Until(() => Enemies((int)SceneItemIDs.ARTILLERY_CONTROLLER).Any(), 200);
+        Assert.Single(Enemies((int)SceneItemIDs.BUNKER));
 
         Fight(scene, 40000);
         Assert.True(scene.warPassed);
@@ -66,9 +67,9 @@ public class BattleTests
     {
         SceneController scene = PlayEmptyField();
         scene.currentCouragePoints = 15;
-        GameOverlayWindowCtrl.instance.GetItemButton(56).OnClickThis();
+        GameOverlayWindowCtrl.instance.GetItemButton((int)SceneItemIDs.SOLDIER).OnClickThis();
         SceneItemBaseCtrl soldier = scene.lastDroppedUnit;
-        scene.DropEnemy(66, soldier.GetPosition() + new Vector3(2.5f, 0, 0));
+        scene.DropEnemy((int)SceneItemIDs.GAS, soldier.GetPosition() + new Vector3(2.5f, 0, 0));
 
         Game.Until(() => GameOverlayWindowCtrl.instance.buttonMask.gameObject.activeSelf, 100);
         if (masked) GameOverlayWindowCtrl.instance.buttonMask.OnClickThis();
@@ -93,10 +94,10 @@ public class BattleTests
             CameraController.instance.OnStopDragAndDrop(drag);
             return scene.lastDroppedUnit;
         }
-        SceneItemBaseCtrl mine = Drag(251, 5), generator = Drag(211, 1);
-        Assert.Equal((251, 5f, 211, 1f), (mine.itemData.itemId, mine.GetPosition().x, generator.itemData.itemId, generator.GetPosition().x));
+        SceneItemBaseCtrl mine = Drag((int)SceneItemIDs.MINE, 5), generator = Drag((int)SceneItemIDs.GENERATOR, 1);
+        Assert.Equal(((int)SceneItemIDs.MINE, 5f, (int)SceneItemIDs.GENERATOR, 1f), (mine.itemData.itemId, mine.GetPosition().x, generator.itemData.itemId, generator.GetPosition().x));
 
-        SceneItemBaseCtrl enemy = scene.DropEnemy(56);
+        SceneItemBaseCtrl enemy = scene.DropEnemy((int)SceneItemIDs.SOLDIER);
         Game.Until(() => !mine.gameObject.activeSelf, 1000);
         Assert.InRange(enemy.healthPoints, int.MinValue, 99);
 
@@ -112,7 +113,7 @@ public class BattleTests
 
     static int UserUnits()
     {
-        return Object.FindObjectsOfType<SceneItemBaseCtrl>().Count(u => !u.isEnemy && u.itemData.itemId == 56);
+        return Object.FindObjectsOfType<SceneItemBaseCtrl>().Count(u => !u.isEnemy && u.itemData.itemId == (int)SceneItemIDs.SOLDIER);
     }
 
     [Theory]
@@ -124,9 +125,9 @@ public class BattleTests
         Assert.Equal("CAMPAIGN_02", scene.stage.missionData.name);
         scene.StopRefillMoney();
         scene.currentCouragePoints = courage;
-        LocalStore.instance.SetItemLevel(56, 5);
+        LocalStore.instance.SetItemLevel((int)SceneItemIDs.SOLDIER, 5);
 
-        GameOverlayWindowCtrl.instance.GetItemButton(56).OnClickThis();
+        GameOverlayWindowCtrl.instance.GetItemButton((int)SceneItemIDs.SOLDIER).OnClickThis();
 
         Assert.Equal(dropped ? 1 : 0, UserUnits());
         Assert.Equal(dropped ? courage - 5 : courage, scene.currentCouragePoints);
@@ -143,14 +144,14 @@ public class BattleTests
     {
         SceneController scene = PlayMission();
         LocalStore.instance.cashCount = cash;
-        BoosterPackItemButtonCtrl button = GameOverlayWindowCtrl.instance.BoosterPackItemButtons.Single(b => b.id == 106);
+        BoosterPackItemButtonCtrl button = GameOverlayWindowCtrl.instance.BoosterPackItemButtons.Single(b => b.id == (int)BoosterPackItemIDs.PRODUCTION_2X);
         button.OnClickThis();
         BoosterPackPurchaseWindowCtrl.instance.OnClickBuyButton();
 
         Assert.Equal(bought ? cash - 5 : cash, LocalStore.instance.cashCount);
         Assert.Equal(bought, scene.isProduction2XBoosterPackActive);
         Assert.Equal(bought, button.Glow.activeSelf);
-        Assert.Equal(0, LocalStore.instance.GetBoosterGiftCount(106));
+        Assert.Equal(0, LocalStore.instance.GetBoosterGiftCount((int)BoosterPackItemIDs.PRODUCTION_2X));
     }
 
     [Fact]
@@ -160,8 +161,8 @@ public class BattleTests
         scene.Pause(true);
         Game.Frames(200);
         scene.Pause(false);
-        Items.instance.GetBoosterPackItem(106).duration = 1;
-        Assert.True(scene.DropBoosterPacks(106, null));
+        Items.instance.GetBoosterPackItem((int)BoosterPackItemIDs.PRODUCTION_2X).duration = 1;
+        Assert.True(scene.DropBoosterPacks((int)BoosterPackItemIDs.PRODUCTION_2X, null));
         Game.Frames(45);
         Assert.True(scene.isProduction2XBoosterPackActive);
         Game.Until(() => !scene.isProduction2XBoosterPackActive, 10);
@@ -187,7 +188,7 @@ public class BattleTests
         Game.Until(() => NewRankWindowCtrl.instance != null && NewRankWindowCtrl.instance.isActiveAndEnabled, 200);
         Assert.Equal("Rank 2", NewRankWindowCtrl.instance.RankText.text);
         Assert.Equal("SNIPER", NewRankWindowCtrl.instance.UnlockedUnitsPanel.GetComponentInChildren<UnlockedUnitItemCtrl>().NameText.text);
-        Assert.Contains(58, LocalStore.instance.GetDeck());
+        Assert.Contains((int)SceneItemIDs.SNIPER, LocalStore.instance.GetDeck());
 
         // The missions window, opened again, has mission 3 unlocked and selected.
         MissionsWindowCtrl missions = Game.OpenMissions();
@@ -214,7 +215,7 @@ public class BattleTests
 
         Game.Until(() => LocalStore.instance.coinCount == 500 + coins, 200);
         Game.Frames(200);
-        Assert.Equal(gifts ? 1 : 0, LocalStore.instance.GetBoosterGiftCount(106));
+        Assert.Equal(gifts ? 1 : 0, LocalStore.instance.GetBoosterGiftCount((int)BoosterPackItemIDs.PRODUCTION_2X));
         Assert.Equal(gifts, CrateOpenWindowCtrl.instance != null && CrateOpenWindowCtrl.instance.isActiveAndEnabled);
         if (!gifts) return;
 
@@ -230,7 +231,7 @@ public class BattleTests
         DailyRewardsWindowCtrl.instance.MiddleContainer.GetComponentInChildren<DailyRewardItemCtrl>().OnClickClaimButton();
         Game.Until(() => LocalStore.instance.coinCount == 500 + coins + 400, 200);
         Game.Frames(300);
-        Assert.Equal(1, LocalStore.instance.GetBoosterGiftCount(106));
+        Assert.Equal(1, LocalStore.instance.GetBoosterGiftCount((int)BoosterPackItemIDs.PRODUCTION_2X));
         Assert.False(CrateOpenWindowCtrl.instance.isActiveAndEnabled);
     }
 
@@ -249,7 +250,7 @@ public class BattleTests
         Game.Frames(150);
 
         SceneController scene = SceneController.instance;
-        Assert.Equal(Data.MissionType.BOSSES, scene.currentMissionType);
+        Assert.Equal(MissionType.BOSSES, scene.currentMissionType);
         Assert.Equal("BOSS_01", scene.stage.missionData.name);
         SceneItemBaseCtrl general = Object.FindObjectsOfType<SceneItemBaseCtrl>().Single(u => u.isEnemy && u.isBoss && u.itemData.itemId == 61);
         Assert.False(scene.warEnded);
@@ -287,20 +288,20 @@ public class BattleTests
     public void TheRewardAdEndsOnAWinThatPaysNoCoins()
     {
         SceneController scene = PlayMission("{\"campaign_wins\":3}");
-        scene.stage.missionData.rewards.Remove(148);
+        scene.stage.missionData.rewards.Remove((int)ResourceItemIDs.COIN);
         scene.Victory();
-        __Config.env = Data.ENVIRONMENT.DEVELOPMENT;
+        __Config.env = ENVIRONMENT.DEVELOPMENT;
         try { ResultWindowCtrl.instance.OnClickGetButton(); }
-        finally { __Config.env = Data.ENVIRONMENT.PRODUCTION; }
+        finally { __Config.env = ENVIRONMENT.PRODUCTION; }
         Object.FindObjectOfType<AdWindowCtrl>().OnClickFinishButton();
-        Assert.Equal(0, scene.earnedRewards[148]);
+        Assert.Equal(0, scene.earnedRewards[(int)ResourceItemIDs.COIN]);
     }
 
     [Fact]
     public void AUnitButtonWithoutAPriceTextDropsItsUnit()
     {
         PlayMission().currentCouragePoints = 15;
-        ItemButtonCtrl button = GameOverlayWindowCtrl.instance.GetItemButton(56);
+        ItemButtonCtrl button = GameOverlayWindowCtrl.instance.GetItemButton((int)SceneItemIDs.SOLDIER);
         button.PriceText = null;
         button.Init();
         button.RefreshState();
@@ -315,26 +316,26 @@ public class BattleTests
     public void AWaveWithEveryEnemyLockedOrStillPreparingDropsNoneAndTheNextWaveComes(bool locked)
     {
         SceneController scene = PlayEmptyField();
-        Data.SceneItemData soldier = Items.instance.GetSceneItemById(56), officer = Items.instance.GetSceneItemById(57);
+        SceneItemData soldier = Items.instance.GetSceneItemById((int)SceneItemIDs.SOLDIER), officer = Items.instance.GetSceneItemById((int)SceneItemIDs.OFFICER);
         if (locked) soldier.npcUnlockRank = officer.npcUnlockRank = 2; else soldier.npcPrepareTime = officer.npcPrepareTime = 1e6f;
         scene.stage.StartUnitWaves();
         Game.Frames(50);
         Assert.Null(scene.GetFrontUnitEnemy());
 
         (soldier.npcUnlockRank, soldier.npcPrepareTime) = (1, 0);
-        Game.Until(() => Enemies(56).Any(), 1000);
+        Game.Until(() => Enemies((int)SceneItemIDs.SOLDIER).Any(), 1000);
     }
 
     [Fact]
     public void AWavesGrenadeIsThrownFromTheEndPointWhileNoEnemyIsOut()
     {
         SceneController scene = PlayEmptyField();
-        foreach (int id in Items.instance.GetNPCList()) Items.instance.GetSceneItemById(id).npcUnlockRank = id == 195 ? 1 : 9;
-        Data.SceneItemData grenade = Items.instance.GetSceneItemById(195);
+        foreach (int id in Items.instance.GetNPCList()) Items.instance.GetSceneItemById(id).npcUnlockRank = id == (int)SceneItemIDs.GRANADE ? 1 : 9;
+        SceneItemData grenade = Items.instance.GetSceneItemById((int)SceneItemIDs.GRANADE);
         (grenade.dragRangeFromFrontUnit, grenade.npcPrepareTime) = (true, 0);
-        scene.AddSceneItem(56, null, false, scene.stage.WaypointsHelper.EndPoint.position - new Vector3(1, 0, 0));
+        scene.AddSceneItem((int)SceneItemIDs.SOLDIER, null, false, scene.stage.WaypointsHelper.EndPoint.position - new Vector3(1, 0, 0));
         scene.stage.StartUnitWaves();
-        Assert.Single(Enemies(195));
+        Assert.Single(Enemies((int)SceneItemIDs.GRANADE));
     }
 
     // The range circle is sized by the camera's width, which the host's camera does not carry.
@@ -350,9 +351,9 @@ public class BattleTests
     public void EachDraggedItemIsDroppedWithinItsOwnRangeOfTheFrontUnit()
     {
         SceneController scene = PlayWithRangeCircle();
-        foreach ((int itemId, float radius, int dropped) in new[] { (251, 1f, 0), (211, 5f, 1) })
+        foreach ((int itemId, float radius, int dropped) in new[] { ((int)SceneItemIDs.MINE, 1f, 0), ((int)SceneItemIDs.GENERATOR, 5f, 1) })
         {
-            Data.SceneItemData item = Items.instance.GetSceneItemById(itemId);
+            SceneItemData item = Items.instance.GetSceneItemById(itemId);
             (item.dragRangeFromFrontUnit, item.radius) = (true, radius);
             Vector3 point = new Vector3(4, scene.stage.GroundLevel.position.y - 0.5f, 0);
             scene.ReadyDragAndDropUnit(itemId);
@@ -366,13 +367,13 @@ public class BattleTests
     public void ArtilleryModeKeepsItsCircleOnTheOfficerAndReleasesHimOnExit()
     {
         SceneController scene = PlayWithRangeCircle();
-        SceneItemBaseCtrl officer = scene.AddSceneItem(57, null, false, new Vector3(1, 0, 0));
-        scene.AddSceneItem(57, null, false, new Vector3(0.5f, 0, 0));
-        scene.AddSceneItem(59, null, false, new Vector3(6, 0, 0));
+        SceneItemBaseCtrl officer = scene.AddSceneItem((int)SceneItemIDs.OFFICER, null, false, new Vector3(1, 0, 0));
+        scene.AddSceneItem((int)SceneItemIDs.OFFICER, null, false, new Vector3(0.5f, 0, 0));
+        scene.AddSceneItem((int)SceneItemIDs.MACHINEGUNGUY, null, false, new Vector3(6, 0, 0));
         GameOverlayWindowCtrl overlay = GameOverlayWindowCtrl.instance;
         for (int i = 0; i < 2; i++)
         {
-            scene.DropSpecialItem(57);
+            scene.DropSpecialItem((int)SceneItemIDs.OFFICER);
             Game.Frames(2);
             float shown = overlay.RangeCircle.anchoredPosition.x;
             overlay.ResetArtilleryRangeCirclePosition();
@@ -389,15 +390,15 @@ public class BattleTests
     public void ArtilleryReusedBeforeItsBarrageFiresAndAGrowingSplashStopsAtItsRadius()
     {
         SceneController scene = PlayEmptyField();
-        Data.SceneItemData data = Items.instance.GetSceneItemById(76);
+        SceneItemData data = Items.instance.GetSceneItemById((int)SceneItemIDs.USER_ARTILLERY);
         (data.attackRange, data.splashAttackRadiusSpeed) = (0, 10);
         SceneItemBaseCtrl Place(int itemId, bool isEnemy, float x) => scene.AddSceneItem(itemId, null, isEnemy, new Vector3(x, 0, 0));
-        SceneItemBaseCtrl artillery = Place(76, false, 20);
+        SceneItemBaseCtrl artillery = Place((int)SceneItemIDs.USER_ARTILLERY, false, 20);
         Game.Frames(10);
         artillery.Unload();
-        Assert.Same(artillery, Place(76, false, 20));
+        Assert.Same(artillery, Place((int)SceneItemIDs.USER_ARTILLERY, false, 20));
 
-        SceneItemBaseCtrl near = Place(90, true, 20.5f), far = Place(90, true, 23);
+        SceneItemBaseCtrl near = Place((int)SceneItemIDs.SNIPER_TOWER, true, 20.5f), far = Place((int)SceneItemIDs.SNIPER_TOWER, true, 23);
         Game.Frames(300);
         Assert.InRange(near.healthPoints, 1, 299);
         Assert.Equal(300, far.healthPoints);
@@ -418,23 +419,23 @@ public class BattleTests
         Game.Until(() => TutorialWindowCtrl.instance != null && TutorialWindowCtrl.instance.isActiveAndEnabled);
         TutorialWindowCtrl.instance.Close();
 
-        Press(GameOverlayWindowCtrl.instance.GetItemButton(56));
+        Press(GameOverlayWindowCtrl.instance.GetItemButton((int)SceneItemIDs.SOLDIER));
         // A second soldier is hired before the first reaches the trench, which ends the step for the first.
         SceneItemBaseCtrl first = SceneController.instance.lastDroppedUnit;
         SceneController.instance.currentCouragePoints = 5;
-        Assert.NotNull(SceneController.instance.DropUnit(56));
+        Assert.NotNull(SceneController.instance.DropUnit((int)SceneItemIDs.SOLDIER));
         Game.Until(() => GameOverlayWindowCtrl.instance.GetTrenchActionButton(0) != null && Object.FindObjectsOfType<TutorialArrowCtrl>().Any());
         Press(GameOverlayWindowCtrl.instance.GetTrenchActionButton(0));
         Assert.Single(first.WalkHelper.OnReachedTrench.GetInvocationList());
 
         Game.Until(() => TutorialWindowCtrl.instance.isActiveAndEnabled && TutorialWindowCtrl.instance.OnClose != null, 6000);
         TutorialWindowCtrl.instance.Close();
-        Assert.True(LocalStore.instance.IsTutorialPlayed(112));
+        Assert.True(LocalStore.instance.IsTutorialPlayed((int)TutorialIDs.TUTORIAL_INTRO));
 
         // A later tutorial window does not drop the last step's enemies again.
-        int enemies = Enemies(56).Length;
+        int enemies = Enemies((int)SceneItemIDs.SOLDIER).Length;
         UIController.instance.ShowTutorialWindow("Swipe", "", null);
         TutorialWindowCtrl.instance.Close();
-        Assert.Equal(enemies, Enemies(56).Length);
+        Assert.Equal(enemies, Enemies((int)SceneItemIDs.SOLDIER).Length);
     }
 }

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Data;
 
 public class SaveTests
 {
@@ -11,7 +12,7 @@ public class SaveTests
         string save = Game.NewSave("{\"campaign_wins\":1}");
         Game.Start(save);
         LocalStore.instance.coinCount = 321;
-        LocalStore.instance.RemoveFromDeck(58);
+        LocalStore.instance.RemoveFromDeck((int)SceneItemIDs.SNIPER);
         UIController.instance.ShowSettingsWindow();
         SettingsWindowCtrl settings = Object.FindObjectOfType<SettingsWindowCtrl>();
         settings.OnClickSoundEffectsButton();
@@ -20,7 +21,7 @@ public class SaveTests
 
         Game.Start(save);
         Assert.Equal(321, LocalStore.instance.coinCount);
-        Assert.DoesNotContain(58, LocalStore.instance.GetDeck());
+        Assert.DoesNotContain((int)SceneItemIDs.SNIPER, LocalStore.instance.GetDeck());
         Assert.False(LocalStore.instance.isSoundEffectsOn);
         Assert.False(LocalStore.instance.isMusicOn);
     }
@@ -34,9 +35,9 @@ public class SaveTests
         Game.Start(Game.NewSave("{\"campaign_wins\":1}"));
         LocalStore store = LocalStore.instance;
         store.SetUserData(new JSONObject(profile));
-        Assert.Equal((4, 263, 2, 1), (store.campaignWins, store.GetSelectedTruck(), store.GetItemLevel(259), store.GetItemLevel(56)));
+        Assert.Equal((4, (int)SceneItemIDs.M4_SHERMAN, 2, 1), (store.campaignWins, store.GetSelectedTruck(), store.GetItemLevel((int)SceneItemIDs.JEEP), store.GetItemLevel((int)SceneItemIDs.SOLDIER)));
 
         store.SetUserData(new JSONObject("{\"campaign_wins\":5,\"booster_gifts\":{\"booster_106\":3}}"));
-        Assert.Equal((5, 3, 1), (store.campaignWins, store.GetBoosterGiftCount(106), store.GetItemLevel(56)));
+        Assert.Equal((5, 3, 1), (store.campaignWins, store.GetBoosterGiftCount((int)BoosterPackItemIDs.PRODUCTION_2X), store.GetItemLevel((int)SceneItemIDs.SOLDIER)));
     }
 }

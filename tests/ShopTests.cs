@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static Data;
 
 public class ShopTests
 {
@@ -55,8 +56,8 @@ public class ShopTests
     public void ABoughtCrateOpensAndItsRewardsAreCollectedIntoTheSave(int cash, int xp)
     {
         Game.Start(Game.NewSave("{\"campaign_wins\":1,\"coin_count\":500}"));
-        if (cash > 0) Items.instance.GetCrateItem(291).guaranteed[272] = cash;
-        if (xp > 0) Items.instance.GetCrateItem(291).guaranteed[155] = xp;
+        if (cash > 0) Items.instance.GetCrateItem((int)CrateIDs.MILITARY_CRATE).guaranteed[(int)ResourceItemIDs.CASH] = cash;
+        if (xp > 0) Items.instance.GetCrateItem((int)CrateIDs.MILITARY_CRATE).guaranteed[(int)ResourceItemIDs.XP] = xp;
         IAPController.instance.Buy(290);
         Game.Until(() => Object.FindObjectOfType<PurchaseItemWindowCtrl>() != null, 10);
         Object.FindObjectOfType<PurchaseItemWindowCtrl>().OnClickBuyButton();

@@ -3,13 +3,14 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Data;
 
 public class StartTests
 {
     static void AssertNewPlayer()
     {
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
-        Assert.Equal(LocalStore.instance.GetDeck(), Items.instance.GetUnlockedUnits().FindAll(id => id != 68 && LocalStore.instance.IsTroopHired(id)));
+        Assert.Equal(LocalStore.instance.GetDeck(), Items.instance.GetUnlockedUnits().FindAll(id => id != (int)SceneItemIDs.MASK && LocalStore.instance.IsTroopHired(id)));
         Assert.Equal(500, LocalStore.instance.coinCount);
     }
 
@@ -49,6 +50,6 @@ public class StartTests
         CultureInfo.CurrentCulture = comma;
         try { Game.Start(); }
         finally { CultureInfo.CurrentCulture = own; }
-        Assert.Equal(0.5f, Items.instance.GetSceneItemById(141).attackStartTimeMin);
+        Assert.Equal(0.5f, Items.instance.GetSceneItemById((int)SceneItemIDs.AIRCRAFT).attackStartTimeMin);
     }
 }

@@ -1,5 +1,6 @@
 using System.Linq;
 using Xunit;
+using static Data;
 
 public class TroopsTests
 {
@@ -31,15 +32,15 @@ public class TroopsTests
         Assert.Equal(LocalStore.instance.GetDeck().OrderBy(i => i), inDeck.OrderBy(i => i));
         Assert.Empty(inDeck.Intersect(Ids(deck.UnitsItemsDataList, DeckContentItemCtrl.Type.UNIT_ITEM)));
 
-        Items(deck.TroopsDataList).First(i => i.itemId == 57).OnClickRemoveButton();
+        Items(deck.TroopsDataList).First(i => i.itemId == (int)SceneItemIDs.OFFICER).OnClickRemoveButton();
 
-        Assert.DoesNotContain(57, Ids(deck.TroopsDataList, DeckContentItemCtrl.Type.DECK_ITEM));
-        Assert.Contains(57, Ids(deck.UnitsItemsDataList, DeckContentItemCtrl.Type.UNIT_ITEM));
-        Assert.DoesNotContain(57, LocalStore.instance.GetDeck());
+        Assert.DoesNotContain((int)SceneItemIDs.OFFICER, Ids(deck.TroopsDataList, DeckContentItemCtrl.Type.DECK_ITEM));
+        Assert.Contains((int)SceneItemIDs.OFFICER, Ids(deck.UnitsItemsDataList, DeckContentItemCtrl.Type.UNIT_ITEM));
+        Assert.DoesNotContain((int)SceneItemIDs.OFFICER, LocalStore.instance.GetDeck());
 
-        Items(deck.UnitsItemsDataList).Single(i => i.itemId == 57).OnClickThis();
-        Assert.Contains(57, Ids(deck.TroopsDataList, DeckContentItemCtrl.Type.DECK_ITEM));
-        Assert.DoesNotContain(57, Ids(deck.UnitsItemsDataList, DeckContentItemCtrl.Type.UNIT_ITEM));
+        Items(deck.UnitsItemsDataList).Single(i => i.itemId == (int)SceneItemIDs.OFFICER).OnClickThis();
+        Assert.Contains((int)SceneItemIDs.OFFICER, Ids(deck.TroopsDataList, DeckContentItemCtrl.Type.DECK_ITEM));
+        Assert.DoesNotContain((int)SceneItemIDs.OFFICER, Ids(deck.UnitsItemsDataList, DeckContentItemCtrl.Type.UNIT_ITEM));
         Assert.Contains("57", UnityEngine.PlayerPrefs.GetString("troops", ""));
     }
 
@@ -56,11 +57,11 @@ public class TroopsTests
     [InlineData(50, false)]
     public void AnUpgradeCostsCoinsAndRaisesTheStatsOrSaysNoCoins(int coins, bool paid)
     {
-        UnitsStatsComponentCtrl stats = Select(OpenTroops(coins), 56);
+        UnitsStatsComponentCtrl stats = Select(OpenTroops(coins), (int)SceneItemIDs.SOLDIER);
         Assert.Equal("10", stats.DamageItem.ValueText.text);
         stats.OnClickActionButton();
 
-        Assert.Equal(paid ? 1 : 0, LocalStore.instance.GetItemLevel(56));
+        Assert.Equal(paid ? 1 : 0, LocalStore.instance.GetItemLevel((int)SceneItemIDs.SOLDIER));
         Assert.Equal(paid ? coins - 100 : coins, LocalStore.instance.coinCount);
         Assert.Equal(paid ? "12" : "10", stats.DamageItem.ValueText.text);
         if (!paid) Assert.Equal("No Coins!", MessageWindowCtrl.instance.MessageText.text);
@@ -72,12 +73,12 @@ public class TroopsTests
     [InlineData(800, false)]
     public void AHighLevelIsBoughtAtTheRankItNeedsAndNotBelow(int xp, bool shown)
     {
-        UnitsStatsComponentCtrl stats = Select(OpenTroops(1000, ",\"xp\":" + xp + ",\"item_level_56\":3"), 56);
+        UnitsStatsComponentCtrl stats = Select(OpenTroops(1000, ",\"xp\":" + xp + ",\"item_level_56\":3"), (int)SceneItemIDs.SOLDIER);
         Assert.Equal(shown, stats.ActionButton.gameObject.activeSelf);
         Assert.Equal(shown ? "" : "Need Player Rank 6", stats.NeedPlayerRankInfoText.text);
         if (!shown) return;
         stats.OnClickActionButton();
-        Assert.Equal(4, LocalStore.instance.GetItemLevel(56));
+        Assert.Equal(4, LocalStore.instance.GetItemLevel((int)SceneItemIDs.SOLDIER));
         Assert.Equal(200, LocalStore.instance.coinCount);
     }
 
@@ -86,9 +87,9 @@ public class TroopsTests
     [Fact]
     public void TheTopLevelIsBoughtAndLeavesNoActionWhileTheMenusStillRefresh()
     {
-        UnitsStatsComponentCtrl stats = Select(OpenTroops(2000, ",\"xp\":1700,\"item_level_56\":4"), 56);
+        UnitsStatsComponentCtrl stats = Select(OpenTroops(2000, ",\"xp\":1700,\"item_level_56\":4"), (int)SceneItemIDs.SOLDIER);
         stats.OnClickActionButton();
-        Assert.Equal(5, LocalStore.instance.GetItemLevel(56));
+        Assert.Equal(5, LocalStore.instance.GetItemLevel((int)SceneItemIDs.SOLDIER));
         Assert.Contains("(Level 5)", stats.UnitNameText.text);
         Assert.False(stats.ActionPanel.activeSelf);
         MainMenuWindowCtrl.instance.Refresh();
@@ -101,15 +102,15 @@ public class TroopsTests
     public void AUnitIsHiredForCoinsAndOnlyAHiredUnitJoinsTheDeck(int coins, bool hired)
     {
         TroopsWindowCtrl window = OpenTroops(coins);
-        UnitsStatsComponentCtrl stats = Select(window, 59);
+        UnitsStatsComponentCtrl stats = Select(window, (int)SceneItemIDs.MACHINEGUNGUY);
         Assert.Equal("HIRE", stats.ActionLabel.text);
         stats.OnClickActionButton();
-        Assert.Equal(hired, LocalStore.instance.IsTroopHired(59));
+        Assert.Equal(hired, LocalStore.instance.IsTroopHired((int)SceneItemIDs.MACHINEGUNGUY));
         Assert.Equal(hired ? coins - 300 : coins, LocalStore.instance.coinCount);
 
         DeckContentsCtrl deck = window.DeckContents;
-        Items(deck.UnitsItemsDataList).Single(i => i.itemId == 59).OnClickThis();
-        Assert.Equal(hired, LocalStore.instance.GetDeck().Contains(59));
+        Items(deck.UnitsItemsDataList).Single(i => i.itemId == (int)SceneItemIDs.MACHINEGUNGUY).OnClickThis();
+        Assert.Equal(hired, LocalStore.instance.GetDeck().Contains((int)SceneItemIDs.MACHINEGUNGUY));
         if (!hired) Assert.Equal("Troop is not hired!", MessageWindowCtrl.instance.MessageText.text);
     }
 }
